@@ -349,7 +349,7 @@ public class AchievementEvent : MonoBehaviour, IMsgSender{
             if (achievementXMLData[AchievementName.ChallengeMaster1] < achievementJsonData[AchievementName.ChallengeMaster1].value) {
                 MonitorData.Instance.AddAction(MonitorDataEventType.MissionZero, ChallengeMaster1);
             }
-        } else if (diff == GameDifficulty.casual) {
+        } else if (diff == GameDifficulty.easy) {
             if (achievementXMLData[AchievementName.CasualMaster1] < achievementJsonData[AchievementName.CasualMaster1].value) {
                 MonitorData.Instance.AddAction(MonitorDataEventType.MissionZero, CasualMaster1);
             }
@@ -422,7 +422,7 @@ public class AchievementEvent : MonoBehaviour, IMsgSender{
             if (achievementXMLData[AchievementName.ChallengeMaster2] < achievementJsonData[AchievementName.ChallengeMaster2].value) {
                 MonitorData.Instance.AddAction(MonitorDataEventType.MissionZero, ChallengeMaster2);
             }
-        } else if (diff == GameDifficulty.casual) {
+        } else if (diff == GameDifficulty.easy) {
             if (achievementXMLData[AchievementName.CasualMaster2] < achievementJsonData[AchievementName.CasualMaster2].value) {
                 MonitorData.Instance.AddAction(MonitorDataEventType.MissionZero, CasualMaster2);
             }
@@ -494,7 +494,7 @@ public class AchievementEvent : MonoBehaviour, IMsgSender{
             if (achievementXMLData[AchievementName.ChallengeMaster3] < achievementJsonData[AchievementName.ChallengeMaster3].value) {
                 MonitorData.Instance.AddAction(MonitorDataEventType.MissionZero, ChallengeMaster3);
             }
-        } else if (diff == GameDifficulty.casual) {
+        } else if (diff == GameDifficulty.easy) {
             if (achievementXMLData[AchievementName.CasualMaster3] < achievementJsonData[AchievementName.CasualMaster3].value) {
                 MonitorData.Instance.AddAction(MonitorDataEventType.MissionZero, CasualMaster3);
             }
@@ -578,7 +578,7 @@ public class AchievementEvent : MonoBehaviour, IMsgSender{
             if (achievementXMLData[AchievementName.ChallengeMaster4] < achievementJsonData[AchievementName.ChallengeMaster4].value) {
                 MonitorData.Instance.AddAction(MonitorDataEventType.MissionZero, ChallengeMaster4);
             }
-        } else if (diff == GameDifficulty.casual) {
+        } else if (diff == GameDifficulty.easy) {
             if (achievementXMLData[AchievementName.CasualMaster4] < achievementJsonData[AchievementName.CasualMaster4].value) {
                 MonitorData.Instance.AddAction(MonitorDataEventType.MissionZero, CasualMaster4);
             }
@@ -662,7 +662,7 @@ public class AchievementEvent : MonoBehaviour, IMsgSender{
             if (achievementXMLData[AchievementName.ChallengeMaster5] < achievementJsonData[AchievementName.ChallengeMaster5].value) {
                 MonitorData.Instance.AddAction(MonitorDataEventType.MissionZero, ChallengeMaster5);
             }
-        } else if (diff == GameDifficulty.casual) {
+        } else if (diff == GameDifficulty.easy) {
             if (achievementXMLData[AchievementName.CasualMaster5] < achievementJsonData[AchievementName.CasualMaster5].value) {
                 MonitorData.Instance.AddAction(MonitorDataEventType.MissionZero, CasualMaster5);
             }
@@ -751,7 +751,7 @@ public class AchievementEvent : MonoBehaviour, IMsgSender{
             if (achievementXMLData[AchievementName.ChallengeMaster6] < achievementJsonData[AchievementName.ChallengeMaster6].value) {
                 MonitorData.Instance.AddAction(MonitorDataEventType.MissionZero, ChallengeMaster6);
             }
-        } else if (diff == GameDifficulty.casual) {
+        } else if (diff == GameDifficulty.easy) {
             if (achievementXMLData[AchievementName.CasualMaster6] < achievementJsonData[AchievementName.CasualMaster6].value) {
                 MonitorData.Instance.AddAction(MonitorDataEventType.MissionZero, CasualMaster6);
             }
@@ -840,7 +840,7 @@ public class AchievementEvent : MonoBehaviour, IMsgSender{
             if (achievementXMLData[AchievementName.ChallengeMaster7] < achievementJsonData[AchievementName.ChallengeMaster7].value) {
                 MonitorData.Instance.AddAction(MonitorDataEventType.MissionZero, ChallengeMaster7);
             }
-        } else if (diff == GameDifficulty.casual) {
+        } else if (diff == GameDifficulty.easy) {
             if (achievementXMLData[AchievementName.CasualMaster7] < achievementJsonData[AchievementName.CasualMaster7].value) {
                 MonitorData.Instance.AddAction(MonitorDataEventType.MissionZero, CasualMaster7);
             }
@@ -913,7 +913,7 @@ public class AchievementEvent : MonoBehaviour, IMsgSender{
             if (achievementXMLData[AchievementName.ChallengeMaster8] < achievementJsonData[AchievementName.ChallengeMaster8].value) {
                 MonitorData.Instance.AddAction(MonitorDataEventType.MissionZero, ChallengeMaster8);
             }
-        } else if (diff == GameDifficulty.casual) {
+        } else if (diff == GameDifficulty.easy) {
             if (achievementXMLData[AchievementName.CasualMaster8] < achievementJsonData[AchievementName.CasualMaster8].value) {
                 MonitorData.Instance.AddAction(MonitorDataEventType.MissionZero, CasualMaster8);
             }
@@ -986,7 +986,7 @@ public class AchievementEvent : MonoBehaviour, IMsgSender{
             if (achievementXMLData[AchievementName.ChallengeMaster9] < achievementJsonData[AchievementName.ChallengeMaster9].value) {
                 MonitorData.Instance.AddAction(MonitorDataEventType.MissionZero, ChallengeMaster9);
             }
-        } else if (diff == GameDifficulty.casual) {
+        } else if (diff == GameDifficulty.easy) {
             if (achievementXMLData[AchievementName.CasualMaster9] < achievementJsonData[AchievementName.CasualMaster9].value) {
                 MonitorData.Instance.AddAction(MonitorDataEventType.MissionZero, CasualMaster9);
             }
@@ -1058,7 +1058,7 @@ public class AchievementEvent : MonoBehaviour, IMsgSender{
             if (achievementXMLData[AchievementName.ChallengeMaster10] < achievementJsonData[AchievementName.ChallengeMaster10].value) {
                 MonitorData.Instance.AddAction(MonitorDataEventType.MissionZero, ChallengeMaster10);
             }
-        } else if (diff == GameDifficulty.casual) {
+        } else if (diff == GameDifficulty.easy) {
             if (achievementXMLData[AchievementName.CasualMaster10] < achievementJsonData[AchievementName.CasualMaster10].value) {
                 MonitorData.Instance.AddAction(MonitorDataEventType.MissionZero, CasualMaster10);
             }
@@ -1152,7 +1152,7 @@ public class AchievementEvent : MonoBehaviour, IMsgSender{
             if (achievementXMLData[AchievementName.ChallengeMaster11] < achievementJsonData[AchievementName.ChallengeMaster11].value) {
                 MonitorData.Instance.AddAction(MonitorDataEventType.MissionZero, ChallengeMaster11);
             }
-        } else if (diff == GameDifficulty.casual) {
+        } else if (diff == GameDifficulty.easy) {
             if (achievementXMLData[AchievementName.CasualMaster11] < achievementJsonData[AchievementName.CasualMaster11].value) {
                 MonitorData.Instance.AddAction(MonitorDataEventType.MissionZero, CasualMaster11);
             }
@@ -1243,7 +1243,7 @@ public class AchievementEvent : MonoBehaviour, IMsgSender{
             if (achievementXMLData[AchievementName.ChallengeMaster12] < achievementJsonData[AchievementName.ChallengeMaster12].value) {
                 MonitorData.Instance.AddAction(MonitorDataEventType.MissionZero, ChallengeMaster12);
             }
-        } else if (diff == GameDifficulty.casual) {
+        } else if (diff == GameDifficulty.easy) {
             if (achievementXMLData[AchievementName.CasualMaster12] < achievementJsonData[AchievementName.CasualMaster12].value) {
                 MonitorData.Instance.AddAction(MonitorDataEventType.MissionZero, CasualMaster12);
             }
@@ -1315,7 +1315,7 @@ public class AchievementEvent : MonoBehaviour, IMsgSender{
             if (achievementXMLData[AchievementName.ChallengeMaster13] < achievementJsonData[AchievementName.ChallengeMaster13].value) {
                 MonitorData.Instance.AddAction(MonitorDataEventType.MissionZero, ChallengeMaster13);
             }
-        } else if (diff == GameDifficulty.casual) {
+        } else if (diff == GameDifficulty.easy) {
             if (achievementXMLData[AchievementName.CasualMaster13] < achievementJsonData[AchievementName.CasualMaster13].value) {
                 MonitorData.Instance.AddAction(MonitorDataEventType.MissionZero, CasualMaster13);
             }
@@ -1377,7 +1377,7 @@ public class AchievementEvent : MonoBehaviour, IMsgSender{
             if (achievementXMLData[AchievementName.ChallengeMaster14] < achievementJsonData[AchievementName.ChallengeMaster14].value) {
                 MonitorData.Instance.AddAction(MonitorDataEventType.MissionZero, ChallengeMaster14);
             }
-        } else if (diff == GameDifficulty.casual) {
+        } else if (diff == GameDifficulty.easy) {
             if (achievementXMLData[AchievementName.CasualMaster14] < achievementJsonData[AchievementName.CasualMaster14].value) {
                 MonitorData.Instance.AddAction(MonitorDataEventType.MissionZero, CasualMaster14);
             }

@@ -149,9 +149,9 @@ public class Battle : MonoBehaviour
         Transform currMi = MiniMapTransform.Find(levelIndex.ToString());
         if (currMi == null)
         {
-            if (currMiniMap != null)
+            if (this.currMiniMap != null)
             {
-                currMiniMap.gameObject.SetActive(false);
+                this.currMiniMap.gameObject.SetActive(false);
             }
             GameObject go = Resources.Load<GameObject>("Prefabs/UI/BattleImage/" + levelIndex);
             // This local shadows the field. The field is assigned on the next lines once the name
@@ -265,9 +265,9 @@ public class Battle : MonoBehaviour
         Transform currMi = MiniMapTransform.Find(levelIndex.ToString());
         if (currMi == null)
         {
-            if (currMiniMap != null)
+            if (this.currMiniMap != null)
             {
-                currMiniMap.gameObject.SetActive(false);
+                this.currMiniMap.gameObject.SetActive(false);
             }
             GameObject go = Resources.Load<GameObject>("Prefabs/UI/BattleImage/" + levelIndex);
             GameObject currMiniMap = Instantiate<GameObject>(go, MiniMapTransform, false);

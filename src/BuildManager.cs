@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using System.Collections.Generic;
 using UnityEngine.AI;
-using Game.Msg;
 using System.Collections;
 using DG.Tweening;
 
@@ -554,7 +553,7 @@ public class BuildManager : MonoBehaviour, IMsgSender, IMsgReceiver
     }
 
     /// <summary>
-    /// In Joystick control the ray starts realOffestY pixels above the pointer, so the ghost is not
+    /// In Drag control the ray starts realOffestY pixels above the pointer, so the ghost is not
     /// hidden under the thumb.
     /// </summary>
     public virtual void MoveBuildGo()
@@ -562,7 +561,7 @@ public class BuildManager : MonoBehaviour, IMsgSender, IMsgReceiver
         Vector2 v2 = Input.mousePosition;
 		ControlType type = XmlOperation.GetControlType();
 
-		if (type == ControlType.Joystick)
+		if (type == ControlType.Drag)
 		{
 			v2.y += realOffestY;
 		}

@@ -30,11 +30,11 @@ public class CaltropsControl : TrapControl
             // debuffs run.
             transform.parent = other.transform;
             transform.localPosition = new Vector3(0, transform.localPosition.y, 0);
-            DotDebuffInfo dotInfo = new DotDebuffInfo(time: skillDuration, interval: dotInterval, damage: dotDamage, name: "Caltrops", owner: this.gameObject, Overlay: true, UseDefend: true, isBurn: false, isPoisoning: false, stack: 0, effect: null);
+            DotDebuffInfo dotInfo = new DotDebuffInfo(time: skillDuration, interval: dotInterval, damage: dotDamage, Name: "Caltrops", Caster: this.gameObject, FirstDamage: true, CanKill: true, AOE: false, isStack: false, count: 0, e: null);
             tc.AddDotDebuff(dotInfo);
             if (!control.unstoppable)
             {
-                SlowlyDebuffInfo info = new SlowlyDebuffInfo(time: skillDuration, slowLevel: slowlyLevel, name: "Caltrops", owner: this.gameObject, effect: null, isBullet: false);
+                SlowlyDebuffInfo info = new SlowlyDebuffInfo(Time: skillDuration, Level: slowlyLevel, Name: "Caltrops", Caster: this.gameObject, Effect: null, needUpdate: false);
                 tc.AddSlowlyDebuff(info);
             }
             StartCoroutine(Sound());

@@ -59,7 +59,7 @@ public class CameraDeltaMove : MonoBehaviour {
 			return cameraType;
 		}
 		set{
-			if(value == CameraType.CAMERA_HANGCHAO || value == CameraType.Default){
+			if(value == CameraType.Auto || value == CameraType.Default){
 				FollowType = AutoCameraType.Follow;
 			}else {
 				FollowType = AutoCameraType.None;
@@ -107,7 +107,7 @@ public class CameraDeltaMove : MonoBehaviour {
 		// The saved setting overrides the serialized cameraType; non-follow types start in Idle,
 		// unlike the property setter which picks None.
 		cameraType = XmlOperation.GetCameraType();
-		if(cameraType == CameraType.CAMERA_HANGCHAO || cameraType == CameraType.Default){
+		if(cameraType == CameraType.Auto || cameraType == CameraType.Default){
 				FollowType = AutoCameraType.Follow;
 		}else {
 				FollowType = AutoCameraType.Idle;
@@ -142,14 +142,14 @@ public class CameraDeltaMove : MonoBehaviour {
 	}
 	public void StopCameraMove()
 	{
-		if (cameraType == CameraType.Default|| cameraType == CameraType.CAMERA_HANGCHAO) {
+		if (cameraType == CameraType.Default|| cameraType == CameraType.Auto) {
 			FollowType = AutoCameraType.Idle;
 		}
 	}
 
 	public void StartCameraMove()
 	{
-		if (cameraType == CameraType.Default|| cameraType == CameraType.CAMERA_HANGCHAO) {
+		if (cameraType == CameraType.Default|| cameraType == CameraType.Auto) {
 			FollowType = AutoCameraType.Drag;
 			deateTime = 0;
 		}
@@ -157,7 +157,7 @@ public class CameraDeltaMove : MonoBehaviour {
 	//置为镜头自由动
 	public void Resume()
 	{
-		if (cameraType == CameraType.Default || cameraType == CameraType.CAMERA_HANGCHAO) {
+		if (cameraType == CameraType.Default || cameraType == CameraType.Auto) {
 			FollowType = AutoCameraType.Follow;
 		} else {
 			FollowType = AutoCameraType.None;
@@ -187,7 +187,7 @@ public class CameraDeltaMove : MonoBehaviour {
 			if(deateTime >= delayOnPause)
 			{
 				deateTime = -1;
-				if(cameraType == CameraType.Default || cameraType == CameraType.CAMERA_HANGCHAO)
+				if(cameraType == CameraType.Default || cameraType == CameraType.Auto)
 				{
 					FollowType = AutoCameraType.Follow;
 				}else 

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using DG.Tweening;
-using Game.Client;
 using LitJson;
 using UnityEngine;
 using UnityEngine.AI;
@@ -124,7 +123,7 @@ public class CoinsWindow : MonoBehaviour, IPointerDownHandler, IPointerUpHandler
 
         }
 
-        AudioController.Instance.SoundPlay(AudioName.UI_Common_Select, transform, interrupt: true);
+        AudioController.Instance.SoundPlay(AudioName.UI_Common_Select, transform);
 
         // Prices are fetched only until one load succeeds; after a failure IAPPrice is still null,
         // so the next open asks again.
@@ -205,7 +204,7 @@ public class CoinsWindow : MonoBehaviour, IPointerDownHandler, IPointerUpHandler
                 WorldMap.instance.BackToWorldMap();
         });
         mask.DOFade(0, curveDuration);
-        AudioController.Instance.SoundPlay(AudioName.UI_Common_Apply, transform, interrupt: true);
+        AudioController.Instance.SoundPlay(AudioName.UI_Common_Apply, transform);
     }
 
     void Awake()
@@ -215,35 +214,35 @@ public class CoinsWindow : MonoBehaviour, IPointerDownHandler, IPointerUpHandler
     }
     void OnItem1ButtonClick()
     {
-        AudioController.Instance.SoundPlay(AudioName.UI_Common_Select, transform, interrupt: true);
+        AudioController.Instance.SoundPlay(AudioName.UI_Common_Select, transform);
         DisplayConnectTips(true);
         SDKInterface.Instance().Purchase(PurchaseType.coin99, GetInstanceID());
     }
 
     void OnItem2ButtonClick()
     {
-        AudioController.Instance.SoundPlay(AudioName.UI_Common_Select, transform, interrupt: true);
+        AudioController.Instance.SoundPlay(AudioName.UI_Common_Select, transform);
         DisplayConnectTips(true);
         SDKInterface.Instance().Purchase(PurchaseType.coin399, GetInstanceID());
     }
 
     void OnItem3ButtonClick()
     {
-        AudioController.Instance.SoundPlay(AudioName.UI_Common_Select, transform, interrupt: true);
+        AudioController.Instance.SoundPlay(AudioName.UI_Common_Select, transform);
         DisplayConnectTips(true);
         SDKInterface.Instance().Purchase(PurchaseType.coin1999, GetInstanceID());
     }
 
     void OnItem4ButtonClick()
     {
-        AudioController.Instance.SoundPlay(AudioName.UI_Common_Select, transform, interrupt: true);
+        AudioController.Instance.SoundPlay(AudioName.UI_Common_Select, transform);
         DisplayConnectTips(true);
         SDKInterface.Instance().Purchase(PurchaseType.StagePay, GetInstanceID());
     }
 
     void OnItem5ButtonClick()
     {
-        AudioController.Instance.SoundPlay(AudioName.UI_Common_Select, transform, interrupt: true);
+        AudioController.Instance.SoundPlay(AudioName.UI_Common_Select, transform);
         DisplayConnectTips(true);
         SDKInterface.Instance().TryGetInventory(PurchaseType.StagePay, GetInstanceID());
     }
@@ -252,14 +251,14 @@ public class CoinsWindow : MonoBehaviour, IPointerDownHandler, IPointerUpHandler
     {
         string text = LTLocalization.GetText("Shop_PurchaseNoNeed");
         DisplayIsPayedTips(text, true);
-        AudioController.Instance.SoundPlay(AudioName.UI_Common_Select, transform, interrupt: true);
+        AudioController.Instance.SoundPlay(AudioName.UI_Common_Select, transform);
     }
 
     void OnPayedRestoreClick()
     {
         string text = LTLocalization.GetText("Shop_RestoreNoNeed");
         DisplayIsPayedTips(text, true);
-        AudioController.Instance.SoundPlay(AudioName.UI_Common_Select, transform, interrupt: true);
+        AudioController.Instance.SoundPlay(AudioName.UI_Common_Select, transform);
     }
 
     /// <summary>
@@ -275,7 +274,7 @@ public class CoinsWindow : MonoBehaviour, IPointerDownHandler, IPointerUpHandler
 
         string text = LTLocalization.GetText("Shop_ConnectFailed");
         DisplayFailedTips(text, true);
-        AudioController.Instance.SoundPlay(AudioName.UI_Game_ShopItemCantUse, transform, interrupt: true);
+        AudioController.Instance.SoundPlay(AudioName.UI_Game_ShopItemCantUse, transform);
     }
 
     //购买成功　设置数据 增加宝石
@@ -326,7 +325,7 @@ public class CoinsWindow : MonoBehaviour, IPointerDownHandler, IPointerUpHandler
         }
         string text = LTLocalization.GetText("Shop_PurchaseSucceed");
         DisplaySucceedTips(text, true);
-        AudioController.Instance.SoundPlay(AudioName.Shop_Buy, transform, interrupt: true);
+        AudioController.Instance.SoundPlay(AudioName.Shop_Buy, transform);
     }
 
     /// <summary>
@@ -344,7 +343,7 @@ public class CoinsWindow : MonoBehaviour, IPointerDownHandler, IPointerUpHandler
         itemResumeBtn.onClick.RemoveAllListeners();
         itemStageBtn.onClick.AddListener(OnPayedPurchaseClick);
         itemResumeBtn.onClick.AddListener(OnPayedRestoreClick);
-        AudioController.Instance.SoundPlay(AudioName.Shop_Buy, transform, interrupt: true);
+        AudioController.Instance.SoundPlay(AudioName.Shop_Buy, transform);
     }
 
     public void OnPointerUp(PointerEventData eventData)
@@ -505,7 +504,7 @@ public class CoinsWindow : MonoBehaviour, IPointerDownHandler, IPointerUpHandler
 
         string text = LTLocalization.GetText("Shop_ConnectFailed");
         DisplayFailedTips(text, true);
-        AudioController.Instance.SoundPlay(AudioName.UI_Game_ShopItemCantUse, transform, interrupt: true);
+        AudioController.Instance.SoundPlay(AudioName.UI_Game_ShopItemCantUse, transform);
     }
 
     void OnGetInventoryFailed(params object[] paramList)
@@ -518,7 +517,7 @@ public class CoinsWindow : MonoBehaviour, IPointerDownHandler, IPointerUpHandler
 
         string text = LTLocalization.GetText("Shop_RestoreFailed");
         DisplayFailedTips(text, true);
-        AudioController.Instance.SoundPlay(AudioName.UI_Game_ShopItemCantUse, transform, interrupt: true);
+        AudioController.Instance.SoundPlay(AudioName.UI_Game_ShopItemCantUse, transform);
     }
 
     void OnGetInventoryOK(params object[] paramList)
@@ -543,7 +542,7 @@ public class CoinsWindow : MonoBehaviour, IPointerDownHandler, IPointerUpHandler
             itemResumeBtn.onClick.RemoveAllListeners();
             itemStageBtn.onClick.AddListener(OnPayedPurchaseClick);
             itemResumeBtn.onClick.AddListener(OnPayedRestoreClick);
-            AudioController.Instance.SoundPlay(AudioName.UI_Common_Apply, transform, interrupt: true);
+            AudioController.Instance.SoundPlay(AudioName.UI_Common_Apply, transform);
         }
         else
         {

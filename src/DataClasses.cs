@@ -1105,3 +1105,117 @@ public enum FadeInOutStatus
     OutAfterCollision ,
     InOutAfterCollision ,
 }
+
+/// <summary>
+/// Achievements. Members are matched by name (JsonData/AchievementContent "Name", the attribute
+/// names of the saved achievement data and the rows of the achievement list), never by value.
+/// </summary>
+public enum AchievementName
+{
+    StageMaster1,
+    StageMaster2,
+    StageMaster3,
+    StageMaster4,
+    StageMaster5,
+    StageMaster6,
+    StageMaster7,
+    StageMaster8,
+    StageMaster9,
+    StageMaster10,
+    StageMaster11,
+    StageMaster12,
+    StageMaster13,
+    StageMaster14,
+    ChallengeMaster1,
+    ChallengeMaster2,
+    ChallengeMaster3,
+    ChallengeMaster4,
+    ChallengeMaster5,
+    ChallengeMaster6,
+    ChallengeMaster7,
+    ChallengeMaster8,
+    ChallengeMaster9,
+    ChallengeMaster10,
+    ChallengeMaster11,
+    ChallengeMaster12,
+    ChallengeMaster13,
+    ChallengeMaster14,
+    CasualMaster1,
+    CasualMaster2,
+    CasualMaster3,
+    CasualMaster4,
+    CasualMaster5,
+    CasualMaster6,
+    CasualMaster7,
+    CasualMaster8,
+    CasualMaster9,
+    CasualMaster10,
+    CasualMaster11,
+    CasualMaster12,
+    CasualMaster13,
+    CasualMaster14,
+    ChestStage1,
+    ChestStage2,
+    ChestStage3,
+    ChestStage5,
+    ChestStage6,
+    ChestStage8,
+    ChestStage14,
+    ChestStage15,
+    ThiefStage4,
+    ThiefStage7,
+    ThiefStage9,
+    ThiefStage12,
+    ScarecrowStage6,
+    ScarecrowStage14,
+    SoEasy1,
+    SoEasy2,
+    SoEasy13,
+    AlcoholicsBottles,
+    AllDone,
+    BeCarefulWithJack,
+    BeatDracula,
+    BeatTheKingOfGhosts,
+    CollectGarbage,
+    FreezeTheGhost,
+    FullFirepower,
+    HumansGoodFriends,
+    Kaboom,
+    PathBlocking,
+    PoisonousPerfume,
+    SuperBomber,
+    SuperPerfume,
+    Surprise,
+    SweepTheGrave,
+    TakeYouHome,
+    Ted,
+    TedParty,
+    TedPartyAgain,
+    TheBestPartner,
+    TheHeroAppear,
+    TheKingofTreasureHunter,
+    TheStrongScarecrow,
+    TurretExpert,
+    Ubiquity,
+    WhoIsTheTroubleMaker,
+    Yummi,
+}
+
+/// <summary>
+/// Armour of a Combat, from none to high: each step takes more off the damage taken, and armour
+/// debuffs shift it by whole steps within 0..3 (Combat.AddArmorDebuff).
+/// </summary>
+public enum ArmorValueType
+{
+    None,
+    Low,
+    Medium,
+    Hight,
+}
+
+public delegate void ActionUI(UnityEngine.EventSystems.PointerEventData eventData);
+public delegate void ActionBuild(string buildName);
+public delegate void ActionValue(int value);
+public delegate void ActionKillEnemy(GameObject killer, GameObject beKiller, params object[] paramsList);
+public delegate GameObject ActionGo();
+public delegate void ActionGoInt(GameObject go, int value);

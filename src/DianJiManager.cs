@@ -1,5 +1,4 @@
 using UnityEngine;
-using RuntimeBasic;
 using UnityEngine.EventSystems;
 
 /// <summary>

@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
 using DG.Tweening;
-using DG.Tweening.Core;
 
 public class EndlessManager : MonoBehaviour,IMsgSender {
 

@@ -1,4 +1,3 @@
-using QFramework;
 using DG.Tweening;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using HighlightingSystem;
-using Rewired;
 using UnityEngine;
 using UnityEngine.UI;
 

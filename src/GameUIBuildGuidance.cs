@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using DG.Tweening;
-using CnControls;
 
 /// <summary>
 /// 敌方基地建造窗口

@@ -263,7 +263,7 @@ public class GameUISkillWindow : MonoBehaviour, IMsgReceiver, IMsgSender
         InputManager.Instance.AddNormalAction(InputType.Mouse, MovePointer);
 
         ControlType controlType = XmlOperation.GetControlType();
-        if (controlType == ControlType.Press)
+        if (controlType == ControlType.Drag)
         {
             // Lets the next press or release reach the priority actions even though it lands on
             // UI, as it does when starting from the button.

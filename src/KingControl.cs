@@ -3,7 +3,6 @@ using System.Linq;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using QFramework;
 
 /// <summary>
 /// Boss that walks straight at its target and alternates two timed skills, a bullet barrage and

@@ -969,7 +969,7 @@ public class LevelManager : MonoBehaviour, IMsgReceiver, IMsgSender {
                     }
                     if (IsFightLevel)
                     {
-                        GameUITitle.instance.TimerTurnBack();
+                        GameUITitle.instance.TimerTurnBack(2f);
                     }
 
                     if (IsChallengeMode)
@@ -1127,7 +1127,7 @@ public class LevelManager : MonoBehaviour, IMsgReceiver, IMsgSender {
                         goContinue = false;
                         break;
                     }
-                    GameUITitle.instance.TimerTurnBack();
+                    GameUITitle.instance.TimerTurnBack(2f);
                     
                     OnRoundReady();
 
@@ -1223,7 +1223,7 @@ public class LevelManager : MonoBehaviour, IMsgReceiver, IMsgSender {
                     }
                     if (IsFightLevel)
                     {
-                        GameUITitle.instance.TimerTurnBack();
+                        GameUITitle.instance.TimerTurnBack(2f);
                     }
 
                     if (IsChallengeMode)
@@ -2829,7 +2829,7 @@ public class LevelManager : MonoBehaviour, IMsgReceiver, IMsgSender {
                     {
                         ItemName itemName = IdToSkillName(sdcList[i].Skill_Id);
                         XmlOperation.SaveSkillUnlock(itemName);
-                        XmlOperation.AddRedTipsDataXML(SceneName.Endless, new List<ItemName> { itemName });
+                        XmlOperation.AddRedTipsDataXML(SceneName.Hero, new List<ItemName> { itemName });
                         if (unlockSkillConfigList == null)
                         {
                             unlockSkillConfigList = new List<SkillDescrConfig>();

@@ -1,5 +1,4 @@
 using DG.Tweening;
-using Game.Msg;
 using UnityEngine;
 using UnityEngine.UI;
 

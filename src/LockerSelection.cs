@@ -1,4 +1,3 @@
-using Game.Msg;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;

@@ -1,24 +1,10 @@
 using System.Collections;
 using System.Collections.Generic;
 using DG.Tweening;
-using DG.Tweening.Plugins;
-using QT;
-using QT.Enum;
 using Spine.Unity;
-using BestHTTP;
-using BestHTTP.JSON;
-using spine;
-using Game.Net;
-using Game.Net.Base;
-using Game.Net.NetListener;
-using Game.Net.RequestData;
-using Game.Net.RequestHandler;
-using Game.Net.ResponceData;
-using Game.Net.ResponceHandler;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.SceneManagement;
-using Game.Client.Base;
 /// <summary>
 /// Title screen: plays the intro, waits for save data, updates sign-in and unlock data, then loads
 /// the world map or the opening comic.
@@ -330,7 +316,7 @@ public class Main : MonoBehaviour, IMsgSender, IMsgReceiver
                 }
             }
         }
-        XmlOperation.SaveItemUnlockInfo(itemUnlock);
+        XmlOperation.SaveItemUnlockInfo(itemUnlock, 1);
         XmlOperation.WriteXmlFile();
     }
 

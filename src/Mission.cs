@@ -287,7 +287,7 @@ public class Mission : MonoBehaviour
             else
                 GameUITitle.instance.Mis1Update(true);
         }
-        else if (diff == GameDifficulty.simple)
+        else if (diff == GameDifficulty.easy)
         {
             if (XmlOperation.LoadAchievementData()[AchievementName.CasualMaster1] == 0)
             {
@@ -342,7 +342,7 @@ public class Mission : MonoBehaviour
             else
                 GameUITitle.instance.Mis1Update(true);
         }
-        else if (diff == GameDifficulty.simple)
+        else if (diff == GameDifficulty.easy)
         {
             if (XmlOperation.LoadAchievementData()[AchievementName.CasualMaster2] == 0)
             {
@@ -395,7 +395,7 @@ public class Mission : MonoBehaviour
             else
                 GameUITitle.instance.Mis1Update(true);
         }
-        else if (diff == GameDifficulty.simple)
+        else if (diff == GameDifficulty.easy)
         {
             if (XmlOperation.LoadAchievementData()[AchievementName.CasualMaster3] == 0)
             {
@@ -448,7 +448,7 @@ public class Mission : MonoBehaviour
             else
                 GameUITitle.instance.Mis1Update(true);
         }
-        else if (diff == GameDifficulty.simple)
+        else if (diff == GameDifficulty.easy)
         {
             if (XmlOperation.LoadAchievementData()[AchievementName.CasualMaster4] == 0)
             {
@@ -519,7 +519,7 @@ public class Mission : MonoBehaviour
             else
                 GameUITitle.instance.Mis1Update(true);
         }
-        else if (diff == GameDifficulty.simple)
+        else if (diff == GameDifficulty.easy)
         {
             if (XmlOperation.LoadAchievementData()[AchievementName.CasualMaster5] == 0)
             {
@@ -597,7 +597,7 @@ public class Mission : MonoBehaviour
             else
                 GameUITitle.instance.Mis1Update(true);
         }
-        else if (diff == GameDifficulty.simple)
+        else if (diff == GameDifficulty.easy)
         {
             if (XmlOperation.LoadAchievementData()[AchievementName.CasualMaster6] == 0)
             {
@@ -650,7 +650,7 @@ public class Mission : MonoBehaviour
             else
                 GameUITitle.instance.Mis1Update(true);
         }
-        else if (diff == GameDifficulty.simple)
+        else if (diff == GameDifficulty.easy)
         {
             if (XmlOperation.LoadAchievementData()[AchievementName.CasualMaster7] == 0)
             {
@@ -717,7 +717,7 @@ public class Mission : MonoBehaviour
             else
                 GameUITitle.instance.Mis1Update(true);
         }
-        else if (diff == GameDifficulty.simple)
+        else if (diff == GameDifficulty.easy)
         {
             if (XmlOperation.LoadAchievementData()[AchievementName.CasualMaster8] == 0)
             {
@@ -770,7 +770,7 @@ public class Mission : MonoBehaviour
             else
                 GameUITitle.instance.Mis1Update(true);
         }
-        else if (diff == GameDifficulty.simple)
+        else if (diff == GameDifficulty.easy)
         {
             if (XmlOperation.LoadAchievementData()[AchievementName.CasualMaster9] == 0)
             {
@@ -824,7 +824,7 @@ public class Mission : MonoBehaviour
             else
                 GameUITitle.instance.Mis1Update(true);
         }
-        else if (diff == GameDifficulty.simple)
+        else if (diff == GameDifficulty.easy)
         {
             if (XmlOperation.LoadAchievementData()[AchievementName.CasualMaster10] == 0)
             {
@@ -879,7 +879,7 @@ public class Mission : MonoBehaviour
             else
                 GameUITitle.instance.Mis1Update(true);
         }
-        else if (diff == GameDifficulty.simple)
+        else if (diff == GameDifficulty.easy)
         {
             if (XmlOperation.LoadAchievementData()[AchievementName.CasualMaster11] == 0)
             {
@@ -932,7 +932,7 @@ public class Mission : MonoBehaviour
             else
                 GameUITitle.instance.Mis1Update(true);
         }
-        else if (diff == GameDifficulty.simple)
+        else if (diff == GameDifficulty.easy)
         {
             if (XmlOperation.LoadAchievementData()[AchievementName.CasualMaster12] == 0)
             {
@@ -984,7 +984,7 @@ public class Mission : MonoBehaviour
             else
                 GameUITitle.instance.Mis1Update(true);
         }
-        else if (diff == GameDifficulty.simple)
+        else if (diff == GameDifficulty.easy)
         {
             if (XmlOperation.LoadAchievementData()[AchievementName.CasualMaster13] == 0)
             {
@@ -1052,7 +1052,7 @@ public class Mission : MonoBehaviour
             else
                 GameUITitle.instance.Mis1Update(true);
         }
-        else if (diff == GameDifficulty.simple)
+        else if (diff == GameDifficulty.easy)
         {
             if (XmlOperation.LoadAchievementData()[AchievementName.CasualMaster14] == 0)
             {

@@ -2,8 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using RuntimeBasic.Animation;
-using RuntimeBasic;
 using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using DG.Tweening;
@@ -217,7 +215,7 @@ public class NewGuideManager : MonoBehaviour
                     TimeScaler.Instance.SetTimeScale(GetInstanceID(), 1);
                     SkillMoudle ob = GameObject.Find("SkillMoudle").GetComponent<SkillMoudle>();
                     ob.MoveArrow(SkillPointerType.Arrow2);
-                    GameUISkillWindow.instance.CastSkill();
+                    GameUISkillWindow.instance.CastSkill(null);
                     currAllowedTouchObject = null;
                     MakeSamNonOperatable();
                     NextStep(2f);
@@ -351,7 +349,7 @@ public class NewGuideManager : MonoBehaviour
             return;
         if (!samCanOperate)
             return;
-        samScr.MovingState(hit);
+        samScr.MovingState(hit, null, true);
     }
 
     void SamAttack(RaycastHit hit)

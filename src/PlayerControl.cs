@@ -473,7 +473,7 @@ public class PlayerControl : MonoBehaviour ,IMsgReceiver,IMsgSender
 		isMovingCamera = false;
 	}
 	/// <summary>
-	/// Wipe mode places on the release. Click mode waits for a fresh press, and its Empty handler
+	/// Drag mode places on the release. Click mode waits for a fresh press, and its Empty handler
 	/// swallows the release of the click that opened build mode.
 	/// </summary>
 	protected virtual void OnBuildIconClick(params object[] paramList)
@@ -482,7 +482,7 @@ public class PlayerControl : MonoBehaviour ,IMsgReceiver,IMsgSender
 			return;
 		}
 		ControlType controlType = XmlOperation.GetControlType ();
-		if (controlType == ControlType.Wipe) {
+		if (controlType == ControlType.Drag) {
 			InputManager.Instance.AddPriorityAction (InputType.Fire1Up, MoveToBuild,false);
 			InputManager.Instance.AddPriorityAction (InputType.Fire1HoldUp, MoveToBuild,false);
 		} else if (controlType == ControlType.Click) {

@@ -1,5 +1,4 @@
 using UnityEngine;
-using CnControls;
 using DG.Tweening;
 
 public class PlayerControlGuidance : PlayerControl, IMsgSender

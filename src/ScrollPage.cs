@@ -172,14 +172,14 @@ public class ScrollPage : MonoBehaviour, IBeginDragHandler, IEndDragHandler
                 targetValue = pages[currentPageIndex];
                 // eventData is null only for internal calls from UpdatePages; those skip sounds
                 // but still raise OnPageChanged.
-                if (eventData != null) AudioController.Instance.SoundPlay(DragAudioName, transform, interrupt: true, overrideVolume: 0.5f);
+                if (eventData != null) AudioController.Instance.SoundPlay(DragAudioName, transform, volume: 0.5f);
                 if (OnPageChanged != null) OnPageChanged(pages.Count, currentPageIndex);
                 inChanging = true;
             }
             else
             {
                 if (eventData != null)
-                    AudioController.Instance.SoundPlay(ErrorAudioName, transform, interrupt: true);
+                    AudioController.Instance.SoundPlay(ErrorAudioName, transform);
             }
         }
         else
@@ -188,14 +188,14 @@ public class ScrollPage : MonoBehaviour, IBeginDragHandler, IEndDragHandler
             {
                 currentPageIndex--;
                 targetValue = pages[currentPageIndex];
-                if (eventData != null) AudioController.Instance.SoundPlay(DragAudioName, transform, interrupt: true, overrideVolume: 0.5f);
+                if (eventData != null) AudioController.Instance.SoundPlay(DragAudioName, transform, volume: 0.5f);
                 if (OnPageChanged != null) OnPageChanged(pages.Count, currentPageIndex);
                 inChanging = true;
             }
             else
             {
                 if (eventData != null)
-                    AudioController.Instance.SoundPlay(ErrorAudioName, transform, interrupt: true);
+                    AudioController.Instance.SoundPlay(ErrorAudioName, transform);
             }
         }
     }

@@ -1,10 +1,7 @@
-using Game.Client.Base;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
 using DG.Tweening;
-using Game;
-using RShare;
 
 /// <summary>
 /// Settings overlay for sound, music, vibration, camera follow and control mode; each toggle flips

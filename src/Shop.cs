@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using DG.Tweening;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
-using Doozy.Engine.UI;
 using System;
 
 /// <summary>

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using RShare;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
@@ -125,7 +124,7 @@ public class ShopItem : MonoBehaviour,IMsgReceiver, IMsgSender, IPointerDownHand
             QMsgDispatcher.SendGlobalMsg(this, MsgName.CancelBuild);
             Shake();
             //当带娜血满的时候
-            if (shopItemType == ShopItemType.ReplenishHealth
+            if (shopItemType == ShopItemType.GreenBean
                 && samCom.Health >= samCom.OrigiHealth)
             {
                 return;

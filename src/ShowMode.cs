@@ -1163,7 +1163,7 @@ public class ShowMode : MonoBehaviour, IMsgReceiver, IMsgSender
             // The medicine heals half of OrigiHealth plus 1. With OrigiHealth 100, that is 51.
             float addHealth = samCombat.OrigiHealth / 2 + 1;
             samCombat.Health += addHealth;
-            samCon.DisplayHealth();
+            samCon.DisplayHealth(null, null, 0f);
             currItObj.Close();
             DisplayBubble(string.Format("Plot_Oth_{0}_{1}", EasterEggName.Medicine, 2));
             GameObject effect = Instantiate(LevelManager.instance.GetPrefabInDict("Effects/Common/js/effect_Doctor_skill1"));
@@ -2090,7 +2090,7 @@ public class ShowMode : MonoBehaviour, IMsgReceiver, IMsgSender
             float addHealth = samCombat.OrigiHealth / 2;
             float newHealth = samCombat.Health + addHealth;
             samCombat.Health = newHealth;
-            samCon.DisplayHealth();
+            samCon.DisplayHealth(null, null, 0f);
             DisplayBubble(string.Format("Plot_Oth_{0}_{1}", EasterEggName.VendingMachine, 2));
             GameObject effect = Instantiate(LevelManager.instance.GetPrefabInDict("Effects/Common/js/effect_Doctor_skill1"));
             ScriptHelper.LocalReset(effect.transform, Sam.transform);

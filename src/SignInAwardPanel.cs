@@ -309,7 +309,7 @@ public class SignInAwardPanel : MonoBehaviour, IPointerDownHandler, IPointerUpHa
                 var currHeroLevel = XmlOperation.LoadHeroInfoData()[HeroInfomationType.Level];
                 if (currHeroLevel < MonitorData.Instance.HeroMaxLevel)
                 {
-                    worldMap.UsePnvu(0);
+                    worldMap.UsePnvu(0, null);
                 }
 
                 break;

@@ -1,4 +1,3 @@
-using RShare;
 using DG.Tweening;
 using UnityEngine;
 using UnityEngine.UI;

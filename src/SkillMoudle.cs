@@ -764,7 +764,7 @@ public class SkillMoudle : MonoBehaviour,IMsgSender,IMsgReceiver
         var info = JsonOperation.ReadShopItemJson(false);
         string oriStr = info["GreenBean"][ShopItemDataType.Other];
         samCom.Health += int.Parse(oriStr);
-        samScr.DisplayHealth();
+        samScr.DisplayHealth(null, null, 0f);
         yield return null;
         AudioController.Instance.SoundPlay(AudioName.ShopItem_GreenBean, transform, false, true, 0f, false, 1f);
         var eff = Instantiate(LevelManager.instance.GetPrefabInDict("Effects/Common/js/effect_Doctor_skill1"));

@@ -1,4 +1,3 @@
-using QFramework;
 using System.Collections.Generic;
 using UnityEngine;
 

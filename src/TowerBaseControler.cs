@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using DG.Tweening;
-using Game.Logic;
 
 /// <summary>
 /// Moves mover back and forth along PointList, with the optional mover2 following PointList2 at the

@@ -796,18 +796,3 @@ public class TrackEvent
     }
     #endregion
 }
-
-/// <summary>
-/// 统计场景参数
-/// </summary>
-public enum TrackKey
-{
-    MaxStage,
-    MaxWave,
-    TotalTime,
-    PurchaseType,
-    Price,
-    Code,
-    Currency,
-    Default,
-}

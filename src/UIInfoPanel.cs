@@ -2,13 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using DG.Tweening;
 
-public enum HeroInfomationType
-{
-    Null,
-    EXP,
-    Gold
-}
-
 /// <summary>
 /// 这个脚本是用来显示怪物血量之类的玩意，可能需要血量护盾能量等，
 /// 这里只保留接口，实际实现

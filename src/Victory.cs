@@ -5,7 +5,6 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using DG.Tweening;
 using UnityEngine.EventSystems;
-using DG;
 
 /// <summary>
 /// End-of-level victory screen: stars and sounds, EXP bar level-up animation, unlock cards,

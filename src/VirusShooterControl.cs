@@ -112,9 +112,9 @@ public class VirusShooterControl : TowerControl
                     }
                     dotEffect.gameObject.SetActive(true);
                     DotDebuffInfo debuffInfo = new DotDebuffInfo(
-                        time: skillDuration, interval: 1f, damage: theDot, name: DebuffName, owner: this.gameObject, Overlay: false, UseDefend: true, isBurn: false, isPoisoning: true, stack: DotStack
+                        time: skillDuration, interval: 1f, damage: theDot, Name: DebuffName, Caster: this.gameObject, FirstDamage: false, CanKill: true, AOE: false, isStack: true, count: DotStack
                     ,
-                        effect: dotEffect.gameObject);
+                        e: dotEffect.gameObject);
                     currTarget.AddDotDebuff(debuffInfo);
                     MonitorData.Instance.MonitorAction(MonitorDataEventType.Pandemic);
                 }

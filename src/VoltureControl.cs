@@ -1,5 +1,4 @@
 using System.Collections;
-using QFramework;
 using System.Collections.Generic;
 using UnityEngine;
 

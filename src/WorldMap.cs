@@ -622,7 +622,7 @@ public partial class WorldMap : MonoBehaviour, IMsgReceiver, IMsgSender
             return;
         }
         toOtherScene = true;
-        CoinsWindow.instance.OnCoinsButtonClick();
+        CoinsWindow.instance.OnCoinsButtonClick(null);
     }
 
     private void MoveCloudWithSR(Vector2 arg0)

@@ -7,7 +7,6 @@ using System.IO;
 using System.Security.Cryptography;
 using UnityEngine;
 using System.Xml.Linq;
-using Game.Client.Base;
 
 public static class XmlOperation
 {
@@ -635,7 +634,7 @@ public static class XmlOperation
         {
             XmlAttributeCollection collection = node.Attributes;
             LabType type = (LabType)Enum.Parse(typeof(LabType), node.Name);
-            if (type == LabType.SelectionTower)
+            if (type == LabType.SelectionBuild)
             {
                 for (int j = 0; j < collection.Count; j++)
                 {
@@ -678,7 +677,7 @@ public static class XmlOperation
             XmlElement ele = (XmlElement)childNoteList[i];
             LabType type = (LabType)Enum.Parse(typeof(LabType), ele.Name);
             XmlAttributeCollection collection = ele.Attributes;
-            if (type == LabType.SelectionTower)
+            if (type == LabType.SelectionBuild)
             {
                 for (int j = 0; j < collection.Count; j++)
                 {
@@ -715,7 +714,7 @@ public static class XmlOperation
             XmlElement ele = (XmlElement)childNoteList[i];
             LabType type = (LabType)Enum.Parse(typeof(LabType), ele.Name);
             XmlAttributeCollection collection = ele.Attributes;
-            if (type == LabType.SelectionTower || type == LabType.SelectionSkill)
+            if (type == LabType.SelectionBuild || type == LabType.SelectionSkill)
             {
                 for (int j = 0; j < collection.Count; j++)
                 {

@@ -1,0 +1,23 @@
+// Stand-in for UnityEngine.Behaviour: a component that can be enabled and disabled (a
+// MonoBehaviour gets OnEnable/OnDisable when that changes).
+namespace UnityEngine
+{
+    public class Behaviour : Component
+    {
+        internal bool m_Enabled = true;
+
+        public bool enabled
+        {
+            get { return m_Enabled; }
+            set
+            {
+                if (m_Enabled == value) return;
+                m_Enabled = value;
+                var mb = this as MonoBehaviour;
+                if (mb != null) World.RefreshBehaviour(mb);
+            }
+        }
+
+        public bool isActiveAndEnabled { get { return m_Enabled && m_GameObject.activeInHierarchy; } }
+    }
+}

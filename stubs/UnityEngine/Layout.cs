@@ -1,0 +1,246 @@
+// Stand-in for Unity's scene and prefab files: builds GameObjects from a layout (a JSON array of
+// nodes: name, tag, layer, active, local position/rotation/scale, components with field values,
+// children) and ScriptableObjects from JSON objects of their fields. References name an object of
+// the same layout by path ("Root/Child") or a Resources path ("res:..."). All fields are set before
+// any Awake; serialized fields left empty get Unity's defaults and placeholders (Serializer.cs).
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Reflection;
+using System.Text.Json;
+
+namespace UnityEngine
+{
+    internal static class Layout
+    {
+        sealed class Context
+        {
+            internal bool template;
+            internal string source;
+            internal readonly Dictionary<string, GameObject> paths = new Dictionary<string, GameObject>();
+            internal readonly List<GameObject> objects = new List<GameObject>();
+            internal readonly List<KeyValuePair<Component, JsonElement>> fields = new List<KeyValuePair<Component, JsonElement>>();
+        }
+
+        static readonly JsonDocumentOptions s_Options = new JsonDocumentOptions { AllowTrailingCommas = true, CommentHandling = JsonCommentHandling.Skip };
+        static Dictionary<string, Type> s_Types;
+
+        // Builds the layout's root nodes; a template (prefab) gets no messages and stays out of the
+        // world. created sees the first root before fields are set (a prefab may refer to itself).
+        internal static List<GameObject> Build(string json, bool template, string source, Action<GameObject> created)
+        {
+            var ctx = new Context { template = template, source = source };
+            var roots = new List<GameObject>();
+            using (JsonDocument doc = JsonDocument.Parse(json, s_Options))
+            {
+                foreach (JsonElement node in doc.RootElement.EnumerateArray())
+                    roots.Add(Node(node, null, "", ctx));
+                if (created != null && roots.Count > 0) created(roots[0]);
+                foreach (var p in ctx.fields) SetFields(p.Key, p.Value, ctx);
+            }
+            foreach (GameObject go in ctx.objects)
+                foreach (Component c in go.m_Components)
+                    Serializer.FillDefaults(c, template, 0);
+            foreach (GameObject go in ctx.objects) go.m_Building = false;
+            foreach (GameObject root in roots) World.Refresh(root);
+            return roots;
+        }
+
+        // A ScriptableObject of type from a JSON object of its fields.
+        internal static Object LoadObject(string json, Type type, string source)
+        {
+            var ctx = new Context { template = true, source = source };
+            object obj = Serializer.Create(type);
+            using (JsonDocument doc = JsonDocument.Parse(json, s_Options))
+                SetFields(obj, doc.RootElement, ctx);
+            Serializer.FillDefaults(obj, true, 0);
+            return (Object)obj;
+        }
+
+        static GameObject Node(JsonElement node, Transform parent, string parentPath, Context ctx)
+        {
+            JsonElement v;
+            string name = node.TryGetProperty("name", out v) ? v.GetString() : "GameObject";
+            var go = new GameObject(name, ctx.template, true);
+            ctx.objects.Add(go);
+            string path = parentPath.Length == 0 ? name : parentPath + "/" + name;
+            if (!ctx.paths.ContainsKey(path)) ctx.paths[path] = go;
+            if (node.TryGetProperty("tag", out v)) go.m_Tag = v.GetString();
+            if (node.TryGetProperty("layer", out v)) go.m_Layer = v.ValueKind == JsonValueKind.String ? LayerMask.NameToLayer(v.GetString()) : v.GetInt32();
+            if (node.TryGetProperty("active", out v)) go.m_ActiveSelf = v.GetBoolean();
+
+            var types = new List<Type>();
+            var entries = new List<JsonElement>();
+            bool rect = parent is RectTransform;
+            if (node.TryGetProperty("components", out v))
+                foreach (JsonElement entry in v.EnumerateArray())
+                {
+                    Type t = FindType(entry.GetProperty("type").GetString());
+                    if (t == null) { Warn(ctx, "no component type " + entry.GetProperty("type").GetString()); continue; }
+                    types.Add(t);
+                    entries.Add(entry);
+                    rect |= typeof(RectTransform).IsAssignableFrom(t) || t.Namespace == "UnityEngine.UI";
+                }
+            if (rect) World.ReplaceTransform(go, typeof(RectTransform));
+            Transform tr = go.m_Transform;
+            tr.Attach(parent);
+            if (node.TryGetProperty("position", out v)) tr.m_LocalPosition = (Vector3)Convert(v, typeof(Vector3), ctx);
+            if (node.TryGetProperty("rotation", out v)) tr.m_LocalRotation = (Quaternion)Convert(v, typeof(Quaternion), ctx);
+            if (node.TryGetProperty("scale", out v)) tr.m_LocalScale = (Vector3)Convert(v, typeof(Vector3), ctx);
+
+            var claimed = new List<Component>();
+            for (int i = 0; i < types.Count; i++)
+            {
+                // A component already there (the Transform, or one a RequireComponent added) is reused once.
+                Component c = go.m_Components.Find(x => x.GetType() == types[i] && !claimed.Contains(x))
+                    ?? World.AddComponent(go, types[i]);
+                if (c == null) continue;
+                claimed.Add(c);
+                if (entries[i].TryGetProperty("fields", out v)) ctx.fields.Add(new KeyValuePair<Component, JsonElement>(c, v));
+            }
+            if (node.TryGetProperty("children", out v))
+                foreach (JsonElement child in v.EnumerateArray()) Node(child, tr, path, ctx);
+            return go;
+        }
+
+        // A component type (or ScriptableObject) by its name or full name, across the game assembly.
+        static Type FindType(string name)
+        {
+            if (s_Types == null)
+            {
+                s_Types = new Dictionary<string, Type>();
+                foreach (Type t in Serializer.GameAssembly.GetTypes())
+                {
+                    if (!typeof(Component).IsAssignableFrom(t) || t.IsAbstract) continue;
+                    s_Types[t.FullName] = t;
+                    Type had;
+                    if (!s_Types.TryGetValue(t.Name, out had) || (had.Namespace != null && t.Namespace == null)) s_Types[t.Name] = t;
+                }
+            }
+            Type found;
+            return s_Types.TryGetValue(name, out found) ? found : null;
+        }
+
+        // Each key names a field (any visibility) or else a settable property.
+        static void SetFields(object target, JsonElement fields, Context ctx)
+        {
+            Type type = target.GetType();
+            foreach (JsonProperty p in fields.EnumerateObject())
+            {
+                try
+                {
+                    FieldInfo f = FindField(type, p.Name);
+                    if (f != null) { f.SetValue(target, Convert(p.Value, f.FieldType, ctx)); continue; }
+                    PropertyInfo prop = FindProperty(type, p.Name);
+                    if (prop != null) prop.SetValue(target, Convert(p.Value, prop.PropertyType, ctx), BindingFlags.DoNotWrapExceptions, null, null, null);
+                    else Warn(ctx, type.Name + " has no field " + p.Name);
+                }
+                catch (Exception e) { Warn(ctx, type.Name + "." + p.Name + ": " + e.Message); }
+            }
+        }
+
+        static FieldInfo FindField(Type type, string name)
+        {
+            foreach (FieldInfo f in Serializer.AllFields(type))
+                if (f.Name == name && !f.IsLiteral) return f;
+            return null;
+        }
+
+        static PropertyInfo FindProperty(Type type, string name)
+        {
+            for (Type t = type; t != null; t = t.BaseType)
+                foreach (PropertyInfo p in t.GetProperties(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                    if (p.Name == name && p.CanWrite && p.GetIndexParameters().Length == 0) return p;
+            return null;
+        }
+
+        static object Convert(JsonElement v, Type t, Context ctx)
+        {
+            if (v.ValueKind == JsonValueKind.Null) return t.IsValueType ? Activator.CreateInstance(t) : null;
+            if (typeof(Object).IsAssignableFrom(t)) return Reference(v.GetString(), t, ctx);
+            if (t == typeof(string)) return v.ValueKind == JsonValueKind.String ? v.GetString() : v.GetRawText();
+            if (t.IsEnum) return v.ValueKind == JsonValueKind.String ? Enum.Parse(t, v.GetString(), true) : Enum.ToObject(t, v.GetInt64());
+            if (t == typeof(bool)) return v.ValueKind == JsonValueKind.String ? bool.Parse(v.GetString()) : v.GetBoolean();
+            if (t.IsPrimitive || t == typeof(decimal))
+                return System.Convert.ChangeType(v.ValueKind == JsonValueKind.String ? (object)v.GetString() : v.GetDouble(), t, CultureInfo.InvariantCulture);
+            if (t == typeof(LayerMask))
+            {
+                if (v.ValueKind == JsonValueKind.Number) return (LayerMask)v.GetInt32();
+                var names = new List<string>();
+                if (v.ValueKind == JsonValueKind.String) names.Add(v.GetString());
+                else foreach (JsonElement n in v.EnumerateArray()) names.Add(n.GetString());
+                return (LayerMask)LayerMask.GetMask(names.ToArray());
+            }
+            if (t == typeof(Quaternion)) { float[] e = Floats(v); return Quaternion.Euler(e[0], e[1], e[2]); }
+            if (t == typeof(AnimationCurve))
+            {
+                var times = new List<float>();
+                var values = new List<float>();
+                foreach (JsonElement key in v.EnumerateArray()) { float[] k = Floats(key); times.Add(k[0]); values.Add(k[1]); }
+                return AnimationCurve.FromKeys(times.ToArray(), values.ToArray());
+            }
+            if (t.IsArray)
+            {
+                Type e = t.GetElementType();
+                Array a = Array.CreateInstance(e, v.GetArrayLength());
+                int i = 0;
+                foreach (JsonElement item in v.EnumerateArray()) a.SetValue(Convert(item, e, ctx), i++);
+                return a;
+            }
+            if (Serializer.IsList(t))
+            {
+                var list = (IList)Serializer.Create(t);
+                Type e = t.GetGenericArguments()[0];
+                foreach (JsonElement item in v.EnumerateArray()) list.Add(Convert(item, e, ctx));
+                return list;
+            }
+            if (v.ValueKind == JsonValueKind.Array && t.IsValueType)
+            {
+                // Vector2/3, Color, Rect...: the constructor taking that many floats.
+                float[] f = Floats(v);
+                foreach (ConstructorInfo c in t.GetConstructors())
+                {
+                    ParameterInfo[] ps = c.GetParameters();
+                    if (ps.Length == f.Length && Array.TrueForAll(ps, p => p.ParameterType == typeof(float)))
+                        return c.Invoke(Array.ConvertAll(f, x => (object)x));
+                }
+                throw new FormatException(t.Name + " from " + f.Length + " numbers");
+            }
+            if (v.ValueKind == JsonValueKind.Object)
+            {
+                object obj = Serializer.Create(t);
+                SetFields(obj, v, ctx);
+                return obj;
+            }
+            throw new FormatException(t.Name + " from " + v.ValueKind);
+        }
+
+        static float[] Floats(JsonElement v)
+        {
+            var list = new List<float>();
+            foreach (JsonElement n in v.EnumerateArray()) list.Add((float)n.GetDouble());
+            return list.ToArray();
+        }
+
+        // "res:Path" through Resources; else a path in this layout: the GameObject or its component.
+        static Object Reference(string s, Type t, Context ctx)
+        {
+            if (string.IsNullOrEmpty(s)) return null;
+            if (s.StartsWith("res:", StringComparison.Ordinal))
+            {
+                Object r = Resources.LoadAs(s.Substring(4), t == typeof(Object) ? typeof(GameObject) : t);
+                if (r == null) Warn(ctx, "nothing at Resources/" + s.Substring(4) + " for a " + t.Name);
+                return r;
+            }
+            GameObject go;
+            if (!ctx.paths.TryGetValue(s, out go)) { Warn(ctx, "no object " + s); return null; }
+            if (t.IsAssignableFrom(typeof(GameObject))) return go;
+            Component c = typeof(Component).IsAssignableFrom(t) ? go.GetComponent(t) : null;
+            if (c == null) Warn(ctx, s + " has no " + t.Name);
+            return c;
+        }
+
+        static void Warn(Context ctx, string message) { Debug.LogWarning("Layout " + ctx.source + ": " + message); }
+    }
+}

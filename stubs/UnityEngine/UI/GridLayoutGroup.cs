@@ -1,0 +1,14 @@
+// Stand-in for UnityEngine.UI.GridLayoutGroup: holds its cell size and spacing (no layout is done).
+using UnityEngine.EventSystems;
+
+namespace UnityEngine.UI
+{
+    public class GridLayoutGroup : UIBehaviour
+    {
+        Vector2 m_CellSize = new Vector2(100f, 100f);
+        Vector2 m_Spacing;
+
+        public Vector2 cellSize { get { return m_CellSize; } set { m_CellSize = value; } }
+        public Vector2 spacing { get { return m_Spacing; } set { m_Spacing = value; } }
+    }
+}
