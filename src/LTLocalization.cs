@@ -50,24 +50,13 @@ public static class LTLocalization
     }
 
     /// <summary>
-    /// Takes a language code ("EN", "CN") or a SystemLanguage name ("English", "Chinese"); anything
-    /// else is English.
+    /// Takes a language code ("EN", "CN"), as saved in SettingData.xml and named by LanguagePanel's
+    /// buttons; anything else is English.
     /// </summary>
     public static SystemLanguage GetLanguageEnum(string name)
     {
-        for (int i = 0; i < codes.Length; i++)
-        {
-            if (string.Equals(codes[i], name, StringComparison.OrdinalIgnoreCase))
-            {
-                return languages[i];
-            }
-        }
-        SystemLanguage language;
-        if (Enum.TryParse(name, true, out language))
-        {
-            return languages[Array.IndexOf(codes, GetCode(language))];
-        }
-        return SystemLanguage.English;
+        int i = Array.IndexOf(codes, name);
+        return i < 0 ? SystemLanguage.English : languages[i];
     }
 
     public static bool HaveText(string key)

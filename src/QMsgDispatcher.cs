@@ -41,10 +41,6 @@ public static class QMsgDispatcher
     /// </summary>
     public static void RegisterGlobalMsg(this IMsgReceiver self, MsgName msgName, VoidDelegate.WithParams callback)
     {
-        if (self == null || callback == null)
-        {
-            return;
-        }
         List<MsgHandler> handlers;
         if (!handlerDict.TryGetValue(msgName, out handlers))
         {
