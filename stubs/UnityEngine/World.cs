@@ -278,9 +278,7 @@ namespace UnityEngine
 
         internal static void LogException(Exception e)
         {
-            string trace = e.StackTrace ?? "";
-            int end = trace.IndexOf('\n');
-            Debug.LogError(e.GetType().Name + ": " + e.Message + "\n" + (end < 0 ? trace : trace.Substring(0, end)).Trim());
+            Debug.LogError(e.GetType().Name + ": " + e.Message + "\n" + e.StackTrace);
         }
     }
 }
