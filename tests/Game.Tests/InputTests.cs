@@ -1,0 +1,34 @@
+using UnityEngine;
+using UnityEngine.EventSystems;
+using Xunit;
+
+public class InputTests
+{
+    // PlayerControl.GetTowerSeletionUI: the sell button's onClick marks it selected, and InputManager's
+    // UI release path then runs the handler registered for it.
+    [Fact]
+    public void UiTapReachesButtonAndInputManager()
+    {
+        Host.Reset();
+        new GameObject("EventSystem").AddComponent<EventSystem>();
+        var canvas = new GameObject("Canvas").AddComponent<RectTransform>();
+        canvas.position = new Vector3(960, 540, 0);
+        new GameObject("UICamera").AddComponent<Camera>().transform.SetParent(canvas);
+        var seletion = Object.Instantiate(Resources.Load<GameObject>("Prefabs/UI/Game/TowerSeletion"), canvas, false).GetComponent<TowerSeletion>();
+        seletion.Init(canvas);
+        int sold = 0;
+        InputManager.Instance.AddUINormalAction(InputType.Fire1Up, seletion.SaleBtn.gameObject, e => sold++);
+        Host.TapUI("Canvas/TowerSeletion(Clone)/SaleBtn");
+        Assert.Equal(1, sold);
+    }
+
+    // A blast set off on an enemy hits it once, though the enemy stays inside it.
+    [Fact]
+    public void TriggerEnterFiresOnce()
+    {
+        Host.Reset();
+        Host.LoadScene("Tests/BlastOnEnemy");
+        Host.RunFrames(10);
+        Assert.Equal(800f, GameObject.Find("Enemy").GetComponent<Combat>().Health);
+    }
+}
