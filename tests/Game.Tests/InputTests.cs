@@ -1,5 +1,6 @@
 using UnityEngine;
 using UnityEngine.EventSystems;
+using UnityEngine.UI;
 using Xunit;
 
 public class InputTests
@@ -30,5 +31,22 @@ public class InputTests
         Host.LoadScene("Tests/BlastOnEnemy");
         Host.RunFrames(10);
         Assert.Equal(800f, GameObject.Find("Enemy").GetComponent<Combat>().Health);
+    }
+
+    // J5: a tap on a stage node of the map reaches its collider on layer Area (WorldMap's raycast);
+    // for a new player stage 2 is locked until stage 1 is cleared, so ClickStage shows that tip.
+    // The title runs first, as in the program, for the SDK object it keeps across scenes.
+    [Fact]
+    public void WorldTapReachesStageUnderIt()
+    {
+        Host.Reset();
+        TestGame.NewPlayer();
+        Host.LoadScene("Main");
+        Host.RunSeconds(1f);
+        Host.LoadScene("WorldMap");
+        Host.RunSeconds(1f);
+        Host.TapWorld(GameObject.Find("Canvas/ChildTransform/ScrollRect/WroldMap/Parent/Level2/Area").transform.position);
+        Assert.Equal(string.Format(LTLocalization.GetText("WolrdMap_StageLockTips"), 1), GameObject.Find("Canvas/FrontCanvas/Tips/Text").GetComponent<Text>().text);
+        TestGame.AssertCleanLog();
     }
 }
