@@ -86,4 +86,40 @@ public class WorldMapTests
         Assert.Equal("Done", TestGame.Saved("LevelData.xml").Element("FirstFinishLevel").Attribute("Level4").Value);
         TestGame.AssertCleanLog();
     }
+
+    // J4, the links between the maps: with map 1 cleared, a tap on its link to map 2 goes through
+    // the loading screen to WorldMap2 (stages 12-22, the gate showing map 1's stars), whose link
+    // back leads to WorldMap again.
+    [Fact]
+    public void MapLinksSwitchBetweenMaps()
+    {
+        Player(3, 3, 3, 3, 3, 3, 3, 3, 3, 3, 2);
+        OpenMap("WorldMap");
+        Host.TapWorld(GameObject.Find(Map + "WorldMap2/Area").transform.position);
+        TestGame.RunUntilScene("LoadingScene", 2f);
+        TestGame.RunUntilScene("WorldMap2", 5f);
+        Host.RunSeconds(1f);
+        Assert.Equal("32 / 33", TextOf("Canvas/ChildTransform/GateFlag/Text2"));
+        Assert.NotNull(GameObject.Find(Map + "Level22/Area"));
+
+        Host.TapWorld(GameObject.Find(Map + "WorldMapPre/Area").transform.position);
+        TestGame.RunUntilScene("LoadingScene", 2f);
+        TestGame.RunUntilScene("WorldMap", 5f);
+        TestGame.AssertCleanLog();
+    }
+
+    // J4, back to the title: the map's back button, and Escape on a map with no panel open.
+    [Fact]
+    public void BackButtonAndEscapeLeadToTitle()
+    {
+        Player();
+        OpenMap("WorldMap");
+        Host.TapUI(UI + "LU/BackButton");
+        TestGame.RunUntilScene("Main", 2f);
+
+        OpenMap("WorldMap");
+        Host.PressKey(KeyCode.Escape);
+        TestGame.RunUntilScene("Main", 2f);
+        TestGame.AssertCleanLog();
+    }
 }
