@@ -122,4 +122,103 @@ public class WorldMapTests
         TestGame.RunUntilScene("Main", 2f);
         TestGame.AssertCleanLog();
     }
+
+    const string Battle = "Canvas/ChildTransform/Battle(Clone)/Window/";
+
+    static void TapStage(int stage)
+    {
+        Host.TapWorld(GameObject.Find(Map + "Level" + stage + "/Area").transform.position);
+    }
+
+    // J5: the first tap on the next stage plays its unlock, then the Battle window opens for it (the
+    // map's buttons hidden); a difficulty tag is chosen, and the start button leads through the
+    // loading screen to that stage's level with that difficulty.
+    [Fact]
+    public void StageTapOpensBattleAndStartsLevel()
+    {
+        Player(3, 3, 3, 3);
+        OpenMap("WorldMap");
+        TapStage(5);
+        Assert.Null(GameObject.Find(Battle));
+        Host.RunSeconds(2f);
+        Assert.True(Shown(Map + "Level5", "Star"));
+        Assert.Equal(LTLocalization.GetText("Common_Level4_Title"), TextOf(Battle + "LevelTitle"));
+        Assert.Null(GameObject.Find(UI + "RU/StarCount"));
+
+        Host.TapUI(Battle + "NormalTag");
+        Host.TapUI(Battle + "ToBattleButton");
+        TestGame.RunUntilScene("LoadingScene", 2f);
+        Assert.Equal(SceneName.Level5, MonitorData.Instance.GetLoadingScene());
+        Assert.Equal(GameDifficulty.normal, MonitorData.Instance.difficulty);
+        TestGame.AssertCleanLog();
+    }
+
+    // J5, the challenge: its tag shows the stage's rules; with a tower equipped on a stage that bans
+    // towers the start is refused with the ban's tip, and the window's shortcut to the lab opens it
+    // over the map (the Battle window to be shown again on return).
+    [Fact]
+    public void ChallengeRefusesBannedTowers()
+    {
+        Player(3, 3, 3, 3);
+        XmlOperation.SaveLabSelectionInfo(new Dictionary<ItemName, string> { { ItemName.Build0, "Highshot" } });
+        OpenMap("WorldMap");
+        TapStage(5);
+        Host.RunSeconds(2f);
+        Host.TapUI(Battle + "ChallengeTag");
+        Assert.Equal(string.Format(LTLocalization.GetText("Mission_ChallengeRule1"), 5), TextOf(Battle + "NormalContent/ChallengeParent/Rule1/Text"));
+        Assert.Equal(LTLocalization.GetText("Mission_ChallengeRule6"), TextOf(Battle + "NormalContent/ChallengeParent/Rule2/Text"));
+
+        Host.TapUI(Battle + "ToBattleButton");
+        Host.RunSeconds(0.5f);
+        Assert.Equal("WorldMap", TestGame.Scene);
+        Assert.Equal(LTLocalization.GetText("Mission_ChallengeTurretDisable"), TextOf(Battle + "UnusedTips/Text"));
+        Assert.True(GameObject.Find(Battle + "UnusedTips").GetComponent<CanvasGroup>().alpha > 0.5f);
+        TestGame.AssertCleanLog();
+
+        Host.TapUI(Battle + "ItemArea");
+        Assert.True(MonitorData.Instance.needDisplayBattle);
+        Assert.NotNull(GameObject.Find("Canvas/ChangeEffect"));
+    }
+
+    // J5, not enough stars: the pay-star panel asks 1000 gold a missing star; with too little gold
+    // the unlock is refused (the coins window opens, nothing is spent); with enough, the gold is
+    // spent, the stage saved as paid, and its Battle window opens.
+    [Fact]
+    public void PayStarPanelUnlocksStageForGold()
+    {
+        Player(1, 1, 1);
+        OpenMap("WorldMap");
+        TapStage(4);
+        Host.RunSeconds(0.5f);
+        Assert.Equal("1000", TextOf("Canvas/PayStarPanel(Clone)/Window/UnlockButton/Text"));
+        Host.TapUI("Canvas/PayStarPanel(Clone)/Window/UnlockButton");
+        Host.RunSeconds(0.5f);
+        Assert.Null(GameObject.Find("Canvas/PayStarPanel(Clone)"));
+        Assert.NotNull(GameObject.Find("Canvas/CoinsWindow/Mask"));
+        Assert.False(XmlOperation.GetStagePayData(3));
+
+        XmlOperation.SaveChangeHeroInfomationValue(HeroInfomationType.Gold, 1500);
+        XmlOperation.WriteXmlFile();
+        OpenMap("WorldMap");
+        TapStage(4);
+        Host.RunSeconds(0.5f);
+        Host.TapUI("Canvas/PayStarPanel(Clone)/Window/UnlockButton");
+        Host.RunSeconds(2f);
+        Assert.Equal("500", TestGame.Saved("SaveData.xml").Element("HeroInfomation").Attribute("Gold").Value);
+        Assert.True(XmlOperation.GetStagePayData(3));
+        Assert.Equal(LTLocalization.GetText("Common_Level3_Title"), TextOf(Battle + "LevelTitle"));
+        TestGame.AssertCleanLog();
+    }
+
+    // J5, the gates' order: on map 2 a stage past the last open one says "to be continued" before
+    // its lock is checked (a new player has not unlocked it either).
+    [Fact]
+    public void ComingSoonGateComesBeforeLock()
+    {
+        Player();
+        OpenMap("WorldMap2");
+        TapStage(15);
+        Assert.Equal(LTLocalization.GetText("WorldMap_ToBeContinued"), TextOf("Canvas/FrontCanvas/Tips/Text"));
+        TestGame.AssertCleanLog();
+    }
 }
