@@ -1,0 +1,71 @@
+using System;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+public class SidePanelTests
+{
+    // The map of a player whose save the title has loaded and updated, after made (the game's own save calls)
+    // has changed it and the files were written.
+    static void OpenMap(Action made)
+    {
+        Host.Reset();
+        TestGame.NewPlayer();
+        Host.LoadScene("Main");
+        Assert.True(Host.RunUntil(() => GameObject.Find("Homepage/PressKey/StartButton") != null, 10f), "no start button");
+        made();
+        XmlOperation.WriteXmlFile();
+        Host.LoadScene("WorldMap");
+        Host.RunSeconds(1f);
+    }
+
+    // Taps a side panel's button on the map and runs until the panel is shown.
+    static void OpenPanel(string button, string scene)
+    {
+        Host.TapUI("Canvas/UI/" + button);
+        Assert.True(Host.RunUntil(() => GameObject.Find("Canvas/Scene" + scene) != null, 2f), "no panel " + scene);
+        Host.RunSeconds(0.5f);
+    }
+
+    static string TextOf(string path)
+    {
+        return GameObject.Find(path).GetComponent<Text>().text;
+    }
+
+    // J6: a locked tower shows the stage that unlocks it; an open one shows its level info; two are
+    // equipped, the first removed (the second moves up a slot), and the lab saves that on back.
+    [Fact]
+    public void LabEquipsTowersAndSavesOnBack()
+    {
+        OpenMap(() => { });
+        OpenPanel("LB/SamLabButton", "SamLab");
+        const string lab = "Canvas/SceneSamLab/";
+        const string towers = lab + "BottomContent/ItemWindow/TowerItem/";
+
+        Host.TapUI(towers + "Item1/Button");   // AlphaLaserGun, unlocked by stage 1
+        Assert.Equal(string.Format(LTLocalization.GetText("Samlab_BuildingUnlock"), 1), TextOf(lab + "Tips/Text"));
+
+        foreach (string item in new[] { "Item4", "Item5" })   // Highshot, SuperLaserGun
+        {
+            Host.TapUI(towers + item + "/Button");
+            Host.RunSeconds(0.5f);
+            Host.TapUI(lab + "DescrWindow/DescrButton");
+            Host.RunSeconds(0.5f);
+        }
+        Host.TapUI(towers + "Item4/Button");
+        Host.RunSeconds(0.5f);
+        Assert.Equal(LTLocalization.GetText("Build_Highshot"), TextOf(lab + "DescrWindow/ItemName"));
+        Host.TapUI(lab + "DescrWindow/LvButtons/Lv2Button");
+        Assert.Equal(JsonOperation.ReadBuildLvData("Highshot").Cost2.ToString(), TextOf(lab + "DescrWindow/ItemCost"));
+        Host.TapUI(lab + "DescrWindow/DescrButton");   // removes it
+        Host.RunSeconds(0.5f);
+
+        Host.TapUI(lab + "CloseButton");
+        Host.RunSeconds(0.5f);
+        Assert.Null(GameObject.Find("Canvas/SceneSamLab"));
+        var selection = TestGame.Saved("SaveData.xml").Element("SamLab").Element("SelectionBuild");
+        Assert.Equal("SuperLaserGun", selection.Attribute("Build0").Value);
+        Assert.Equal("Null", selection.Attribute("Build1").Value);
+        TestGame.AssertCleanLog();
+    }
+}
