@@ -68,4 +68,39 @@ public class SidePanelTests
         Assert.Equal("Null", selection.Attribute("Build1").Value);
         TestGame.AssertCleanLog();
     }
+
+    // J7: a locked skill only tells its unlock level; two open skills fill the two slots, the
+    // first slot's skill is removed from its slot, and the hero saves the slots on back.
+    [Fact]
+    public void HeroEquipsSkillsAndSavesOnBack()
+    {
+        OpenMap(() => XmlOperation.SaveSkillUnlock(ItemName.SkillA));   // SkillC is open at level 1
+        OpenPanel("LB/HeroButton", "Hero");
+        const string hero = "Canvas/SceneHero/";
+
+        Host.TapUI(hero + "SkillListWindow/window/SkillB");
+        Assert.Equal(string.Format(LTLocalization.GetText("Hero_SkillUnlock"), 5), TextOf(hero + "Tips/Text"));
+
+        foreach (string skill in new[] { "SkillC", "SkillA" })
+        {
+            Host.TapUI(hero + "SkillListWindow/window/" + skill);
+            Host.RunSeconds(0.5f);
+            Host.TapUI(hero + "SkillInfoWindow/DescrButton");
+            Host.RunSeconds(0.5f);
+        }
+        Host.TapUI(hero + "SkillChoiseWindow/Skill0");
+        Host.RunSeconds(0.5f);
+        Assert.Equal(LTLocalization.GetText("SkillC_Name"), TextOf(hero + "SkillInfoWindow/Name"));
+        Assert.Equal(LTLocalization.GetText("Samlab_DemountButton"), TextOf(hero + "SkillInfoWindow/DescrButton/Text"));
+        Host.TapUI(hero + "SkillInfoWindow/DescrButton");
+        Host.RunSeconds(0.5f);
+
+        Host.TapUI(hero + "CloseButton");
+        Host.RunSeconds(0.5f);
+        Assert.Null(GameObject.Find("Canvas/SceneHero"));
+        var selection = TestGame.Saved("SaveData.xml").Element("SamLab").Element("SelectionSkill");
+        Assert.Equal("Null", selection.Attribute("Skill0").Value);
+        Assert.Equal("SkillA", selection.Attribute("Skill1").Value);
+        TestGame.AssertCleanLog();
+    }
 }
