@@ -103,4 +103,42 @@ public class SidePanelTests
         Assert.Equal("SkillA", selection.Attribute("Skill1").Value);
         TestGame.AssertCleanLog();
     }
+
+    static int Cost(string item)
+    {
+        return int.Parse(JsonOperation.ReadShopItemJson()[item][ShopItemDataType.Cost]);
+    }
+
+    // J8: a green bean is bought with gold; the hero offer (Pnvu) takes the hero to the top level
+    // with every skill for its gold and shows its panel until tapped away; then the gold left is
+    // short of the frost's cost, which is refused. All of it is in the save.
+    [Fact]
+    public void ShopBuysWithGoldAndRefusesWhenShort()
+    {
+        int gold = Cost("GreenBean") + Cost("Pnvu") + Cost("TheFrostFalls") - 1;
+        OpenMap(() => XmlOperation.SaveChangeHeroInfomationValue(HeroInfomationType.Gold, gold));
+        OpenPanel("LB/ShopButton", "Shop");
+        const string shop = "Canvas/SceneShop/Content/";
+
+        Host.TapUI(shop + "GreenBean/Button");
+        Assert.Equal("1", TextOf(shop + "GreenBean/CountValue"));
+        Host.TapUI(shop + "Pnvu/Button");
+        Host.RunSeconds(1f);
+        Host.TapUI("Canvas/PnvuPanel(Clone)/MaskButton");   // ends the level-up animation
+        Host.TapUI("Canvas/PnvuPanel(Clone)/Mask");
+        Host.RunFrames(1);
+        Assert.Null(GameObject.Find("Canvas/PnvuPanel(Clone)"));
+        Host.TapUI(shop + "TheFrostFalls/Button");
+        Assert.Equal("0", TextOf(shop + "TheFrostFalls/CountValue"));
+
+        Host.TapUI("Canvas/SceneShop/ReturnButton");
+        Host.RunSeconds(0.5f);
+        var save = TestGame.Saved("SaveData.xml");
+        Assert.Equal(Cost("TheFrostFalls") - 1, int.Parse(save.Element("HeroInfomation").Attribute("Gold").Value));
+        Assert.Equal("30", save.Element("HeroInfomation").Attribute("Level").Value);
+        Assert.Equal("1", save.Element("Shop").Attribute("GreenBean").Value);
+        Assert.Equal("0", save.Element("Shop").Attribute("TheFrostFalls").Value);
+        Assert.All(save.Element("SamLab").Element("RoleSkill").Attributes(), a => Assert.Equal("1", a.Value));
+        TestGame.AssertCleanLog();
+    }
 }
