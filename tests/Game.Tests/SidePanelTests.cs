@@ -141,4 +141,30 @@ public class SidePanelTests
         Assert.All(save.Element("SamLab").Element("RoleSkill").Attributes(), a => Assert.Equal("1", a.Value));
         TestGame.AssertCleanLog();
     }
+
+    // J9: the reached achievement (Ted) is listed first and its claim pays its award and marks it
+    // claimed; the unreached one after it (stage 1 not cleared) pays nothing.
+    [Fact]
+    public void AchievementClaimPaysOnlyAReachedOne()
+    {
+        var ted = JsonOperation.ReadAchievementContentJson()[AchievementName.Ted];
+        OpenMap(() => XmlOperation.SaveAchievementDataXML(AchievementName.Ted, ted.value));
+        int gold = XmlOperation.LoadHeroInfoData()[HeroInfomationType.Gold];
+        OpenPanel("RB/AchievementButton", "Achievement");
+        const string list = "Canvas/SceneAchievement/Scroll/Content/";
+
+        Assert.Equal("Ted", GameObject.Find(list + "Ted").transform.parent.GetChild(1).name);
+        Host.TapUI(list + "StageMaster1/CompleteArea/GoldButton");
+        Host.TapUI(list + "Ted/CompleteArea/GoldButton");
+        Host.RunSeconds(1f);
+        Assert.True(GameObject.Find(list + "Ted/CompleteArea/CompleteIma") != null);
+
+        Host.TapUI("Canvas/SceneAchievement/BackButton");
+        Host.RunSeconds(0.5f);
+        Assert.Equal(gold + ted.award, int.Parse(TestGame.Saved("SaveData.xml").Element("HeroInfomation").Attribute("Gold").Value));
+        var saved = TestGame.Saved("MonitorData.xml").Element("AchievementData");
+        Assert.Equal("65535", saved.Attribute("Ted").Value);
+        Assert.Equal("0", saved.Attribute("StageMaster1").Value);
+        TestGame.AssertCleanLog();
+    }
 }
