@@ -167,4 +167,46 @@ public class SidePanelTests
         Assert.Equal("0", saved.Attribute("StageMaster1").Value);
         TestGame.AssertCleanLog();
     }
+
+    // J10: of the enemies met (Nurse, Doctor) the first in the book's order is shown with its
+    // data; an unmet one is dark and does nothing; a met one is selected; the pages go up and down.
+    [Fact]
+    public void EncyclopediaShowsMetEnemiesWithTheirData()
+    {
+        OpenMap(() =>
+        {
+            XmlOperation.SaveEnemyMeetDataXML("Nurse");
+            XmlOperation.SaveEnemyMeetDataXML("Doctor");
+        });
+        OpenPanel("RB/SpectersButton", "Specters");
+        const string book = "Canvas/SceneSpecters/";
+        const string icons = book + "LeftContent/Scroll/Icons/Page1/";
+        var data = JsonOperation.ReadEnemyDataJson();
+
+        Assert.Equal(LTLocalization.GetText("Enemy_Nurse"), TextOf(book + "RightContent/Name"));
+        Assert.Equal(data["Nurse"][EnemyDataType.HealthGrade], TextOf(book + "RightContent/Health"));
+        Assert.Equal(LTLocalization.GetText("Enemy_Nurse_Tag"), TextOf(book + "RightContent/Descr"));
+        Assert.Equal(Color.black, GameObject.Find(icons + "Cell4/Syringe").GetComponent<Image>().color);
+        Host.TapUI(icons + "Cell4/Syringe");
+        Host.RunSeconds(0.5f);
+        Assert.Equal(LTLocalization.GetText("Enemy_Nurse"), TextOf(book + "RightContent/Name"));
+
+        Host.TapUI(icons + "Cell6/Doctor");
+        Host.RunSeconds(0.5f);
+        Assert.Equal(LTLocalization.GetText("Enemy_Doctor"), TextOf(book + "RightContent/Name"));
+        Assert.Equal(data["Doctor"][EnemyDataType.DamageGrade], TextOf(book + "RightContent/Atk"));
+
+        ScrollPage pages = GameObject.Find(book + "LeftContent/Scroll").GetComponent<ScrollPage>();
+        Host.TapUI(book + "LeftContent/DownButton");
+        Assert.Equal(0, pages.currentPageIndex);
+        Host.TapUI(book + "LeftContent/UpButton");
+        Assert.Equal(1, pages.currentPageIndex);
+        Host.TapUI(book + "LeftContent/DownButton");
+        Assert.Equal(0, pages.currentPageIndex);
+
+        Host.TapUI(book + "CloseButton");
+        Host.RunSeconds(0.5f);
+        Assert.Null(GameObject.Find("Canvas/SceneSpecters"));
+        TestGame.AssertCleanLog();
+    }
 }
