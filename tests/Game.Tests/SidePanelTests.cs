@@ -5,17 +5,28 @@ using Xunit;
 
 public class SidePanelTests
 {
-    // The map of a player whose save the title has loaded and updated, after made (the game's own save calls)
-    // has changed it and the files were written.
+    const string StartButton = "Homepage/PressKey/StartButton";
+
+    static void StartTitle()
+    {
+        Host.LoadScene("Main");
+        Assert.True(Host.RunUntil(() => GameObject.Find(StartButton) != null, 10f), "no start button");
+    }
+
+    // The map a returning player reaches: a first run of the title makes the save files, made
+    // changes them through the game's own save calls, and a new run starts from those files.
     static void OpenMap(Action made)
     {
         Host.Reset();
         TestGame.NewPlayer();
-        Host.LoadScene("Main");
-        Assert.True(Host.RunUntil(() => GameObject.Find("Homepage/PressKey/StartButton") != null, 10f), "no start button");
+        StartTitle();
         made();
         XmlOperation.WriteXmlFile();
-        Host.LoadScene("WorldMap");
+        Host.Reset();
+        TestGame.NewRun();
+        StartTitle();
+        Host.TapUI(StartButton);
+        TestGame.RunUntilScene("WorldMap", 10f);
         Host.RunSeconds(1f);
     }
 
