@@ -33,7 +33,7 @@ public class SidePanelTests
     // Taps a side panel's button on the map and runs until the panel is shown.
     static void OpenPanel(string button, string scene)
     {
-        Host.TapUI("Canvas/UI/" + button);
+        Host.TapUI("Canvas/ChildTransform/UI/" + button);
         Assert.True(Host.RunUntil(() => GameObject.Find("Canvas/Scene" + scene) != null, 2f), "no panel " + scene);
         Host.RunSeconds(0.5f);
     }
