@@ -172,7 +172,7 @@ namespace UnityEngine
             {
                 c.m_Destroyed = true;
                 var mb = c as MonoBehaviour;
-                if (mb != null) Coroutines.StopAll(mb);
+                if ((object)mb != null) Coroutines.StopAll(mb);
             }
             foreach (Transform child in go.m_Transform.m_Children) MarkDestroyed(child.m_GameObject);
         }

@@ -1,0 +1,109 @@
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+// The map's services (J11-J13, J26-J30): each opened from its button, through SDKInterface and the
+// Android bridge stand-in, with what the game grants or saves read back from the save files.
+public class ServiceTests
+{
+    const string RU = "Canvas/UI/RU/";
+
+    // A player past the title (save files, login and sign-in day done) on the world map: a new
+    // player, or the next run of the same one.
+    static void OnMap(bool newPlayer = true)
+    {
+        Host.Reset();
+        if (newPlayer)
+            TestGame.NewPlayer();
+        else
+            TestGame.NewRun();
+        Host.LoadScene("Main");
+        Assert.True(Host.RunUntil(() => GameObject.Find("Homepage/PressKey/StartButton") != null, 10f), "no start button");
+        Host.LoadScene("WorldMap");
+        Host.RunSeconds(1f);
+    }
+
+    // Moves a date the game saved (MonitorData2.xml Date/name) back by hours, as time passing
+    // before the next run.
+    static void HoursPass(string name, double hours)
+    {
+        string file = System.IO.Path.Combine(Application.persistentDataPath, "Data", "MonitorData2.xml");
+        var doc = System.Xml.Linq.XDocument.Load(file);
+        var date = doc.Root.Element("Archive").Element("Date").Element(name);
+        date.Value = System.DateTime.Parse(date.Value).AddHours(-hours).ToString();
+        doc.Save(file);
+    }
+
+    static int SavedGold()
+    {
+        return int.Parse(TestGame.Saved("SaveData.xml").Element("HeroInfomation").Attribute("Gold").Value);
+    }
+
+    // J11: on the first day its award (500 gold) is granted and saved; a second claim that day
+    // grants nothing; on the next day the next award (2 green beans) is granted.
+    [Fact]
+    public void SignInGrantsEachDaysAwardOnce()
+    {
+        OnMap();
+        Host.TapUI(RU + "SignInButton");
+        Host.RunSeconds(2f);
+        Assert.Equal(500, SavedGold());
+        Host.TapUI("Canvas/UI/SignInAwardPanel(Clone)/Window/CloseButton");
+        Host.RunSeconds(1f);
+        Host.TapUI(RU + "SignInButton");
+        Host.RunSeconds(2f);
+        Assert.Equal(500, SavedGold());
+        Assert.Equal(1, XmlOperation.GetSignIn(PromotionData.SignInGot));
+
+        HoursPass("LastLoginDate", 24);
+        OnMap(false);
+        Host.TapUI(RU + "SignInButton");
+        Host.RunSeconds(2f);
+        Assert.Equal("2", TestGame.Saved("SaveData.xml").Element("Shop").Attribute("GreenBean").Value);
+        Assert.Equal(2, XmlOperation.GetSignIn(PromotionData.SignInGot));
+        Assert.True(GameObject.Find("Canvas/UI/SignInAwardPanel(Clone)/Window/Award/1/Got").activeSelf);
+        TestGame.AssertCleanLog();
+    }
+
+    // J27: half an hour after the last video (here the first run) the ad is there; it completes and
+    // gives 300 gold, and the button hides for 30 minutes, also on the next run.
+    [Fact]
+    public void VideoGivesGoldThenCoolsDown()
+    {
+        OnMap();
+        Assert.Null(GameObject.Find(RU + "VideoButton"));
+        HoursPass("DayVideoDate", 0.5);
+        OnMap(false);
+        Host.TapUI(RU + "VideoButton");
+        Host.RunSeconds(1f);
+        Assert.Contains("ShowVideoAd", Host.AndroidCalls);
+        Assert.Equal(300, SavedGold());
+        Assert.Null(GameObject.Find(RU + "VideoButton"));
+
+        OnMap(false);
+        Assert.Contains("HasVideo", Host.AndroidCalls);
+        Assert.Null(GameObject.Find(RU + "VideoButton"));
+        TestGame.AssertCleanLog();
+    }
+
+    // J28: following opens the page and gives 500 gold once; the flag is saved and the offer is
+    // gone on the next run.
+    [Fact]
+    public void FollowGivesGoldOnce()
+    {
+        OnMap();
+        Host.TapUI(RU + "FaceBookButton");
+        Host.RunSeconds(0.5f);
+        Host.TapUI("Canvas/FaceBookFollowPanel(Clone)/Window/FollowButton");
+        Host.RunSeconds(2f);
+        Assert.Single(Host.OpenedUrls);
+        Assert.Equal(500, SavedGold());
+        Assert.Null(GameObject.Find(RU + "FaceBookButton"));
+
+        OnMap(false);
+        Assert.Equal(1, XmlOperation.GetPromotionData(PromotionData.FaceBookFollow));
+        Assert.Null(GameObject.Find(RU + "FaceBookButton"));
+        TestGame.AssertCleanLog();
+    }
+}
