@@ -1,10 +1,11 @@
 // Stand-in for Unity's Android bridge (AndroidJavaClass, AndroidJavaObject) and, behind it, for the
 // device and the publisher's Java SDK. The only Java object reachable is UnityPlayer.currentActivity;
 // each of its methods gives the answer a device without the publisher's services gives: the
-// signature never matches a licence value, billing answers unpaid (a purchase succeeds only after a
-// test's own Host.ApproveNextPurchase), a blank ad is there and completes, there are no online
-// parameters; analytics, e-mail and back-press calls are only recorded. Every call on the activity
-// is recorded in Host.AndroidCalls; answers come back as UnitySendMessage does (Host.Android.cs).
+// signature never matches a licence value, the store lists its products with their prices but billing
+// answers unpaid (a purchase succeeds only after a test's own Host.ApproveNextPurchase), a blank ad
+// is there and completes, there are no online parameters; analytics, e-mail and back-press calls
+// are only recorded. Every call on the activity is recorded in Host.AndroidCalls; answers come back
+// as UnitySendMessage does (Host.Android.cs).
 using System;
 
 namespace UnityEngine
@@ -15,6 +16,11 @@ namespace UnityEngine
         const string ActivityClass = "com.unity3d.player.UnityPlayerActivity";
         const string SignatureClass = "android.content.pm.Signature";
         const string NoBilling = "billing unavailable";
+        // The store's product list for this app, as its console holds it: "sku!price" each, then the
+        // currency code (the answer format of GetIabInfo).
+        const string StoreProducts = "g7_tgaa011609002.coins1.99!$0.99,g7_tgaa011609002.coins2.399!$3.99,"
+            + "g7_tgaa011609002.coins3.1999!$19.99,g7_tgaa011609002.prop7.99!$0.99,g7_tgaa011609002.alllevel.299!$2.49,"
+            + "g7_tgaa011609002.gift.199!$1.99,g7_tgaa011609002.resurrect1.99!$0.99,g7_tgaa011609002.resurrect2.99!$0.99,USD";
 
         readonly string className;
 
@@ -63,7 +69,7 @@ namespace UnityEngine
                     Host.SendToUnity("OnGetInventoryFailed", NoBilling);
                     return null;
                 case "GetIabInfo":
-                    Host.SendToUnity("GetIapInfoFailed", NoBilling);
+                    Host.SendToUnity("GetIapInfoOK", StoreProducts);
                     return null;
                 case "HasVideo":
                     Host.SendToUnity("OnHasVideoResult", "true");

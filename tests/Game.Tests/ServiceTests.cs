@@ -106,4 +106,39 @@ public class ServiceTests
         Assert.Null(GameObject.Find(RU + "FaceBookButton"));
         TestGame.AssertCleanLog();
     }
+
+    // J26: the store lists its prices; coins, all levels and restore each reach the store, which
+    // answers unpaid: nothing is granted, a failure tip shows. A purchase the test approves gives
+    // the coin pack's 2000 gold, saved and shown on the map.
+    [Fact]
+    public void StorePurchasesGrantOnlyWhenPaid()
+    {
+        const string Store = "Canvas/CoinsWindow/";
+        const string Items = Store + "Window/Scroll/Content/";
+        OnMap();
+        Host.TapUI(RU + "PurchaseButton");
+        Host.RunSeconds(0.5f);
+        Assert.Equal("$ 0.99", GameObject.Find(Items + "Page1/Item1/PriceButton/Price").GetComponent<Text>().text);
+        foreach (string item in new[] { "Page1/Item1", "Page1/Item3/PriceButton", "Page2/StageItem", "Page2/RestoreItem" })
+        {
+            Host.TapUI(Items + item);
+            Host.RunSeconds(0.5f);
+            Assert.NotNull(GameObject.Find(Store + "TipsParent/Failed"));
+            Host.TapUI(Store + "TipsParent/Failed");
+            Host.RunSeconds(0.5f);
+        }
+        Assert.Equal(new[] { "Purchase g7_tgaa011609002.coins1.99", "Purchase g7_tgaa011609002.coins3.1999",
+            "Purchase g7_tgaa011609002.alllevel.299" }, Host.AndroidCalls.Where(c => c.StartsWith("Purchase")));
+        Assert.Equal("TryGetInventory g7_tgaa011609002.alllevel.299", Host.AndroidCalls.Last());
+        Assert.Equal(0, SavedGold());
+        Assert.False(PromotionDataInstance.Instance.IsStagePayer());
+
+        Host.ApproveNextPurchase();
+        Host.TapUI(Items + "Page1/Item1");
+        Host.RunSeconds(0.5f);
+        Assert.NotNull(GameObject.Find(Store + "TipsParent/Succeed"));
+        Assert.Equal(2000, SavedGold());
+        Assert.Equal("2000", GameObject.Find(RU + "GoldCount").GetComponent<Text>().text);
+        TestGame.AssertCleanLog();
+    }
 }
