@@ -141,4 +141,44 @@ public class ServiceTests
         Assert.Equal("2000", GameObject.Find(RU + "GoldCount").GetComponent<Text>().text);
         TestGame.AssertCleanLog();
     }
+
+    // J12: sound and control type are saved to SettingData.xml; a mail reaches the SDK with its
+    // text; a new language is saved and the map comes back in it.
+    [Fact]
+    public void SettingsSaveAndTheMapComesBackInTheNewLanguage()
+    {
+        const string Panel = "Canvas/UI/WorldMapSettingPanel(Clone)/";
+        OnMap();
+        Host.TapUI(RU + "SettingButton");
+        Host.TapUI(Panel + "Window/SoundButton");
+        Host.TapUI(Panel + "Window/CTButton");
+        var settings = System.Xml.Linq.XDocument.Load(System.IO.Path.Combine(Application.persistentDataPath, "Data", "SettingData.xml")).Root;
+        Assert.Equal("True", settings.Element("UnVoise").Value);
+        Assert.Equal(((int)ControlType.Drag).ToString(), settings.Element("ControlType").Value);
+
+        Host.TapUI(Panel + "Window/MailButton");
+        Host.RunSeconds(1f);
+        GameObject.Find(Panel + "MailWriterPanel(Clone)/Window/Input/Text").GetComponent<Text>().text = "More levels, please";
+        Host.TapUI(Panel + "MailWriterPanel(Clone)/Window/SendButton");
+        Assert.Contains("SendEmailToUs More levels, please", Host.AndroidCalls);
+        Host.RunSeconds(1f);
+
+        try
+        {
+            Host.TapUI(Panel + "Window/LanguageButton");
+            Host.RunSeconds(1f);
+            Host.TapUI(Panel + "LanguagePanel(Clone)/Window/Buttonss/CN/CN");
+            Host.TapUI(Panel + "LanguagePanel(Clone)/Window/GreenButton");
+            TestGame.RunUntilScene("LoadingScene", 1f);
+            TestGame.RunUntilScene("WorldMap", 5f);
+            settings = System.Xml.Linq.XDocument.Load(System.IO.Path.Combine(Application.persistentDataPath, "Data", "SettingData.xml")).Root;
+            Assert.Equal("CN", settings.Element("Language").Value);
+            Assert.Equal("商店", GameObject.Find("Canvas/UI/LB/ShopButton/Text").GetComponent<Text>().text);
+            TestGame.AssertCleanLog();
+        }
+        finally
+        {
+            LTLocalization.ManualSetLanguage(SystemLanguage.English);
+        }
+    }
 }
