@@ -181,4 +181,33 @@ public class ServiceTests
             LTLocalization.ManualSetLanguage(SystemLanguage.English);
         }
     }
+
+    // J13: on the first return after clearing stage 3 the map asks for the rating switch
+    // ("pinglun") and the enemy health tuning ("health_config"); with no online parameters no
+    // rating panel opens and the health factors keep their default. The panel, as the map opens it
+    // on a "1", sends 1-3 stars as a mail and saves that the player has rated.
+    [Fact]
+    public void RatingPromptFollowsTheOnlineParameters()
+    {
+        Host.Reset();
+        TestGame.NewPlayer();
+        Host.LoadScene("Main");
+        Assert.True(Host.RunUntil(() => XmlOperation.isLoaded, 5f));
+        XmlOperation.SaveFirstFinishLevelValue(2, "True");   // as the stage's victory saves it
+        XmlOperation.WriteLevelXmlFile();
+        Host.LoadScene("WorldMap");
+        Host.RunSeconds(1f);
+        Assert.Equal(new[] { "getOnlineParam pinglun", "getOnlineParam health_config" }, Host.AndroidCalls.Where(c => c.StartsWith("getOnlineParam")));
+        Assert.Null(GameObject.Find("Canvas/GradePanel(Clone)"));
+        Assert.Equal(1f, MonitorData.Instance.normalHealthOnlineParam);
+
+        WorldMap.instance.GetGradePanel();
+        Host.RunFrames(1);
+        Host.TapUI("Canvas/GradePanel(Clone)/Window/Star2");
+        Host.TapUI("Canvas/GradePanel(Clone)/Window/SendButton");
+        Assert.Contains("SendEmailToUs", Host.AndroidCalls);
+        Assert.Equal("1", TestGame.Saved("MonitorData2.xml").Element("Promotion").Element("IsGraded").Value);
+        Assert.Null(GameObject.Find("Canvas/GradePanel(Clone)"));
+        TestGame.AssertCleanLog();
+    }
 }
