@@ -210,4 +210,27 @@ public class ServiceTests
         Assert.Null(GameObject.Find("Canvas/GradePanel(Clone)"));
         TestGame.AssertCleanLog();
     }
+
+    // J30: the title's test button turns test mode on (its button shows, the two shop intervals
+    // become 2 s); on a later visit of the title, whose new button it finds, it turns it off.
+    [Fact]
+    public void TestButtonTogglesTestMode()
+    {
+        Host.Reset();
+        TestGame.NewPlayer();
+        for (int visit = 0; visit < 2; visit++)
+        {
+            Host.LoadScene("Main");
+            Assert.True(Host.RunUntil(() => GameObject.Find("Homepage/PressKey/StartButton") != null, 10f), "no start button");
+            Host.TapUI("Homepage/Button");
+            Assert.Equal(visit == 0, TestMode.Instance.isTest);
+            Assert.Equal(visit == 0 ? 1f : 0f, GameObject.Find("Homepage/Button").GetComponent<Image>().color.a);
+            if (visit == 0)
+            {
+                Assert.Equal("2", JsonOperation.ReadShopItemJson()["WeaponGun"][ShopItemDataType.Interval]);
+                Assert.Equal("2", JsonOperation.ReadShopItemJson()["TreasureBox"][ShopItemDataType.Interval]);
+            }
+        }
+        TestGame.AssertCleanLog();
+    }
 }
