@@ -66,8 +66,8 @@ public class ServiceTests
         TestGame.AssertCleanLog();
     }
 
-    // J27: half an hour after the last video (here the first run) the ad is there; it completes and
-    // gives 300 gold, and the button hides for 30 minutes, also on the next run.
+    // J27: half an hour after the last video (here the first run) the ad is there; it completes,
+    // gives 300 gold and is counted (J29), and the button hides for 30 minutes, also on the next run.
     [Fact]
     public void VideoGivesGoldThenCoolsDown()
     {
@@ -78,6 +78,7 @@ public class ServiceTests
         Host.TapUI(RU + "VideoButton");
         Host.RunSeconds(1f);
         Assert.Contains("ShowVideoAd", Host.AndroidCalls);
+        Assert.Contains("CountEvent WorldMap_Video,", Host.AndroidCalls);
         Assert.Equal(300, SavedGold());
         Assert.Null(GameObject.Find(RU + "VideoButton"));
 
@@ -109,7 +110,7 @@ public class ServiceTests
 
     // J26: the store lists its prices; coins, all levels and restore each reach the store, which
     // answers unpaid: nothing is granted, a failure tip shows. A purchase the test approves gives
-    // the coin pack's 2000 gold, saved and shown on the map.
+    // the coin pack's 2000 gold, saved and shown on the map, and reports its price (J29).
     [Fact]
     public void StorePurchasesGrantOnlyWhenPaid()
     {
@@ -138,6 +139,7 @@ public class ServiceTests
         Host.RunSeconds(0.5f);
         Assert.NotNull(GameObject.Find(Store + "TipsParent/Succeed"));
         Assert.Equal(2000, SavedGold());
+        Assert.Contains(Host.AndroidCalls, c => c.StartsWith("CountEvent Purchase_Buy,PurchaseType!coin99!Price!0.99!Code!USD!"));
         Assert.Equal("2000", GameObject.Find(RU + "GoldCount").GetComponent<Text>().text);
         TestGame.AssertCleanLog();
     }
@@ -231,6 +233,31 @@ public class ServiceTests
                 Assert.Equal("2", JsonOperation.ReadShopItemJson()["TreasureBox"][ShopItemDataType.Interval]);
             }
         }
+        TestGame.AssertCleanLog();
+    }
+
+    // J29: the title reports a first start, and a start on a later day (retention day 1); the map
+    // reports the first clear of stage 1. Each reaches the analytics SDK as its event token.
+    [Fact]
+    public void TitleAndMapEventsReachAnalytics()
+    {
+        OnMap();
+        Assert.Contains("AdjustEvent kw075k", Host.AndroidCalls);
+        Assert.DoesNotContain("AdjustEvent f3fe5l", Host.AndroidCalls);
+
+        HoursPass("LastLoginDate", 24);
+        Host.Reset();
+        TestGame.NewRun();
+        Host.LoadScene("Main");
+        Assert.True(Host.RunUntil(() => GameObject.Find("Homepage/PressKey/StartButton") != null, 10f), "no start button");
+        Assert.Contains("AdjustEvent f3fe5l", Host.AndroidCalls);
+        Assert.DoesNotContain("AdjustEvent kw075k", Host.AndroidCalls);
+
+        XmlOperation.SaveFirstFinishLevelValue(0, "True");   // as stage 1's victory saves it
+        XmlOperation.WriteLevelXmlFile();
+        Host.LoadScene("WorldMap");
+        Host.RunFrames(1);
+        Assert.Contains("AdjustEvent 3ex7of", Host.AndroidCalls);
         TestGame.AssertCleanLog();
     }
 }
