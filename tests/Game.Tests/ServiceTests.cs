@@ -144,8 +144,9 @@ public class ServiceTests
         TestGame.AssertCleanLog();
     }
 
-    // J12: sound and control type are saved to SettingData.xml; a mail reaches the SDK with its
-    // text; a new language is saved and the map comes back in it.
+    // J12: sound and control type are saved to SettingData.xml; the cloud button opens nothing on
+    // Android; a mail reaches the SDK with its text; a new language is saved and the map comes back
+    // in it.
     [Fact]
     public void SettingsSaveAndTheMapComesBackInTheNewLanguage()
     {
@@ -157,6 +158,10 @@ public class ServiceTests
         var settings = System.Xml.Linq.XDocument.Load(System.IO.Path.Combine(Application.persistentDataPath, "Data", "SettingData.xml")).Root;
         Assert.Equal("True", settings.Element("UnVoise").Value);
         Assert.Equal(((int)ControlType.Drag).ToString(), settings.Element("ControlType").Value);
+
+        Host.TapUI(Panel + "Window/CloudButton");   // the cloud backup is iOS's: Android opens nothing
+        Host.RunSeconds(1f);
+        Assert.Equal(3, GameObject.Find(Panel.TrimEnd('/')).transform.childCount);   // Mask, Window, Tips
 
         Host.TapUI(Panel + "Window/MailButton");
         Host.RunSeconds(1f);
