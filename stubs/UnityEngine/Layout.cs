@@ -3,10 +3,15 @@
 // children) and ScriptableObjects from JSON objects of their fields. References name an object of
 // the same layout by path ("Root/Child") or a Resources path ("res:..."). All fields are set before
 // any Awake; serialized fields left empty get Unity's defaults and placeholders (Serializer.cs).
+// A prefab instance, as a Unity scene holds one: {"prefab": "Prefabs/Level/SAM", ...} builds the
+// root node of Assets/<path>.prefab.json in its place; the prefab's references name paths from its
+// own root. The instance node may override name, tag, layer, active, position, rotation and scale,
+// and give "components": fields for a component the prefab root has (or a component to add).
 using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
+using System.IO;
 using System.Reflection;
 using System.Text.Json;
 
@@ -20,7 +25,8 @@ namespace UnityEngine
             internal string source;
             internal readonly Dictionary<string, GameObject> paths = new Dictionary<string, GameObject>();
             internal readonly List<GameObject> objects = new List<GameObject>();
-            internal readonly List<KeyValuePair<Component, JsonElement>> fields = new List<KeyValuePair<Component, JsonElement>>();
+            internal readonly List<(Component, JsonElement, string[])> fields = new List<(Component, JsonElement, string[])>();
+            internal readonly List<JsonDocument> prefabs = new List<JsonDocument>();
         }
 
         static readonly JsonDocumentOptions s_Options = new JsonDocumentOptions { AllowTrailingCommas = true, CommentHandling = JsonCommentHandling.Skip };
@@ -35,9 +41,10 @@ namespace UnityEngine
             using (JsonDocument doc = JsonDocument.Parse(json, s_Options))
             {
                 foreach (JsonElement node in doc.RootElement.EnumerateArray())
-                    roots.Add(Node(node, null, "", ctx));
+                    roots.Add(Node(node, null, "", ctx, null));
                 if (created != null && roots.Count > 0) created(roots[0]);
-                foreach (var p in ctx.fields) SetFields(p.Key, p.Value, ctx);
+                foreach (var p in ctx.fields) SetFields(p.Item1, p.Item2, ctx, p.Item3);
+                foreach (JsonDocument prefab in ctx.prefabs) prefab.Dispose();
             }
             foreach (GameObject go in ctx.objects)
                 foreach (Component c in go.m_Components)
@@ -53,22 +60,22 @@ namespace UnityEngine
             var ctx = new Context { template = true, source = source };
             object obj = Serializer.Create(type);
             using (JsonDocument doc = JsonDocument.Parse(json, s_Options))
-                SetFields(obj, doc.RootElement, ctx);
+                SetFields(obj, doc.RootElement, ctx, null);
             Serializer.FillDefaults(obj, true, 0);
             return (Object)obj;
         }
 
-        static GameObject Node(JsonElement node, Transform parent, string parentPath, Context ctx)
+        // map: a prefab's root path and where it stands in this layout, for its references (null: none).
+        static GameObject Node(JsonElement node, Transform parent, string parentPath, Context ctx, string[] map, string rename = null)
         {
             JsonElement v;
-            string name = node.TryGetProperty("name", out v) ? v.GetString() : "GameObject";
+            if (node.TryGetProperty("prefab", out v)) return Instance(node, v.GetString(), parent, parentPath, ctx, map);
+            string name = rename ?? (node.TryGetProperty("name", out v) ? v.GetString() : "GameObject");
             var go = new GameObject(name, ctx.template, true);
             ctx.objects.Add(go);
             string path = parentPath.Length == 0 ? name : parentPath + "/" + name;
             if (!ctx.paths.ContainsKey(path)) ctx.paths[path] = go;
-            if (node.TryGetProperty("tag", out v)) go.m_Tag = v.GetString();
-            if (node.TryGetProperty("layer", out v)) go.m_Layer = v.ValueKind == JsonValueKind.String ? LayerMask.NameToLayer(v.GetString()) : v.GetInt32();
-            if (node.TryGetProperty("active", out v)) go.m_ActiveSelf = v.GetBoolean();
+            Header(node, go);
 
             var types = new List<Type>();
             var entries = new List<JsonElement>();
@@ -85,9 +92,7 @@ namespace UnityEngine
             if (rect) World.ReplaceTransform(go, typeof(RectTransform));
             Transform tr = go.m_Transform;
             tr.Attach(parent);
-            if (node.TryGetProperty("position", out v)) tr.m_LocalPosition = (Vector3)Convert(v, typeof(Vector3), ctx);
-            if (node.TryGetProperty("rotation", out v)) tr.m_LocalRotation = (Quaternion)Convert(v, typeof(Quaternion), ctx);
-            if (node.TryGetProperty("scale", out v)) tr.m_LocalScale = (Vector3)Convert(v, typeof(Vector3), ctx);
+            Pose(node, tr, ctx);
 
             var claimed = new List<Component>();
             for (int i = 0; i < types.Count; i++)
@@ -97,11 +102,49 @@ namespace UnityEngine
                     ?? World.AddComponent(go, types[i]);
                 if (c == null) continue;
                 claimed.Add(c);
-                if (entries[i].TryGetProperty("fields", out v)) ctx.fields.Add(new KeyValuePair<Component, JsonElement>(c, v));
+                if (entries[i].TryGetProperty("fields", out v)) ctx.fields.Add((c, v, map));
             }
             if (node.TryGetProperty("children", out v))
-                foreach (JsonElement child in v.EnumerateArray()) Node(child, tr, path, ctx);
+                foreach (JsonElement child in v.EnumerateArray()) Node(child, tr, path, ctx, map);
             return go;
+        }
+
+        // The prefab's root node built here, then the instance's overrides.
+        static GameObject Instance(JsonElement node, string prefab, Transform parent, string parentPath, Context ctx, string[] map)
+        {
+            JsonDocument doc = JsonDocument.Parse(File.ReadAllText(Path.Combine(Resources.AssetsRoot, prefab + ".prefab.json")), s_Options);
+            ctx.prefabs.Add(doc);
+            JsonElement root = doc.RootElement[0], v;
+            string name = node.TryGetProperty("name", out v) ? v.GetString() : root.GetProperty("name").GetString();
+            GameObject go = Node(root, parent, parentPath, ctx, new[] { root.GetProperty("name").GetString(), parentPath.Length == 0 ? name : parentPath + "/" + name }, name);
+            Header(node, go);
+            Pose(node, go.m_Transform, ctx);
+            if (node.TryGetProperty("components", out v))
+                foreach (JsonElement entry in v.EnumerateArray())
+                {
+                    Type t = FindType(entry.GetProperty("type").GetString());
+                    if (t == null) { Warn(ctx, "no component type " + entry.GetProperty("type").GetString()); continue; }
+                    Component c = go.GetComponent(t) ?? World.AddComponent(go, t);
+                    JsonElement fields;
+                    if (c != null && entry.TryGetProperty("fields", out fields)) ctx.fields.Add((c, fields, map));
+                }
+            return go;
+        }
+
+        static void Header(JsonElement node, GameObject go)
+        {
+            JsonElement v;
+            if (node.TryGetProperty("tag", out v)) go.m_Tag = v.GetString();
+            if (node.TryGetProperty("layer", out v)) go.m_Layer = v.ValueKind == JsonValueKind.String ? LayerMask.NameToLayer(v.GetString()) : v.GetInt32();
+            if (node.TryGetProperty("active", out v)) go.m_ActiveSelf = v.GetBoolean();
+        }
+
+        static void Pose(JsonElement node, Transform tr, Context ctx)
+        {
+            JsonElement v;
+            if (node.TryGetProperty("position", out v)) tr.m_LocalPosition = (Vector3)Convert(v, typeof(Vector3), ctx, null);
+            if (node.TryGetProperty("rotation", out v)) tr.m_LocalRotation = (Quaternion)Convert(v, typeof(Quaternion), ctx, null);
+            if (node.TryGetProperty("scale", out v)) tr.m_LocalScale = (Vector3)Convert(v, typeof(Vector3), ctx, null);
         }
 
         // A component type (or ScriptableObject) by its name or full name, across the game assembly.
@@ -123,7 +166,7 @@ namespace UnityEngine
         }
 
         // Each key names a field (any visibility) or else a settable property.
-        static void SetFields(object target, JsonElement fields, Context ctx)
+        static void SetFields(object target, JsonElement fields, Context ctx, string[] map)
         {
             Type type = target.GetType();
             foreach (JsonProperty p in fields.EnumerateObject())
@@ -131,9 +174,9 @@ namespace UnityEngine
                 try
                 {
                     FieldInfo f = FindField(type, p.Name);
-                    if (f != null) { f.SetValue(target, Convert(p.Value, f.FieldType, ctx)); continue; }
+                    if (f != null) { f.SetValue(target, Convert(p.Value, f.FieldType, ctx, map)); continue; }
                     PropertyInfo prop = FindProperty(type, p.Name);
-                    if (prop != null) prop.SetValue(target, Convert(p.Value, prop.PropertyType, ctx), BindingFlags.DoNotWrapExceptions, null, null, null);
+                    if (prop != null) prop.SetValue(target, Convert(p.Value, prop.PropertyType, ctx, map), BindingFlags.DoNotWrapExceptions, null, null, null);
                     else Warn(ctx, type.Name + " has no field " + p.Name);
                 }
                 catch (Exception e) { Warn(ctx, type.Name + "." + p.Name + ": " + e.Message); }
@@ -155,10 +198,10 @@ namespace UnityEngine
             return null;
         }
 
-        static object Convert(JsonElement v, Type t, Context ctx)
+        static object Convert(JsonElement v, Type t, Context ctx, string[] map)
         {
             if (v.ValueKind == JsonValueKind.Null) return t.IsValueType ? Activator.CreateInstance(t) : null;
-            if (typeof(Object).IsAssignableFrom(t)) return Reference(v.GetString(), t, ctx);
+            if (typeof(Object).IsAssignableFrom(t)) return Reference(v.GetString(), t, ctx, map);
             if (t == typeof(string)) return v.ValueKind == JsonValueKind.String ? v.GetString() : v.GetRawText();
             if (t.IsEnum) return v.ValueKind == JsonValueKind.String ? Enum.Parse(t, v.GetString(), true) : Enum.ToObject(t, v.GetInt64());
             if (t == typeof(bool)) return v.ValueKind == JsonValueKind.String ? bool.Parse(v.GetString()) : v.GetBoolean();
@@ -185,14 +228,14 @@ namespace UnityEngine
                 Type e = t.GetElementType();
                 Array a = Array.CreateInstance(e, v.GetArrayLength());
                 int i = 0;
-                foreach (JsonElement item in v.EnumerateArray()) a.SetValue(Convert(item, e, ctx), i++);
+                foreach (JsonElement item in v.EnumerateArray()) a.SetValue(Convert(item, e, ctx, map), i++);
                 return a;
             }
             if (Serializer.IsList(t))
             {
                 var list = (IList)Serializer.Create(t);
                 Type e = t.GetGenericArguments()[0];
-                foreach (JsonElement item in v.EnumerateArray()) list.Add(Convert(item, e, ctx));
+                foreach (JsonElement item in v.EnumerateArray()) list.Add(Convert(item, e, ctx, map));
                 return list;
             }
             if (v.ValueKind == JsonValueKind.Array && t.IsValueType)
@@ -210,7 +253,7 @@ namespace UnityEngine
             if (v.ValueKind == JsonValueKind.Object)
             {
                 object obj = Serializer.Create(t);
-                SetFields(obj, v, ctx);
+                SetFields(obj, v, ctx, map);
                 return obj;
             }
             throw new FormatException(t.Name + " from " + v.ValueKind);
@@ -224,7 +267,7 @@ namespace UnityEngine
         }
 
         // "res:Path" through Resources; else a path in this layout: the GameObject or its component.
-        static Object Reference(string s, Type t, Context ctx)
+        static Object Reference(string s, Type t, Context ctx, string[] map)
         {
             if (string.IsNullOrEmpty(s)) return null;
             if (s.StartsWith("res:", StringComparison.Ordinal))
@@ -233,6 +276,7 @@ namespace UnityEngine
                 if (r == null) Warn(ctx, "nothing at Resources/" + s.Substring(4) + " for a " + t.Name);
                 return r;
             }
+            if (map != null && (s == map[0] || s.StartsWith(map[0] + "/", StringComparison.Ordinal))) s = map[1] + s.Substring(map[0].Length);
             GameObject go;
             if (!ctx.paths.TryGetValue(s, out go)) { Warn(ctx, "no object " + s); return null; }
             if (t.IsAssignableFrom(typeof(GameObject))) return go;
