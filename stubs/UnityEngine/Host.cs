@@ -1,7 +1,7 @@
 // Stand-in for the Unity player that runs the game (the host API is not Unity's): Reset, load a
 // scene, run frames. A frame is 1/60 s: FrameBegin (input, Android answers), Start, Update, Invoke
-// calls, coroutines, LateUpdate, TweenStep, end-of-frame coroutines, PhysicsStep (triggers), the
-// destruction of destroyed objects, a pending scene load, FrameEnd.
+// calls, coroutines, LateUpdate, TweenStep, end-of-frame coroutines, Start of the scripts enabled
+// since, PhysicsStep (triggers), the destruction of destroyed objects, a pending scene load, FrameEnd.
 using System;
 using System.Collections.Generic;
 using UnityEngine.SceneManagement;
@@ -83,6 +83,7 @@ namespace UnityEngine
             World.RunUpdate("LateUpdate");
             Raise(TweenStep);
             Coroutines.RunEndOfFrame();
+            World.RunStart();   // scripts enabled in this frame start before the physics step, as in Unity
             Raise(PhysicsStep);
             World.DestroyPending();
             SceneManager.Tick();
