@@ -2548,7 +2548,7 @@ public class LevelManager : MonoBehaviour, IMsgReceiver, IMsgSender {
             case GameOverType.EnemyFinfish:
                 // On a health-out ending the result counts as a win only when no enemies remain.
                 bool win = Enemies.Count == 0;
-                StartCoroutine(SummarizeLevel(!firstUnlock, win, grade, isFightMaster));
+                StartCoroutine(SummarizeLevel(!firstUnlock, win, win ? grade : 0, isFightMaster));
                 StartCoroutine(GameAndUIOpertation(!firstUnlock, win, beginLevel, beginExp, grade));
                 break;
             case GameOverType.SamIsDead:

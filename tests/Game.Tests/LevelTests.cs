@@ -1,4 +1,6 @@
 using System.Collections.Generic;
+using System.IO;
+using System.Xml.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -103,5 +105,124 @@ public class LevelTests
         Assert.Equal(300 - 100 + 20, level.EnergyValue);
         Assert.Equal(10, level.getEXP);
         TestGame.AssertCleanLog();
+    }
+
+    // J16: a tap on the ground sends the hero there (NavMeshAgent) and it stops on arrival; a tap on
+    // an enemy sends it into attack range, where it takes the enemy as its target.
+    [Fact]
+    public void HeroWalksToTappedGroundAndEnemy()
+    {
+        EnterLevel1();
+        PlayerControl hero = GameObject.Find("SAM").GetComponent<PlayerControl>();
+        Vector3 point = new Vector3(3, 0, -1);
+        Host.TapWorld(point);
+        Assert.Equal(CharacterState.Moving, hero.State);
+        Assert.True(Host.RunUntil(() => hero.State == CharacterState.Idle, 3f));
+        Assert.True(Vector3.Distance(point, hero.transform.position) < 0.1f);
+
+        LevelManager level = LevelManager.instance;
+        Assert.True(Host.RunUntil(() => level.Enemies != null && level.Enemies.Count > 0, 10f));
+        GameObject enemy = level.Enemies[0];
+        Host.TapWorld(enemy.transform.position + new Vector3(0, 1, 0));
+        Assert.Equal(CharacterState.FightMoving, hero.State);
+        Assert.True(Host.RunUntil(() => hero.State == CharacterState.Attacking, 5f));
+        Assert.Same(enemy, hero.GetComponent<Combat>().TargetObject);
+        Assert.True(Vector3.Distance(enemy.transform.position, hero.transform.position) <= hero.GetComponent<Combat>().AttackDistance);
+        TestGame.AssertCleanLog();
+    }
+
+    // J20: the title bar's speed button doubles the game's speed; pause opens the setting panel and
+    // stops time (a sound toggle there is saved), close goes on at the chosen speed, and exit leaves
+    // for the map.
+    [Fact]
+    public void HudSpeedsUpPausesAndExits()
+    {
+        EnterLevel1();
+        const string Title = "Canvas/ChildTransform/RightTop/";
+        const string Setting = "Canvas/ChildTransform/SettingPanel(Clone)/Window/";
+        Host.TapUI(Title + "SpeedUpButton");
+        Assert.Equal(2f, Time.timeScale);
+
+        Host.TapUI(Title + "PauseButton");
+        Assert.Equal(0f, Time.timeScale);
+        float stopped = Time.time;
+        Host.TapUI(Setting + "SoundButton");
+        Host.RunSeconds(1f);
+        Assert.Equal(stopped, Time.time);
+        Assert.Equal("True", XDocument.Load(Path.Combine(Application.persistentDataPath, "Data", "SettingData.xml")).Root.Element("UnVoise").Value);
+
+        Host.TapUI(Setting + "CloseButton");
+        Assert.Equal(2f, Time.timeScale);
+        Host.RunSeconds(1f);
+        Assert.Null(GameObject.Find("Canvas/ChildTransform/SettingPanel(Clone)"));
+
+        Host.TapUI(Title + "PauseButton");
+        Host.TapUI(Setting + "ExitButton");
+        TestGame.RunUntilScene("WorldMap", 5f);
+        Assert.Equal(1f, Time.timeScale);
+        TestGame.AssertCleanLog();
+    }
+
+    // A new run of the program reads the save files again (through the title), so what the level
+    // saved is read back from them.
+    static void ReadSavesAgain()
+    {
+        Host.Reset();
+        TestGame.NewRun();
+        Host.LoadScene("Main");
+        Host.RunSeconds(1f);
+    }
+
+    // J22: with no tower the enemies walk through until the level's health is 0: the summary is a
+    // loss (Defeat, no grade or clear saved); continue goes back to the map.
+    [Fact]
+    public void LostLevelShowsDefeat()
+    {
+        EnterLevel1();
+        LevelManager level = LevelManager.instance;
+        Assert.True(Host.RunUntil(() => level.HealthValue < 5, 20f));
+        TapThroughTalk();
+        Assert.True(Host.RunUntil(() => GameObject.Find("Canvas/ChildTransform/Defeat(Clone)") != null, 60f));
+        Assert.Equal(0, level.HealthValue);
+        Assert.False(level.IsRunning);
+
+        Host.TapUI("Canvas/ChildTransform/Defeat(Clone)/Window/ContinueButton");
+        TestGame.RunUntilScene("WorldMap", 5f);
+        ReadSavesAgain();
+        Assert.Equal(0, XmlOperation.LoadLevelGradeValue(0));
+        Assert.Equal(0, XmlOperation.LoadUnlockLevelValue(0));
+        TestGame.AssertCleanLog();
+    }
+
+    // J21: two towers kill every enemy of the three rounds: a first clear on easy. Victory shows
+    // the level's award (AlphaLaserGun) on a card tapped away; continue leads to the map. Saved:
+    // grade 1 (easy), stage 1 cleared so that stage 2 is the map's open target, the award
+    // unlocked, gold (the kills', halved on easy, plus the level's award gold), EXP and hero level.
+    [Fact]
+    public void WonLevelSavesGradeAndOpensStage2()
+    {
+        EnterLevel1();
+        Build("Highshot", TowerBase(0));
+        Build("Highshot", TowerBase(1));
+        const string Victory = "Canvas/ChildTransform/Victory(Clone)/";
+        Assert.True(Host.RunUntil(() => GameObject.Find(Victory + "UnlockPanel(Clone)") != null, 90f));
+        Assert.Equal(5, LevelManager.instance.HealthValue);
+        Host.RunSeconds(1f);
+        Host.TapUI(Victory + "Mask");
+        Host.TapUI(Victory + "Window/ContinueButton");
+        TestGame.RunUntilScene("WorldMap", 5f);
+        Host.RunSeconds(1f);
+        TestGame.AssertCleanLog();
+
+        ReadSavesAgain();
+        Assert.Equal(1, XmlOperation.LoadLevelGradeValue(0));
+        Assert.Equal(1, XmlOperation.LoadUnlockLevelValue(0));
+        Assert.Equal(1, XmlOperation.GetCurrTargetStageIndex());
+        XElement save = TestGame.Saved("SaveData.xml");
+        Assert.Equal("1", save.Element("SamLab").Element("TowerItem").Attribute("AlphaLaserGun").Value);
+        XElement hero = save.Element("HeroInfomation");
+        Assert.Equal(10 * 5 / 2 + 20, int.Parse(hero.Attribute("Gold").Value));
+        Assert.Equal("100", hero.Attribute("EXP").Value);
+        Assert.Equal("2", hero.Attribute("Level").Value);
     }
 }
