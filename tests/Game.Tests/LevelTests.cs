@@ -8,7 +8,7 @@ public class LevelTests
 {
     // A returning player who has played the tutorial (its summary equips the two towers it
     // unlocks) picks stage 1 on the map; the battle window's start leads through the loading
-    // screen to Level1, which runs until its first round is under way.
+    // screen to Level1, which runs until its game is under way.
     static void EnterLevel1()
     {
         Host.Reset();
@@ -81,6 +81,26 @@ public class LevelTests
         TestGame.AssertCleanLog();
     }
 
+    // J14's rule: a build or an upgrade is refused while the energy is short of its cost: the icon
+    // gives no ghost to place, the upgrade button takes no tap.
+    [Fact]
+    public void BuildAndUpgradeRefusedWhenEnergyShort()
+    {
+        EnterLevel1();
+        for (int i = 0; i < 3; i++)
+            Build("Highshot", TowerBase(i));
+        Assert.Equal(0, LevelManager.instance.EnergyValue);
+        Host.TapUI(Icons + "Highshot");
+        Assert.False(BuildManager.Instance.MoveGoIsActive());
+
+        Host.TapWorld(TowerBase(0).position);
+        Assert.False(GameObject.Find(Seletion + "LvUpBtn").GetComponent<UnityEngine.UI.Button>().interactable);
+        Host.TapUI(Seletion + "LvUpBtn");
+        Host.RunSeconds(3.5f);
+        Assert.Equal(1, TowerBase(0).GetChild(1).GetComponent<TowerControl>().GetCurrLv());
+        TestGame.AssertCleanLog();
+    }
+
     // J15: round 1 spawns its enemies at the path's start; the first walks the path to its end and
     // takes one of the level's health; a tower built then kills the second: its energy and EXP.
     [Fact]
@@ -132,10 +152,10 @@ public class LevelTests
     }
 
     // J20: the title bar's speed button doubles the game's speed; pause opens the setting panel and
-    // stops time (a sound toggle there is saved), close goes on at the chosen speed, and exit leaves
-    // for the map.
+    // stops time (a sound toggle there is saved), close goes on at the chosen speed; the mission
+    // button shows the tips again; ten taps on the panel's cheat button win the level.
     [Fact]
-    public void HudSpeedsUpPausesAndExits()
+    public void HudSpeedsUpPausesAndCheats()
     {
         EnterLevel1();
         const string Title = "Canvas/ChildTransform/RightTop/";
@@ -155,11 +175,17 @@ public class LevelTests
         Assert.Equal(2f, Time.timeScale);
         Host.RunSeconds(1f);
         Assert.Null(GameObject.Find("Canvas/ChildTransform/SettingPanel(Clone)"));
+        CanvasGroup tips = GameObject.Find(Title + "MissionTips").GetComponent<CanvasGroup>();
+        Assert.True(Host.RunUntil(() => tips.alpha == 0f, 3f));   // shown at the start, for 3 s
+        Host.TapUI(Title + "MissionTipsButton");
+        Host.RunSeconds(0.5f);
+        Assert.Equal(1f, tips.alpha);
 
         Host.TapUI(Title + "PauseButton");
-        Host.TapUI(Setting + "ExitButton");
-        TestGame.RunUntilScene("WorldMap", 5f);
-        Assert.Equal(1f, Time.timeScale);
+        for (int i = 0; i < 10; i++)
+            Host.TapUI(Setting + "CheatButton");
+        Assert.True(Host.RunUntil(() => GameObject.Find("Canvas/ChildTransform/Victory(Clone)") != null, 5f));
+        Assert.Equal(200, LevelManager.instance.getEXP);
         TestGame.AssertCleanLog();
     }
 
