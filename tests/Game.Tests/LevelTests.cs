@@ -128,7 +128,8 @@ public class LevelTests
     }
 
     // J16: a tap on the ground sends the hero there (NavMeshAgent) and it stops on arrival; a tap on
-    // an enemy sends it into attack range, where it takes the enemy as its target.
+    // an enemy sends it into attack range, where it shoots the enemy dead (its attack animation's
+    // events fire the shots).
     [Fact]
     public void HeroWalksToTappedGroundAndEnemy()
     {
@@ -148,6 +149,9 @@ public class LevelTests
         Assert.True(Host.RunUntil(() => hero.State == CharacterState.Attacking, 5f));
         Assert.Same(enemy, hero.GetComponent<Combat>().TargetObject);
         Assert.True(Vector3.Distance(enemy.transform.position, hero.transform.position) <= hero.GetComponent<Combat>().AttackDistance);
+        Assert.True(Host.RunUntil(() => enemy == null, 5f));
+        Assert.Equal(10, level.getEXP);
+        Assert.Equal(5, level.HealthValue);
         TestGame.AssertCleanLog();
     }
 
