@@ -1688,6 +1688,7 @@ public class LevelManager : MonoBehaviour, IMsgReceiver, IMsgSender {
             {
                 XmlOperation.SaveEnemyMeetDataXML(go.name);
                 XmlOperation.AddRedTipsDataXML(SceneName.Specters, go.name);
+                this.SendGlobalMsg(MsgName.FirstEnemyTips, go.name);
             }
         }
 

@@ -1,0 +1,115 @@
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+
+public class Levels2To7Tests
+{
+    const string Map = "Canvas/ChildTransform/ScrollRect/WroldMap/Parent/";
+
+    // A returning player who cleared the stages before this one (three stars each) taps it on the
+    // map; the Battle window's start leads through the loading screen to the level, run until its
+    // game is under way.
+    static LevelManager EnterLevel(int stage)
+    {
+        Host.Reset();
+        TestGame.NewPlayer();
+        Host.LoadScene("Main");
+        Assert.True(Host.RunUntil(() => GameObject.Find("Homepage/PressKey/StartButton") != null, 10f));
+        XmlOperation.AutoEquiItem(new List<ItemName> { ItemName.Highshot, ItemName.SuperLaserGun });
+        XmlOperation.WriteXmlFile();
+        for (int i = 0; i < stage - 1; i++)
+        {
+            XmlOperation.SaveUnlockLevelValue(i, 1);
+            XmlOperation.SaveFirstFinishLevelValue(i, "Done");
+            XmlOperation.SaveLevelGradeValue(i, 3);
+        }
+        XmlOperation.WriteLevelXmlFile();
+        Host.LoadScene("WorldMap");
+        Host.RunSeconds(1f);
+        Host.TapWorld(GameObject.Find(Map + "Level" + stage + "/Area").transform.position);
+        Host.RunSeconds(2f);
+        Host.TapUI("Canvas/ChildTransform/Battle(Clone)/Window/ToBattleButton");
+        TestGame.RunUntilScene("LoadingScene", 3f);
+        TestGame.RunUntilScene("Level" + stage, 10f);
+        Assert.True(Host.RunUntil(() => LevelManager.instance.IsRunning, 5f), "level not running");
+        return LevelManager.instance;
+    }
+
+    // Taps a shown dialogue (TalkWindow) until it is closed.
+    static void TapThroughTalk()
+    {
+        while (GameObject.Find("Canvas/TalkWindow(Clone)") != null)
+        {
+            Host.TapUI("Canvas/TalkWindow(Clone)");
+            Host.RunSeconds(0.5f);
+        }
+    }
+
+    const string Icons = "Canvas/ChildTransform/LeftBottom/ItemParent/";
+
+    // Builds the icon's tower on a base (as LevelTests.Build: a short drag onto the base).
+    static void Build(string icon, int towerBase)
+    {
+        Transform tb = GameObject.Find("TowerBase/TowerBase" + towerBase).transform;
+        Host.TapUI(Icons + icon);
+        Host.DragWorld(tb.position + new Vector3(0, 0, -0.3f), tb.position);
+        Host.RunSeconds(1f);
+    }
+
+    // Runs until done, closing each dialogue the level shows meanwhile.
+    static bool RunTalking(System.Func<bool> done, float seconds)
+    {
+        for (float t = 0; t < seconds; t += 0.5f)
+        {
+            if (done()) return true;
+            TapThroughTalk();
+            Host.RunSeconds(0.5f);
+        }
+        return done();
+    }
+
+    static bool Met(string enemy) { return XmlOperation.LoadEnemyMeetData()[enemy] == "1"; }
+
+    // Each level the map starts plays its first wave: its dialogues closed, two towers built
+    // (in a fight level the hero fights alone), the wave's enemies come (each one recorded as met)
+    // and are done with before the second round begins; nothing is logged as an error.
+    [Theory]
+    [InlineData(2, new[] { "Dictionary", "WeaponMaster" })]
+    public void LevelStartsFromMapAndPlaysFirstWave(int stage, string[] wave)
+    {
+        LevelManager level = EnterLevel(stage);
+        Host.RunSeconds(3f);
+        TapThroughTalk();
+        if (!level.IsFightLevel)
+        {
+            Build("Highshot", 0);
+            Build("Highshot", 1);
+        }
+        Assert.True(RunTalking(() => level.CurrRoundNumber == 2, 90f), "round 2 not reached");
+        foreach (string enemy in wave)
+            Assert.True(Met(enemy), enemy + " not met");
+        TestGame.AssertCleanLog();
+    }
+
+    // J23 fight mode (Level2): the round's time limit runs on the title's timer; when it is out with
+    // an enemy left, the hero loses a quarter of his health a second and the level is lost.
+    [Fact]
+    public void FightLevelLostWhenTimeRunsOut()
+    {
+        LevelManager level = EnterLevel(2);
+        Assert.True(level.IsFightLevel && level.CurrSceneData.IsFightMode);
+        Host.RunSeconds(3f);
+        TapThroughTalk();
+        Assert.True(RunTalking(() => level.CurrRoundNumber == 2 && level.Enemies.Count > 0, 90f));
+        UnityEngine.UI.Text timer = GameObject.Find("Canvas/ChildTransform/LeftTop/Timer/TimerText").GetComponent<UnityEngine.UI.Text>();
+        Assert.Equal(1f, GameObject.Find("Canvas/ChildTransform/LeftTop/Timer").GetComponent<CanvasGroup>().alpha);
+        Combat hero = GameObject.Find("SAM").GetComponent<Combat>();
+        Assert.True(Host.RunUntil(() => timer.text == "0:00", 45f));
+        float left = hero.Health;
+        Assert.True(left > hero.OrigiHealth / 2);
+        Assert.True(Host.RunUntil(() => GameObject.Find("Canvas/ChildTransform/Defeat(Clone)") != null, 10f));
+        Assert.Equal(0f, hero.Health);
+        Assert.Equal("Headlibrarian", level.Enemies[0].name);
+        TestGame.AssertCleanLog();
+    }
+}
