@@ -185,7 +185,12 @@ public class ServiceTests
         }
         finally
         {
+            // The next test is a new run: English, and the tables the panel re-read in Chinese.
             LTLocalization.ManualSetLanguage(SystemLanguage.English);
+            JsonOperation.ReadAchievementContentJson(true);
+            JsonOperation.ReadBuildJson(true);
+            JsonOperation.ReadEnemyDataJson(true);
+            JsonOperation.ReadShopItemJson(true);
         }
     }
 
