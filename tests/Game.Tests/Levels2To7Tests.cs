@@ -75,6 +75,11 @@ public class Levels2To7Tests
     // and are done with before the second round begins; nothing is logged as an error.
     [Theory]
     [InlineData(2, new[] { "Dictionary", "WeaponMaster" })]
+    [InlineData(3, new[] { "Syringe", "Nurse", "Doctor" })]
+    [InlineData(4, new[] { "Purple", "Gentle", "Thief" })]
+    [InlineData(5, new[] { "Doorman", "General", "Mummy" })]
+    [InlineData(6, new[] { "Doggy", "LadySinger" })]
+    [InlineData(7, new[] { "Dictionary", "Syringe", "Thief" })]
     public void LevelStartsFromMapAndPlaysFirstWave(int stage, string[] wave)
     {
         LevelManager level = EnterLevel(stage);
@@ -110,6 +115,61 @@ public class Levels2To7Tests
         Assert.True(Host.RunUntil(() => GameObject.Find("Canvas/ChildTransform/Defeat(Clone)") != null, 10f));
         Assert.Equal(0f, hero.Health);
         Assert.Equal("Headlibrarian", level.Enemies[0].name);
+        TestGame.AssertCleanLog();
+    }
+
+    // J23 escort (Level7): Qian walks each round's road to her work and operates there; the enemies
+    // go for her, not for the hero; when she falls, the level is lost though the hero stands.
+    [Fact]
+    public void EscortLostWhenQianDies()
+    {
+        LevelManager level = EnterLevel(7);
+        Assert.True(level.CurrSceneData.IsFightMode && level.CurrSceneData.WacthQianMode);
+        GameObject qian = GameObject.Find("FightQIAN");
+        Combat qianCombat = qian.GetComponent<Combat>();
+        Assert.Equal(200f, qianCombat.OrigiHealth);
+        Assert.Equal(new Vector3(0, 0, -6), qian.transform.position);
+        Host.RunSeconds(3f);
+        TapThroughTalk();
+        Assert.True(RunTalking(() => GameObject.Find("FightQIAN/OperationLoop") != null, 20f));
+        Assert.True(Vector3.Distance(new Vector3(-3, 0, 0), qian.transform.position) <= 0.25f);
+        Assert.True(RunTalking(() => level.CurrRoundNumber == 2 && level.Enemies.Count > 0, 60f));
+        GameObject enemy = level.Enemies[0];
+        Assert.True(Host.RunUntil(() => qianCombat.Health < qianCombat.OrigiHealth, 20f));
+        Assert.Same(qian, enemy.GetComponent<Combat>().TargetObject);
+        Assert.True(Host.RunUntil(() => GameObject.Find("Canvas/ChildTransform/Defeat(Clone)") != null, 60f));
+        Assert.Equal(0f, qianCombat.Health);
+        Assert.True(GameObject.Find("SAM").GetComponent<Combat>().Health > 0);
+        TestGame.AssertCleanLog();
+    }
+
+    // The first sighting of an enemy (Level2's Dictionary): it is recorded as met for the
+    // encyclopedia (saved, with its red tip) and a tip shows in the HUD; a tap on the tip opens the
+    // enemy's details over the paused game, a tap closes them. A second Dictionary adds no tip.
+    [Fact]
+    public void FirstSightingShowsTipAndRecordsMet()
+    {
+        LevelManager level = EnterLevel(2);
+        Host.RunSeconds(3f);
+        TapThroughTalk();
+        const string Tips = "Canvas/ChildTransform/EnemyInfoWindow";
+        Assert.True(Host.RunUntil(() => GameObject.Find(Tips + "/Dictionary") != null, 10f));
+        Assert.Equal("1", TestGame.Saved("MonitorData.xml").Element("EnemyMeetData").Attribute("Dictionary").Value);
+        Assert.Contains("Dictionary", XmlOperation.LoadRedTipsData()[SceneName.Specters]);
+
+        Host.TapUI(Tips + "/Dictionary");
+        const string Info = "Canvas/EnemyInfoWindow(Clone)/Window/";
+        Assert.Equal(LTLocalization.GetText("Enemy_Dictionary"), GameObject.Find(Info + "Title").GetComponent<UnityEngine.UI.Text>().text);
+        Assert.NotNull(GameObject.Find(Info + "SpeedGrade/Fire1"));
+        Assert.Null(GameObject.Find(Info + "SpeedGrade/Fire2"));
+        Assert.Equal(0f, Time.timeScale);
+        Host.TapUI("Canvas/EnemyInfoWindow(Clone)");
+        Assert.Equal(1f, Time.timeScale);
+        Assert.Null(GameObject.Find(Tips + "/Dictionary"));
+
+        Assert.True(Host.RunUntil(() => level.Enemies.Count == 2, 10f));
+        Assert.Equal("Dictionary", level.Enemies[1].name);
+        Assert.Equal(0, GameObject.Find(Tips).transform.childCount);
         TestGame.AssertCleanLog();
     }
 }
