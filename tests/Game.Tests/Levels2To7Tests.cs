@@ -172,4 +172,153 @@ public class Levels2To7Tests
         Assert.Equal(0, GameObject.Find(Tips).transform.childCount);
         TestGame.AssertCleanLog();
     }
+
+    // The enemy rules below run in Level3 (started as the map does, with two towers that keep its
+    // own waves from escaping); the enemies under test walk a road of their own at the map's near
+    // edge, out of the hero's and the towers' reach, as a summoner's children join a level.
+    static LevelManager RulesLevel()
+    {
+        Host.Reset();
+        TestGame.NewPlayer();
+        Host.LoadScene("Main");
+        Assert.True(Host.RunUntil(() => GameObject.Find("Homepage/PressKey/StartButton") != null, 10f));
+        XmlOperation.AutoEquiItem(new List<ItemName> { ItemName.Highshot, ItemName.SuperLaserGun });
+        Host.LoadScene("Level3");
+        Assert.True(Host.RunUntil(() => LevelManager.instance != null && LevelManager.instance.IsRunning, 10f));
+        Build("Highshot", 0);
+        Build("Highshot", 1);
+        return LevelManager.instance;
+    }
+
+    static GameObject Spawn(string enemy, float x, float z = -10f)
+    {
+        GameObject go = Object.Instantiate(Resources.Load<GameObject>("Prefabs/Enemy/" + enemy), new Vector3(x, 0, z), Quaternion.identity);
+        LevelManager.instance.newEnemy(go, new List<Vector3> { new Vector3(x, 0, z), new Vector3(14, 0, z) });
+        return go;
+    }
+
+    static Combat CombatOf(GameObject go) { return go.GetComponent<Combat>(); }
+
+    // Summon: a dying Syringe leaves two small syringes where it fell, on its road at its point,
+    // counted among the level's enemies; they walk on.
+    [Fact]
+    public void SyringeSplitsInTwoWhenKilled()
+    {
+        LevelManager level = RulesLevel();
+        GameObject syringe = Spawn("Syringe", -12);
+        Host.RunSeconds(2f);
+        EnemyControl control = syringe.GetComponent<EnemyControl>();
+        Vector3 fell = syringe.transform.position;
+        CombatOf(syringe).TakeDamage(null, 1000f);
+        Host.RunSeconds(1f);
+        List<GameObject> small = level.Enemies.FindAll(e => e.GetComponent<EnemyControl>().path == control.path && e != syringe);
+        Assert.Equal(2, small.Count);
+        foreach (GameObject child in small)
+        {
+            EnemyControl ec = child.GetComponent<EnemyControl>();
+            Assert.StartsWith("SmallSyringe", child.name);
+            Assert.True(child.activeInHierarchy);
+            Assert.Equal(1, ec.CurrPointIndex);
+            Assert.True(child.transform.position.x > fell.x);
+            Assert.Equal(CharacterState.Moving, ec.State);
+        }
+        Host.RunSeconds(1f);
+        Assert.True(syringe == null);
+        TestGame.AssertCleanLog();
+    }
+
+    // Heals: after its start-up and chant the Doctor heals injured enemies in its reach over three
+    // seconds (33 a tick, up to full) and leaves unhurt ones; the Nurse raises a neighbour's health
+    // and maximum by 50, and heals no one twice while her Hormone lasts.
+    [Fact]
+    public void DoctorAndNurseHealTheirNeighbours()
+    {
+        LevelManager level = RulesLevel();
+        GameObject doctor = Spawn("Doctor", -12);
+        Combat hurt = CombatOf(Spawn("Humanlike", -12.5f));
+        Combat far = CombatOf(Spawn("Humanlike", -4f));
+        GameObject nurse = Spawn("Nurse", -12, -13);
+        Combat patient = CombatOf(Spawn("Humanlike", -12.5f, -13));
+        Host.RunFrames(2);
+        hurt.TakeDamage(null, hurt.OrigiHealth - 1);
+        far.TakeDamage(null, 10);
+        float max = patient.OrigiHealth;
+        Assert.True(Host.RunUntil(() => doctor.GetComponent<EnemyControl>().State == CharacterState.Skill, 4f));
+        Assert.True(Host.RunUntil(() => hurt.Health > 1, 2f));
+        Assert.Equal(34f, hurt.Health);
+        Host.RunSeconds(3f);
+        Assert.Equal(Mathf.Min(hurt.OrigiHealth, 1 + 33 * 4), hurt.Health);
+        Assert.Equal(far.OrigiHealth - 10, far.Health);
+        Assert.NotNull(hurt.transform.Find("OtherEffect/Hot"));
+
+        Assert.Equal(max + 50, patient.OrigiHealth);
+        Assert.Equal(max + 50, patient.Health);
+        Assert.True(patient.HaveSomeDebuff("Hormone", "DotDebuffInfo"));
+        Host.RunSeconds(6f);
+        Assert.Equal(max + 50, patient.OrigiHealth);
+        TestGame.AssertCleanLog();
+    }
+
+    // Debuff over an area: the LadySinger's song, at her chant's end, hastens the enemies in her
+    // reach (speed doubled for three seconds) and none beyond it; she keeps it from herself while
+    // others are near.
+    [Fact]
+    public void SingerHastensEnemiesWithinReach()
+    {
+        LevelManager level = RulesLevel();
+        GameObject singer = Spawn("LadySinger", -12);
+        GameObject near = Spawn("Humanlike", -12.5f);
+        GameObject far = Spawn("Humanlike", -7f);
+        float speed = near.GetComponent<UnityEngine.AI.NavMeshAgent>().speed;
+        Assert.True(Host.RunUntil(() => CombatOf(near).HaveSomeDebuff("Sing", "SlowlyDebuffInfo"), 6f));
+        Host.RunFrames(2);
+        Assert.Equal(2 * speed, near.GetComponent<UnityEngine.AI.NavMeshAgent>().speed);
+        Assert.False(CombatOf(far).HaveSomeDebuff("Sing", "SlowlyDebuffInfo"));
+        Assert.Equal(speed, far.GetComponent<UnityEngine.AI.NavMeshAgent>().speed);
+        Assert.False(CombatOf(singer).HaveSomeDebuff("Sing", "SlowlyDebuffInfo"));
+        Assert.NotNull(near.transform.Find("OtherEffect/effect_Ladysinger_accelerate"));
+        Host.RunSeconds(3.5f);
+        Assert.False(CombatOf(near).HaveSomeDebuff("Sing", "SlowlyDebuffInfo"));
+        Assert.Equal(speed, near.GetComponent<UnityEngine.AI.NavMeshAgent>().speed);
+        TestGame.AssertCleanLog();
+    }
+
+    // Second chances: a killed Mummy falls, out of reach of attacks, and rises with full health
+    // once; its second death is its end. The Gentle rages once at 40 % of its health: double
+    // speed and attack.
+    [Fact]
+    public void MummyRisesOnceAndGentleRagesOnce()
+    {
+        LevelManager level = RulesLevel();
+        GameObject mummy = Spawn("Mummy", -12);
+        GameObject gentle = Spawn("Gentle", -12, -13);
+        Host.RunSeconds(1f);
+        Combat mummyCombat = CombatOf(mummy);
+        mummyCombat.TakeDamage(null, 1000f);
+        Assert.Equal(CharacterState.Skill, mummy.GetComponent<EnemyControl>().State);
+        Assert.False(mummyCombat.CanBeAttacked);
+        Assert.False(mummy.GetComponent<Collider>().enabled);
+        Assert.True(Host.RunUntil(() => mummyCombat.CanBeAttacked, 3f));
+        Assert.Equal(mummyCombat.OrigiHealth, mummyCombat.Health);
+        Assert.Equal(CharacterState.Moving, mummy.GetComponent<EnemyControl>().State);
+        mummyCombat.TakeDamage(null, 1000f);
+        Assert.Equal(CharacterState.Dead, mummy.GetComponent<EnemyControl>().State);
+        Host.RunSeconds(1.5f);
+        Assert.True(mummy == null);
+        Assert.DoesNotContain(mummy, level.Enemies);
+
+        Combat gentleCombat = CombatOf(gentle);
+        float attack = gentleCombat.AttackMax;
+        gentleCombat.TakeDamage(null, gentleCombat.OrigiHealth / 2);
+        Host.RunFrames(2);
+        Assert.Equal(1f, gentleCombat.moveSpeed);
+        gentleCombat.TakeDamage(null, gentleCombat.OrigiHealth / 5);
+        Host.RunFrames(2);
+        Assert.Equal(2f, gentleCombat.moveSpeed);
+        Assert.Equal(2 * attack, gentleCombat.AttackMax);
+        gentleCombat.TakeDamage(null, gentleCombat.OrigiHealth / 5);
+        Host.RunFrames(2);
+        Assert.Equal(2f, gentleCombat.moveSpeed);
+        TestGame.AssertCleanLog();
+    }
 }
