@@ -176,14 +176,14 @@ public class Levels2To7Tests
     // The enemy rules below run in Level3 (started as the map does, with two towers that keep its
     // own waves from escaping); the enemies under test walk a road of their own at the map's near
     // edge, out of the hero's and the towers' reach, as a summoner's children join a level.
-    static LevelManager RulesLevel()
+    static LevelManager RulesLevel(int stage = 3)
     {
         Host.Reset();
         TestGame.NewPlayer();
         Host.LoadScene("Main");
         Assert.True(Host.RunUntil(() => GameObject.Find("Homepage/PressKey/StartButton") != null, 10f));
         XmlOperation.AutoEquiItem(new List<ItemName> { ItemName.Highshot, ItemName.SuperLaserGun });
-        Host.LoadScene("Level3");
+        Host.LoadScene("Level" + stage);
         Assert.True(Host.RunUntil(() => LevelManager.instance != null && LevelManager.instance.IsRunning, 10f));
         Build("Highshot", 0);
         Build("Highshot", 1);
@@ -319,6 +319,95 @@ public class Levels2To7Tests
         gentleCombat.TakeDamage(null, gentleCombat.OrigiHealth / 5);
         Host.RunFrames(2);
         Assert.Equal(2f, gentleCombat.moveSpeed);
+        TestGame.AssertCleanLog();
+    }
+
+    // The Thief runs past the hero without fighting (the hero shoots at it, it never strikes
+    // back); its defeat meets Level4's thief goal (mission 2, "1 / 1") and its achievement.
+    [Fact]
+    public void ThiefRunsWithoutFightingAndItsDefeatCounts()
+    {
+        LevelManager level = RulesLevel(4);
+        Combat hero = CombatOf(GameObject.Find("SAM"));
+        GameObject thief = Spawn("Thief", -8, -3.5f);
+        Assert.True(Host.RunUntil(() => thief.transform.position.x > 3f, 5f));
+        Assert.True(CombatOf(thief).Health < CombatOf(thief).OrigiHealth);
+        Assert.Equal(CharacterState.Moving, thief.GetComponent<EnemyControl>().State);
+        Assert.Equal(hero.OrigiHealth, hero.Health);
+        CombatOf(thief).TakeDamage(null, 1000f);
+        Host.RunFrames(2);
+        Assert.Equal("1 / 1", GameObject.Find("Canvas/ChildTransform/RightTop/MissionTips/Value2").GetComponent<UnityEngine.UI.Text>().text);
+        Assert.Equal("1", TestGame.Saved("MonitorData.xml").Element("AchievementData").Attribute("ThiefStage4").Value);
+        TestGame.AssertCleanLog();
+    }
+
+    // Level4's road (LevelManager and ShowMode on its level number): while the warehouse stands the
+    // enemies take the roads past it (EnemyLine 7 and 8); three taps on it, from beside it, bring it
+    // down across them (PathIsBlock), and the next enemies go round (EnemyLine 0 and 1).
+    [Fact]
+    public void FallenWarehouseTurnsLevel4sEnemiesAround()
+    {
+        LevelManager level = RulesLevel(4);
+        List<Vector3List> lines = level.CurrSceneData.EnemyLine;
+        Assert.True(Host.RunUntil(() => level.Enemies.Count > 0, 10f));
+        Assert.Same(lines[7].PointArray, level.Enemies[0].GetComponent<EnemyControl>().path);
+        Host.TapWorld(new Vector3(0, 0, 8.4f));
+        const string Icon = "Canvas/ChildTransform/MissionTipsIcon(Clone)/Button";
+        Assert.True(Host.RunUntil(() => GameObject.Find(Icon) != null, 5f));
+        for (int i = 0; i < 3; i++)
+        {
+            Host.TapUI(Icon);
+            Host.RunSeconds(2f);
+        }
+        Assert.True(ShowMode.instance.PathIsBlock);
+        Assert.NotNull(GameObject.Find("Abandoned/Warehouse/Abandoned_House03"));
+        Assert.Null(GameObject.Find("Abandoned/Warehouse/Abandoned_House02"));
+        Assert.True(RunTalking(() => level.CurrRoundNumber == 2 && level.Enemies.Exists(e => e.transform.position.x < -9f), 60f));
+        GameObject next = level.Enemies.Find(e => e.transform.position.x < -9f);
+        Assert.Same(lines[0].PointArray, next.GetComponent<EnemyControl>().path);
+        TestGame.AssertCleanLog();
+    }
+
+    // A returning player finds what was found before as it was left (ShowMode.InitLevel2..6 on
+    // the saved easter eggs and chests): the park drained with its four more bases, the old car
+    // no longer to be tapped, the coffin open and the bonfire out with Qian gone, the mountain
+    // door open and the monkey on the run with its pack.
+    [Fact]
+    public void ReturningPlayerFindsLevelObjectsAsLeft()
+    {
+        Host.Reset();
+        TestGame.NewPlayer();
+        Host.LoadScene("Main");
+        Assert.True(Host.RunUntil(() => GameObject.Find("Homepage/PressKey/StartButton") != null, 10f));
+        foreach (EasterEggName egg in new[] { EasterEggName.Valve, EasterEggName.Stone, EasterEggName.PastMotorcar, EasterEggName.Coffin,
+            EasterEggName.SomeBodyA, EasterEggName.Fire, EasterEggName.Tombstone, EasterEggName.Peak, EasterEggName.Monkey, EasterEggName.OwlGuide })
+            XmlOperation.SaveEasterEggDataXML(egg, 1);
+        foreach (AchievementName chest in new[] { AchievementName.ChestStage2, AchievementName.ChestStage3, AchievementName.ChestStage6 })
+            XmlOperation.SaveAchievementDataXML(chest, 1);
+        System.Func<int, bool> enter = n =>
+        {
+            Host.LoadScene("Level" + n);
+            return Host.RunUntil(() => LevelManager.instance != null && LevelManager.instance.IsRunning, 10f);
+        };
+        Assert.True(enter(2));
+        Assert.Null(GameObject.Find("TreasureBox"));
+        Assert.Null(GameObject.Find("SceneObj/Curtain03"));
+        Assert.True(enter(3));
+        Assert.NotNull(GameObject.Find("SouthPark/ValveBroken"));
+        Assert.Null(GameObject.Find("SouthPark/SouthPark_Water02"));
+        Assert.NotNull(GameObject.Find("TowerBase/PlaneD"));
+        Assert.Null(GameObject.Find("SceneObj/Stone"));
+        Assert.True(enter(4));
+        Assert.Null(GameObject.Find("SceneObj/PastMotorcar").GetComponent<InteractionObj>());
+        Assert.True(enter(5));
+        Assert.Equal(-1f, GameObject.Find("Cemetery/Cemetery__Coffin").transform.localPosition.y);
+        Assert.Null(GameObject.Find("Cemetery/Cemetery__Statue/GTD_Statue1").GetComponent<InteractionObj>());
+        Assert.Null(GameObject.Find("SceneObj/Bonfire"));
+        Assert.Null(GameObject.Find("QIAN"));
+        Assert.True(enter(6));
+        Assert.Null(GameObject.Find("SceneObj/MountainDoor"));
+        Assert.NotNull(GameObject.Find("SceneObj/Monkey/Pack0"));
+        Assert.True(GameObject.Find("SceneObj/Monkey").GetComponent<Monkey>().running);
         TestGame.AssertCleanLog();
     }
 }
