@@ -112,6 +112,8 @@ public class Levels2To7Tests
         Assert.True(Host.RunUntil(() => timer.text == "0:00", 45f));
         float left = hero.Health;
         Assert.True(left > hero.OrigiHealth / 2);
+        Host.RunSeconds(1.1f);
+        Assert.True(hero.Health <= left - hero.OrigiHealth / 4);
         Assert.True(Host.RunUntil(() => GameObject.Find("Canvas/ChildTransform/Defeat(Clone)") != null, 10f));
         Assert.Equal(0f, hero.Health);
         Assert.Equal("Headlibrarian", level.Enemies[0].name);
@@ -408,6 +410,38 @@ public class Levels2To7Tests
         Assert.Null(GameObject.Find("SceneObj/MountainDoor"));
         Assert.NotNull(GameObject.Find("SceneObj/Monkey/Pack0"));
         Assert.True(GameObject.Find("SceneObj/Monkey").GetComponent<Monkey>().running);
+        TestGame.AssertCleanLog();
+    }
+
+    // Level2's first clear (Promotion's first gift, keyed on its level number): after the award
+    // card the Victory offers the gift pack at the store's price; on the stand-in the purchase is
+    // refused and grants nothing; cancel brings the Victory back, whose continue leads to the map.
+    [Fact]
+    public void Level2FirstClearOffersGiftPack()
+    {
+        LevelManager level = EnterLevel(2);
+        Host.RunSeconds(3f);
+        TapThroughTalk();
+        Build("Highshot", 0);
+        Build("Highshot", 1);
+        const string Victory = "Canvas/ChildTransform/Victory(Clone)/";
+        Assert.True(RunTalking(() => GameObject.Find(Victory + "UnlockPanel(Clone)") != null, 120f));
+        Host.RunSeconds(1f);
+        Host.TapUI(Victory + "Mask");
+        const string Gift = "Canvas/ChildTransform/PurchasePanel(Clone)/Window/";
+        Assert.True(Host.RunUntil(() => GameObject.Find(Gift) != null, 3f));
+        Assert.Null(GameObject.Find(Victory + "Window"));
+        Assert.EndsWith("1.99", GameObject.Find(Gift + "GreenButton/Text").GetComponent<UnityEngine.UI.Text>().text);
+        string gold = TestGame.Saved("SaveData.xml").Element("HeroInfomation").Attribute("Gold").Value;
+        Host.TapUI(Gift + "GreenButton");
+        Host.RunSeconds(2f);
+        Assert.NotNull(GameObject.Find(Gift + "GreenButton"));
+        Assert.Equal(gold, TestGame.Saved("SaveData.xml").Element("HeroInfomation").Attribute("Gold").Value);
+        Host.TapUI(Gift + "RedButton");
+        Host.RunSeconds(0.5f);
+        Assert.Null(GameObject.Find(Gift));
+        Host.TapUI(Victory + "Window/ContinueButton");
+        TestGame.RunUntilScene("WorldMap", 5f);
         TestGame.AssertCleanLog();
     }
 }
