@@ -121,7 +121,8 @@ public class Levels2To7Tests
     }
 
     // J23 escort (Level7): Qian walks each round's road to her work and operates there; the enemies
-    // go for her, not for the hero; when she falls, the level is lost though the hero stands.
+    // go for her, not for the hero; left alone in round 2 (the hero walks off), she falls, and the
+    // level is lost though the hero stands.
     [Fact]
     public void EscortLostWhenQianDies()
     {
@@ -136,6 +137,7 @@ public class Levels2To7Tests
         Assert.True(RunTalking(() => GameObject.Find("FightQIAN/OperationLoop") != null, 20f));
         Assert.True(Vector3.Distance(new Vector3(-3, 0, 0), qian.transform.position) <= 0.25f);
         Assert.True(RunTalking(() => level.CurrRoundNumber == 2 && level.Enemies.Count > 0, 60f));
+        Host.TapWorld(new Vector3(-9, 0, -5));
         GameObject enemy = level.Enemies[0];
         Assert.True(Host.RunUntil(() => qianCombat.Health < qianCombat.OrigiHealth, 20f));
         Assert.Same(qian, enemy.GetComponent<Combat>().TargetObject);
