@@ -83,4 +83,38 @@ public class TowerTests
         Assert.True(Host.RunUntil(() => System.Array.TrueForAll(towers, t => attackers.Exists(a => a.StartsWith(t))), 12f), string.Join(",", attackers));
         TestGame.AssertCleanLog();
     }
+
+    // J14/J15 for every trap of the lab: built on the road ahead of the enemy, each sets on it as
+    // its control script does: caltrops, the corpse flower's bite, the teddy's blast and the fire
+    // hurt it, the perfume dazes it, the jack scares it back, the portal sends it to the path's
+    // start, and it stops to beat the scarecrow.
+    [Theory]
+    [InlineData("Caltrops")]
+    [InlineData("CorpseFlower")]
+    [InlineData("Teddy")]
+    [InlineData("FireHot")]
+    [InlineData("Perfume")]
+    [InlineData("Jack")]
+    [InlineData("Portal")]
+    [InlineData("ScarecrowI")]
+    public void EveryTrapBuildsAndActsOnAnEnemy(string trapName)
+    {
+        LevelManager level = EnterLevel1((ItemName)System.Enum.Parse(typeof(ItemName), trapName));
+        var attackers = new List<string>();
+        Combat enemy = SturdyEnemy(level, attackers);
+        EnemyControl control = enemy.GetComponent<EnemyControl>();
+        Combat trap = BuildTrap(trapName, -4f).GetComponent<Combat>();
+        bool passed = false;
+        System.Func<bool> acted;
+        switch (trapName)
+        {
+            case "Perfume": acted = () => enemy.CurrDazedTime > 0; break;
+            case "Jack": acted = () => control.State == CharacterState.RunAway; break;
+            case "Portal": acted = () => (passed |= enemy.transform.position.x > -6f) && enemy.transform.position.x == -10f; break;
+            case "ScarecrowI": acted = () => trap.Health < 300; break;
+            default: acted = () => attackers.Contains(trapName); break;
+        }
+        Assert.True(Host.RunUntil(acted, 10f), string.Join(",", attackers));
+        TestGame.AssertCleanLog();
+    }
 }
