@@ -25,6 +25,16 @@ public class TowerTests
         return level;
     }
 
+    const string Seletion = "Canvas/ChildTransform/TowerSeletion/";
+
+    // A tap on the built base, then TowerSeletion's upgrade, done after 3 s.
+    static void Upgrade(Transform towerBase)
+    {
+        Host.TapWorld(towerBase.position);
+        Host.TapUI(Seletion + "LvUpBtn");
+        Host.RunSeconds(3.5f);
+    }
+
     static Transform TowerBase(int i) { return GameObject.Find("TowerBase/TowerBase" + i).transform; }
 
     // The icon, then a short drag onto the spot, as LevelTests.Build does: a tower on a free base,
@@ -116,5 +126,86 @@ public class TowerTests
         }
         Assert.True(Host.RunUntil(acted, 10f), string.Join(",", attackers));
         TestGame.AssertCleanLog();
+    }
+
+    // The FreezeLaser's slow (its level's effect: 0.4 once upgraded to level 2, whose idle effect
+    // it then shows) and the VirusShooter's poison (3 s of ticks of twice its effect, stacking up
+    // to 3 on a tower's hits) hold while the towers hit the enemy; once it is out of their reach
+    // they run out (the slow 3 s after the last hit), the enemy's speed comes back and their marks
+    // under OtherEffect are hidden.
+    [Fact]
+    public void SlowAndPoisonHoldWhileHitThenRunOut()
+    {
+        LevelManager level = EnterLevel1(ItemName.FreezeLaser, ItemName.VirusShooter);
+        GameObject freeze = BuildTower("FreezeLaser", TowerBase(0));
+        Upgrade(TowerBase(0));
+        Assert.True(freeze.transform.Find("Dummy001/Dummy002/bingdongleishepao2_1 (1)").gameObject.activeSelf);
+        GameObject virus = BuildTower("VirusShooter", TowerBase(2));
+        var poison = new List<float>();   // its ticks (its bullet's hits deal 12)
+        Combat enemy = SturdyEnemy(level, new List<string>());
+        enemy.AddAfterTakeDamageCallBack((sender, attacker, damage) => { if (attacker == virus && damage != 12) poison.Add(damage); });
+        UnityEngine.AI.NavMeshAgent agent = enemy.GetComponent<UnityEngine.AI.NavMeshAgent>();
+        Transform marks = enemy.transform.Find("OtherEffect");
+
+        Assert.True(Host.RunUntil(() => agent.speed == 2.5f * 0.6f, 5f));
+        Assert.True(marks.Find("Slowly").gameObject.activeSelf);
+        Assert.True(Host.RunUntil(() => poison.Count > 0, 5f));
+        Assert.True(marks.Find("Du1").gameObject.activeSelf);
+        Assert.True(Host.RunUntil(() => enemy.transform.position.x > 2f, 10f));
+        Assert.Equal(6, poison[0]);
+        Assert.Equal(18, poison[poison.Count - 1]);
+        Assert.DoesNotContain(poison, d => d > 18);
+        Assert.Equal(2.5f * 0.6f, agent.speed);
+
+        Assert.True(Host.RunUntil(() => agent.speed == 2.5f, 3.5f));
+        Assert.False(marks.Find("Slowly").gameObject.activeSelf);
+        Assert.False(marks.Find("Du1").gameObject.activeSelf);
+        Assert.False(enemy.HaveSomeDebuff("Toxic" + virus.GetInstanceID(), "DotDebuffInfo"));
+        int ticks = poison.Count;
+        Host.RunSeconds(2f);
+        Assert.Equal(ticks, poison.Count);
+        TestGame.AssertCleanLog();
+    }
+
+    // Area towers: the three enemies of round 1 held by a (sturdy) scarecrow stand together; one ShockNova
+    // blast hits them all at once, and the SuperLaserGun's chain hits one with its attack and jumps
+    // on to the others, each link with less by the falloff of its level: a fifth at level 1, after
+    // an upgrade (attack 22) 15 %.
+    [Fact]
+    public void AreaTowersHitEveryEnemyInReach()
+    {
+        LevelManager level = EnterLevel1(ItemName.ScarecrowI, ItemName.ShockNovaMachine, ItemName.SuperLaserGun);
+        BuildTrap("ScarecrowI", -2f).GetComponent<Combat>().SetHealth(3000, 3000);
+        Assert.True(Host.RunUntil(() => level.Enemies.Count == 3 && level.Enemies.TrueForAll(e => e.transform.position.x > -4f), 30f));
+        var hits = new List<KeyValuePair<GameObject, float>>();
+        string tower = "ShockNovaMachine";
+        foreach (GameObject enemy in level.Enemies)
+        {
+            enemy.GetComponent<Combat>().SetHealth(5000, 5000);
+            enemy.GetComponent<Combat>().AddAfterTakeDamageCallBack((sender, attacker, damage) =>
+            {
+                if (attacker.name == tower) hits.Add(new KeyValuePair<GameObject, float>(sender, damage));
+            });
+        }
+        BuildTower(tower, TowerBase(0));
+        AssertOneVolley(hits, 18, 18, 18);
+
+        tower = "SuperLaserGun";
+        BuildTower(tower, TowerBase(2));
+        AssertOneVolley(hits, 15, 15 * 0.8f, 15 * 0.6f);
+        Upgrade(TowerBase(2));
+        AssertOneVolley(hits, 22, 22 * 0.85f, 22 * 0.7f);
+        TestGame.AssertCleanLog();
+    }
+
+    // The tower's next hits land in one frame, one on each enemy, with these damages.
+    static void AssertOneVolley(List<KeyValuePair<GameObject, float>> hits, params float[] damages)
+    {
+        hits.Clear();
+        Assert.True(Host.RunUntil(() => hits.Count > 0, 3f));
+        Assert.Equal(damages.Length, hits.Count);
+        Assert.Equal(damages.Length, new HashSet<GameObject>(hits.ConvertAll(h => h.Key)).Count);
+        for (int i = 0; i < damages.Length; i++)
+            Assert.Equal(damages[i], hits[i].Value, 3);
     }
 }
