@@ -5,6 +5,7 @@ using Xunit;
 public class TowerTests
 {
     const string Icons = "Canvas/ChildTransform/LeftBottom/ItemParent/";
+    const string Seletion = "Canvas/ChildTransform/TowerSeletion/";
 
     // A returning player with these items equipped in the lab starts Level1 (the scene's name gives
     // the level); the test gives the level energy and charge enough for every build.
@@ -24,8 +25,6 @@ public class TowerTests
             level.ChargeValue(item, 1000);
         return level;
     }
-
-    const string Seletion = "Canvas/ChildTransform/TowerSeletion/";
 
     // A tap on the built base, then TowerSeletion's upgrade, done after 3 s.
     static void Upgrade(Transform towerBase)
@@ -59,20 +58,15 @@ public class TowerTests
         return trap;
     }
 
-    static Combat FirstEnemy(LevelManager level)
-    {
-        Assert.True(Host.RunUntil(() => level.Enemies != null && level.Enemies.Count > 0, 10f));
-        return level.Enemies[0].GetComponent<Combat>();
-    }
-
     // The first enemy of round 1, made sturdy so that every build gets to act on it; the names of
-    // what damaged it are recorded.
-    static Combat SturdyEnemy(LevelManager level, List<string> attackers)
+    // what damaged it are recorded if asked.
+    static Combat SturdyEnemy(LevelManager level, List<string> attackers = null)
     {
         Assert.True(Host.RunUntil(() => level.Enemies != null && level.Enemies.Count > 0, 10f));
         Combat enemy = level.Enemies[0].GetComponent<Combat>();
         enemy.SetHealth(5000, 5000);
-        enemy.AddAfterTakeDamageCallBack((sender, attacker, damage) => attackers.Add(attacker.name));
+        if (attackers != null)
+            enemy.AddAfterTakeDamageCallBack((sender, attacker, damage) => attackers.Add(attacker.name));
         return enemy;
     }
 
@@ -142,7 +136,7 @@ public class TowerTests
         Assert.True(freeze.transform.Find("Dummy001/Dummy002/bingdongleishepao2_1 (1)").gameObject.activeSelf);
         GameObject virus = BuildTower("VirusShooter", TowerBase(2));
         var poison = new List<float>();   // its ticks (its bullet's hits deal 12)
-        Combat enemy = SturdyEnemy(level, new List<string>());
+        Combat enemy = SturdyEnemy(level);
         enemy.AddAfterTakeDamageCallBack((sender, attacker, damage) => { if (attacker == virus && damage != 12) poison.Add(damage); });
         UnityEngine.AI.NavMeshAgent agent = enemy.GetComponent<UnityEngine.AI.NavMeshAgent>();
         Transform marks = enemy.transform.Find("OtherEffect");
@@ -167,10 +161,10 @@ public class TowerTests
         TestGame.AssertCleanLog();
     }
 
-    // Area towers: the three enemies of round 1 held by a (sturdy) scarecrow stand together; one ShockNova
-    // blast hits them all at once, and the SuperLaserGun's chain hits one with its attack and jumps
-    // on to the others, each link with less by the falloff of its level: a fifth at level 1, after
-    // an upgrade (attack 22) 15 %.
+    // Area towers: the three enemies of round 1, held by a (sturdy) scarecrow, stand together; one
+    // ShockNova blast hits them all at once, and the SuperLaserGun's chain hits one with its attack
+    // and jumps on to the others, each link with less by the falloff of its level: a fifth at
+    // level 1, after an upgrade (attack 22) 15 %.
     [Fact]
     public void AreaTowersHitEveryEnemyInReach()
     {
@@ -207,5 +201,87 @@ public class TowerTests
         Assert.Equal(damages.Length, new HashSet<GameObject>(hits.ConvertAll(h => h.Key)).Count);
         for (int i = 0; i < damages.Length; i++)
             Assert.Equal(damages[i], hits[i].Value, 3);
+    }
+
+    // A trap's trigger: caltrops ride the first enemy that steps on them, slowing it by half and
+    // hurting it (5 at once, then each second) for their 3 s, and are gone; the next enemy walks
+    // over the spot unhurt.
+    [Fact]
+    public void CaltropsRideTheFirstEnemyForTheirTimeThenAreGone()
+    {
+        LevelManager level = EnterLevel1(ItemName.Caltrops);
+        GameObject caltrops = BuildTrap("Caltrops", -7f);
+        var hurt = new List<float>();
+        Combat first = SturdyEnemy(level);
+        first.AddAfterTakeDamageCallBack((sender, attacker, damage) => hurt.Add(damage));
+        Assert.True(Host.RunUntil(() => hurt.Count == 1, 5f));
+        float start = Time.time;
+        Assert.Same(first.transform, caltrops.transform.parent);
+        Host.RunFrames(1);
+        Assert.Equal(2.5f * 0.5f, first.GetComponent<UnityEngine.AI.NavMeshAgent>().speed);
+
+        Assert.True(Host.RunUntil(() => caltrops == null, 4f));
+        Assert.Equal(3f, Time.time - start, 1);
+        Assert.Equal(new float[] { 5, 5, 5, 5 }, hurt);
+        Host.RunFrames(1);
+        Assert.Equal(2.5f, first.GetComponent<UnityEngine.AI.NavMeshAgent>().speed);
+
+        Assert.True(Host.RunUntil(() => level.Enemies.Count > 1, 10f));
+        Combat second = level.Enemies[1].GetComponent<Combat>();
+        Assert.True(Host.RunUntil(() => second.transform.position.x > -5f, 5f));
+        Assert.Equal(second.OrigiHealth, second.Health);
+        TestGame.AssertCleanLog();
+    }
+
+    // The corpse flower eats an enemy whose health is within its bite (60) whole, then recharges
+    // for its 8 s; a sturdier enemy that comes meanwhile (and stops to beat it) is bitten only when
+    // the recharge is over, and lives on.
+    [Fact]
+    public void CorpseFlowerEatsWhatItCanThenBitesAfterItsRecharge()
+    {
+        LevelManager level = EnterLevel1(ItemName.CorpseFlower);
+        GameObject flower = BuildTrap("CorpseFlower", 3f);
+        Assert.True(Host.RunUntil(() => level.Enemies.Count > 0, 10f));
+        Combat first = level.Enemies[0].GetComponent<Combat>();
+        GameObject eater = null;
+        float eaten = 0, bitten = 0;
+        first.AddDeadCallBack((sender, attacker) => { eater = attacker; eaten = Time.time; });
+        Assert.True(Host.RunUntil(() => eater != null, 10f));
+        Assert.Same(flower, eater);
+
+        Assert.True(Host.RunUntil(() => level.Enemies.Count > 1, 10f));
+        Combat second = level.Enemies[1].GetComponent<Combat>();
+        second.SetHealth(5000, 5000);
+        second.AddAfterTakeDamageCallBack((sender, attacker, damage) => { if (attacker == flower) bitten = Time.time; });
+        Assert.True(Host.RunUntil(() => bitten > 0, 10f));
+        Assert.True(bitten - eaten >= 8f, (bitten - eaten).ToString());
+        Assert.Equal(5000 - 60, second.Health);
+        TestGame.AssertCleanLog();
+    }
+
+    // The energy machine (BuildManager caches it for every level; a level holds one as a built
+    // object) pays 10 energy at once and every 5 s while it runs; short-circuited it pays nothing
+    // until its broken time is over, then pays at once again.
+    [Fact]
+    public void EnergyMachinePaysWhileItRuns()
+    {
+        LevelManager level = EnterLevel1();
+        GameObject machine = Object.Instantiate(level.GetPrefabInDict("EnergyMachineI"), TowerBase(3), false);
+        var paid = new List<float>();
+        int energy = level.EnergyValue;
+        System.Func<int, bool> paidTimes = n =>
+        {
+            if (level.EnergyValue != energy) paid.Add(Time.time);
+            energy = level.EnergyValue;
+            return paid.Count == n;
+        };
+        Assert.True(Host.RunUntil(() => paidTimes(1), 1f));
+        machine.GetComponent<EnergyMachineControl>().ShortCircuitBuild(7f);
+        Assert.True(Host.RunUntil(() => paidTimes(2), 8f));
+        Assert.True(Host.RunUntil(() => paidTimes(3), 6f));
+        Assert.Equal(2000 + 30, energy);
+        Assert.Equal(7f, paid[1] - paid[0], 1);
+        Assert.Equal(5f, paid[2] - paid[1], 2);
+        TestGame.AssertCleanLog();
     }
 }
