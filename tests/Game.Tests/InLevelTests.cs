@@ -63,4 +63,35 @@ public class InLevelTests
         Assert.True(Host.RunUntil(() => !mask.enabled, 13f));
         TestGame.AssertCleanLog();
     }
+
+    static string Saved(string item)
+    {
+        return TestGame.Saved("SaveData.xml").Element("Shop").Attribute(item).Value;
+    }
+
+    // J17: the frost bottle (one in the save) freezes the ghost on the road for its 5 s; its use is
+    // saved (none left) and the slot shows the pay prompt "+"; the next tap uses nothing but asks
+    // the store for the item pack (the game pauses while it connects).
+    [Fact]
+    public void FrostBottleFreezesGhostsAndItsUseIsSaved()
+    {
+        EnterLevel1(() => XmlOperation.SaveShopItemValue(ShopItemType.TheFrostFalls, 1));
+        const string Bottle = HUD + "ShopItemParent/TheFrostFalls";
+        Text count = GameObject.Find(Bottle + "/Count").GetComponent<Text>();
+        Assert.Equal("1", count.text);
+        GameObject enemy = FirstEnemy();
+        Host.TapUI(Bottle);
+        Host.RunSeconds(0.5f);
+        Vector3 frozen = enemy.transform.position;
+        Host.RunSeconds(2f);
+        Assert.Equal(frozen, enemy.transform.position);
+        Assert.Equal("0", Saved("TheFrostFalls"));
+        Assert.Equal("+", count.text);
+
+        Host.TapUI(Bottle);
+        Assert.NotNull(GameObject.Find(HUD + "PayTips/ConnectTips"));
+        Assert.Equal(0f, Time.timeScale);
+        Assert.Equal("0", Saved("TheFrostFalls"));
+        TestGame.AssertCleanLog();
+    }
 }
