@@ -94,4 +94,29 @@ public class InLevelTests
         Assert.Equal("0", Saved("TheFrostFalls"));
         TestGame.AssertCleanLog();
     }
+
+    // J26 in a level: with no green bean left its slot opens the item pack's pay panel once the
+    // store has told the price; paying goes to the store, which answers unpaid: the failure is
+    // shown, no item is granted (slots and save stay empty), and the panel offers the pack again.
+    [Fact]
+    public void UnpaidItemPackGrantsNothing()
+    {
+        EnterLevel1();
+        Host.TapUI(HUD + "ShopItemParent/GreenBean");
+        const string Pay = HUD + "PayPanel(Clone)/Window/";
+        Assert.True(Host.RunUntil(() => GameObject.Find(Pay + "PayWindow") != null, 3f));
+        Assert.Contains(Host.AndroidCalls, c => c.StartsWith("GetIabInfo"));
+        Host.TapUI(Pay + "PayWindow/PayButton");
+        Assert.True(Host.RunUntil(() => GameObject.Find(Pay + "FailedTips") != null, 2f));
+        Assert.Contains(Host.AndroidCalls, c => c.StartsWith("Purchase ") && c.EndsWith(".prop7.99"));
+        foreach (string item in new[] { "GreenBean", "TheFrostFalls", "PowerfulBean" })
+        {
+            Assert.Equal("0", Saved(item));
+            Assert.Equal("+", GameObject.Find(HUD + "ShopItemParent/" + item + "/Count").GetComponent<Text>().text);
+        }
+        Host.TapUI(Pay + "FailedTips");
+        Assert.NotNull(GameObject.Find(Pay + "PayWindow/PayButton"));
+        Assert.Equal(0f, Time.timeScale);
+        TestGame.AssertCleanLog();
+    }
 }
