@@ -95,6 +95,27 @@ public class InLevelTests
         TestGame.AssertCleanLog();
     }
 
+    // J18: the hero walks up to the chest behind the library's back doors; the interaction icon
+    // over it opens the doors and the chest, whose 300 gold are saved at once; the chest is the
+    // level's mission 2 ("1 / 1").
+    [Fact]
+    public void ChestInteractionSavesItsGold()
+    {
+        EnterLevel1();
+        Transform chest = GameObject.Find("Lv1TreasureBox").transform;
+        Host.TapWorld(chest.position + new Vector3(0, 0, 1.2f));
+        const string Icon = HUD + "MissionTipsIcon(Clone)/Button";
+        Assert.True(Host.RunUntil(() => GameObject.Find(Icon) != null, 5f), "no interaction icon");
+        Host.TapUI(Icon);
+        Assert.Null(GameObject.Find(Icon));
+        Assert.True(Host.RunUntil(() => GameObject.Find("Library/Library___Door/Library_007").transform.localRotation.eulerAngles.z > 100, 2f));
+        Assert.True(Host.RunUntil(() => GameObject.Find(HUD + "ShopItemShow(Clone)") != null, 2f));
+        Assert.Equal("300", TestGame.Saved("SaveData.xml").Element("HeroInfomation").Attribute("Gold").Value);
+        Assert.True(chest.Find("effect_box(Clone)").gameObject.activeSelf);
+        Assert.Equal("1 / 1", GameObject.Find(HUD + "RightTop/MissionTips/Value2").GetComponent<Text>().text);
+        TestGame.AssertCleanLog();
+    }
+
     // J26 in a level: with no green bean left its slot opens the item pack's pay panel once the
     // store has told the price; paying goes to the store, which answers unpaid: the failure is
     // shown, no item is granted (slots and save stay empty), and the panel offers the pack again.
