@@ -116,6 +116,27 @@ public class InLevelTests
         TestGame.AssertCleanLog();
     }
 
+    // J19: the mission tips show Level1's three missions unstarted; the hero's first kill reaches
+    // the achievement "Enter the Hero": it is saved in MonitorData.xml at once and the tips window
+    // slides in with its text.
+    [Fact]
+    public void HeroKillReachesAchievementSavedAndShown()
+    {
+        EnterLevel1();
+        const string Missions = HUD + "RightTop/MissionTips/";
+        foreach (var mission in new[] { "Value1:0 / 1", "Value2:0 / 1", "Value3:0 / 3" })
+            Assert.Equal(mission.Split(':')[1], GameObject.Find(Missions + mission.Split(':')[0]).GetComponent<Text>().text);
+
+        GameObject enemy = FirstEnemy();
+        Host.TapWorld(enemy.transform.position + new Vector3(0, 1, 0));
+        Assert.True(Host.RunUntil(() => enemy == null, 10f));
+        Assert.Equal("1", TestGame.Saved("MonitorData.xml").Element("AchievementData").Attribute("TheHeroAppear").Value);
+        Transform tips = GameObject.Find(HUD + "AchievementTips/TipsWindow").transform;
+        Assert.Equal("Defeat an enemy with Sam himself.", tips.Find("Bg/Text").GetComponent<Text>().text);
+        Assert.True(Host.RunUntil(() => tips.localPosition.x > 0, 1f));
+        TestGame.AssertCleanLog();
+    }
+
     // J26 in a level: with no green bean left its slot opens the item pack's pay panel once the
     // store has told the price; paying goes to the store, which answers unpaid: the failure is
     // shown, no item is granted (slots and save stay empty), and the panel offers the pack again.
