@@ -186,6 +186,10 @@ public class ServiceTests
         finally
         {
             LTLocalization.ManualSetLanguage(SystemLanguage.English);
+            JsonOperation.ReadAchievementContentJson(true);   // the texts read in Chinese, as the panel's apply reloads them
+            JsonOperation.ReadBuildJson(true);
+            JsonOperation.ReadEnemyDataJson(true);
+            JsonOperation.ReadShopItemJson(true);
         }
     }
 
