@@ -137,6 +137,72 @@ public class InLevelTests
         TestGame.AssertCleanLog();
     }
 
+    const string Victory = HUD + "Victory(Clone)/";
+
+    // The setting panel's cheat (ten taps) wins the level; the victory window's card of the
+    // unlocked tower is tapped away.
+    static void WinByCheat()
+    {
+        Host.TapUI(HUD + "RightTop/PauseButton");
+        for (int i = 0; i < 10; i++)
+            Host.TapUI(HUD + "SettingPanel(Clone)/Window/CheatButton");
+        Assert.True(Host.RunUntil(() => GameObject.Find(Victory + "UnlockPanel(Clone)") != null, 10f));
+        Host.RunSeconds(1f);
+        Host.TapUI(Victory + "Mask");
+        Host.RunSeconds(1f);
+    }
+
+    static int SavedGold()
+    {
+        return int.Parse(TestGame.Saved("SaveData.xml").Element("HeroInfomation").Attribute("Gold").Value);
+    }
+
+    // J27 in a level: the won level's gold (a cheat win: the level's 20 award gold) is doubled by
+    // the video button: the ad stand-in completes the ad, the gold is saved once more and the window
+    // shows twice the amount; the button is gone.
+    [Fact]
+    public void VictoryVideoDoublesTheGold()
+    {
+        EnterLevel1();
+        WinByCheat();
+        Text gold = GameObject.Find(Victory + "Window/Gold").GetComponent<Text>();
+        Assert.Equal("20", gold.text);
+        int saved = SavedGold();
+        Host.TapUI(Victory + "Window/Video/VideoButton");
+        Assert.True(Host.RunUntil(() => gold.text == "40", 5f));
+        Assert.Equal(saved + 20, SavedGold());
+        Assert.Null(GameObject.Find(Victory + "Window/Video"));
+        Assert.Contains("ShowVideoAd", Host.AndroidCalls);
+        TestGame.AssertCleanLog();
+    }
+
+    // J26 in a level, the gift pack: when its time has come (the promotion's flag) the victory
+    // window asks the store for the prices and shows the pack; buying goes to the store, which
+    // answers unpaid: the failure shows, no gold or item is granted; cancel brings the window back.
+    [Fact]
+    public void UnpaidGiftPackAfterVictoryGrantsNothing()
+    {
+        EnterLevel1(() => XmlOperation.SavePromotionData(PromotionData.TimeToOpenGift, 1));
+        WinByCheat();
+        const string Gift = HUD + "PurchasePanel(Clone)/Window/";
+        Assert.True(Host.RunUntil(() => GameObject.Find(Gift + "GreenButton") != null, 2f), "no gift pack");
+        Assert.Null(GameObject.Find(Victory + "Window"));
+        int gold = SavedGold();
+        Host.TapUI(Gift + "GreenButton");
+        Host.RunSeconds(0.5f);
+        Assert.Contains(Host.AndroidCalls, c => c.StartsWith("Purchase ") && c.EndsWith(".gift.199"));
+        Assert.Equal(Color.red, GameObject.Find(Gift + "Loading").GetComponent<Image>().color);
+        Assert.Equal(gold, SavedGold());
+        Assert.Equal("0", Saved("GreenBean"));
+        Assert.Equal("+", GameObject.Find(HUD + "ShopItemParent/GreenBean/Count").GetComponent<Text>().text);
+        Host.RunSeconds(1f);
+        Host.TapUI(Gift + "RedButton");
+        Host.RunSeconds(0.5f);
+        Assert.Null(GameObject.Find(HUD + "PurchasePanel(Clone)"));
+        Assert.NotNull(GameObject.Find(Victory + "Window/ContinueButton"));
+        TestGame.AssertCleanLog();
+    }
+
     // J26 in a level: with no green bean left its slot opens the item pack's pay panel once the
     // store has told the price; paying goes to the store, which answers unpaid: the failure is
     // shown, no item is granted (slots and save stay empty), and the panel offers the pack again.
