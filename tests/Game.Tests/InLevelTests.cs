@@ -95,6 +95,33 @@ public class InLevelTests
         TestGame.AssertCleanLog();
     }
 
+    // J16's other half: a ghost's blow (through the game's own Combat call) kills the hero; on a
+    // first death Qian's dialogue tells that he comes back (the game waits for it), then Qian
+    // appears and revives him at full health, in control again.
+    [Fact]
+    public void DeadHeroIsRevivedByQian()
+    {
+        EnterLevel1();
+        GameObject enemy = FirstEnemy();
+        GameObject sam = GameObject.Find("SAM");
+        PlayerControl hero = sam.GetComponent<PlayerControl>();
+        Combat combat = sam.GetComponent<Combat>();
+        combat.TakeDamage(enemy, combat.OrigiHealth);
+        Assert.Equal(CharacterState.Dead, hero.State);
+        Assert.True(Host.RunUntil(() => GameObject.Find("Canvas/TalkWindow(Clone)") != null, 2f));
+        Assert.Equal(0f, Time.timeScale);
+        while (GameObject.Find("Canvas/TalkWindow(Clone)") != null)
+        {
+            Host.TapUI("Canvas/TalkWindow(Clone)");
+            Host.RunSeconds(0.5f);
+        }
+        Assert.True(Host.RunUntil(() => GameObject.Find("QIAN") != null, 3f));
+        Assert.True(Host.RunUntil(() => combat.Health == combat.OrigiHealth, 8f), "not revived");
+        Assert.Equal(CharacterState.Idle, hero.State);
+        Assert.Equal("1", TestGame.Saved("MonitorData.xml").Element("EasterEggData").Attribute("GuidanceResurgence").Value);
+        TestGame.AssertCleanLog();
+    }
+
     // J18: the hero walks up to the chest behind the library's back doors; the interaction icon
     // over it opens the doors and the chest, whose 300 gold are saved at once; the chest is the
     // level's mission 2 ("1 / 1").
