@@ -8,12 +8,15 @@ public class InLevelTests
 {
     const string HUD = "Canvas/ChildTransform/";
 
-    // A returning player (the tutorial's two towers equipped) whose save the test may change
-    // first picks stage 1 on the map and starts it from the battle window.
-    static void EnterLevel1(Action save = null)
+    // A returning player (the tutorial's two towers equipped), new or with the saves of the runs
+    // before, whose save the test may change first, picks stage 1 on the map and starts it from the battle window.
+    static void EnterLevel1(Action save = null, bool newPlayer = true)
     {
         Host.Reset();
-        TestGame.NewPlayer();
+        if (newPlayer)
+            TestGame.NewPlayer();
+        else
+            TestGame.NewRun();
         Host.LoadScene("Main");
         Assert.True(Host.RunUntil(() => GameObject.Find("Homepage/PressKey/StartButton") != null, 10f));
         XmlOperation.AutoEquiItem(new List<ItemName> { ItemName.Highshot, ItemName.SuperLaserGun });
@@ -252,6 +255,88 @@ public class InLevelTests
         Host.TapUI(Pay + "FailedTips");
         Assert.NotNull(GameObject.Find(Pay + "PayWindow/PayButton"));
         Assert.Equal(0f, Time.timeScale);
+        TestGame.AssertCleanLog();
+    }
+
+    // The rules of the other consumables: the frost bottle is refused while no ghost is on the
+    // road and the green bean while the hero's health is full (nothing used); a hurt hero is healed
+    // by the bean's 300; the power bean hides the HUD for its 10 s, in which each tap hits every
+    // ghost for 50 and the hero can't be hurt.
+    [Fact]
+    public void ConsumablesRefusedWhenWastedHealAndTapDamage()
+    {
+        EnterLevel1(() =>
+        {
+            foreach (ShopItemType item in new[] { ShopItemType.GreenBean, ShopItemType.TheFrostFalls, ShopItemType.PowerfulBean })
+                XmlOperation.SaveShopItemValue(item, 1);
+        });
+        Assert.Empty(LevelManager.instance.Enemies ?? new List<GameObject>());
+        Host.TapUI(HUD + "ShopItemParent/TheFrostFalls");
+        Host.TapUI(HUD + "ShopItemParent/GreenBean");
+        Host.RunSeconds(1.5f);
+        Assert.Equal("1", Saved("TheFrostFalls"));
+        Assert.Equal("1", Saved("GreenBean"));
+
+        Combat hero = GameObject.Find("SAM").GetComponent<Combat>();
+        GameObject enemy = FirstEnemy();
+        hero.TakeDamage(enemy, 350);
+        Host.TapUI(HUD + "ShopItemParent/GreenBean");
+        Host.RunSeconds(0.5f);
+        Assert.Equal(500 - 350 + 300, hero.Health);
+        Assert.Equal("0", Saved("GreenBean"));
+
+        Host.TapUI(HUD + "ShopItemParent/PowerfulBean");
+        Host.RunSeconds(0.5f);
+        Assert.Null(GameObject.Find(HUD + "LeftTop"));
+        Assert.False(hero.CanBeAttacked);
+        Host.TapWorld(Vector3.zero);
+        Assert.True(Host.RunUntil(() => enemy == null, 2f));
+        Assert.Equal("1", GameObject.Find(HUD + "PowerFulShow/HitTips/HitText").GetComponent<Text>().text);
+        Assert.Equal("0", Saved("PowerfulBean"));
+        Assert.True(Host.RunUntil(() => GameObject.Find(HUD + "LeftTop") != null, 10f));
+        Assert.True(hero.CanBeAttacked);
+        TestGame.AssertCleanLog();
+    }
+
+    // J18's found item: the green bean in the hall is picked up through its icon (one more bean,
+    // saved, and the easter egg marked); on a later visit it is no longer there.
+    [Fact]
+    public void GreenBeanFoundOnceThenGone()
+    {
+        EnterLevel1();
+        Host.TapWorld(GameObject.Find("SceneObj/GreenBean").transform.position + new Vector3(0, 0, 0.5f));
+        const string Icon = HUD + "MissionTipsIcon(Clone)/Button";
+        Assert.True(Host.RunUntil(() => GameObject.Find(Icon) != null, 5f), "no interaction icon");
+        Host.TapUI(Icon);
+        Host.RunSeconds(1f);
+        Assert.Equal("1", Saved("GreenBean"));
+        Assert.Equal("1", GameObject.Find(HUD + "ShopItemParent/GreenBean/Count").GetComponent<Text>().text);
+        Assert.Equal("1", TestGame.Saved("MonitorData.xml").Element("EasterEggData").Attribute("FirstGreenBean").Value);
+        TestGame.AssertCleanLog();
+
+        EnterLevel1(null, false);
+        Assert.Null(GameObject.Find("SceneObj/GreenBean"));
+        Assert.Equal("1", GameObject.Find(HUD + "ShopItemParent/GreenBean/Count").GetComponent<Text>().text);
+    }
+
+    // J16's later deaths: with the first-death dialogue seen, a death shows none and doesn't stop
+    // the game; Qian revives the hero after the resurgence wait, which grows by 2 s each time.
+    [Fact]
+    public void LaterDeathRevivesAfterTheWaitWithoutDialogue()
+    {
+        EnterLevel1(() => XmlOperation.SaveEasterEggDataXML(EasterEggName.GuidanceResurgence, 1));
+        GameObject enemy = FirstEnemy();
+        PlayerControl hero = GameObject.Find("SAM").GetComponent<PlayerControl>();
+        Combat combat = hero.GetComponent<Combat>();
+        combat.TakeDamage(enemy, combat.OrigiHealth);
+        Host.RunSeconds(1.9f);
+        Assert.Null(GameObject.Find("Canvas/TalkWindow(Clone)"));
+        Assert.Equal(1f, Time.timeScale);
+        Assert.Null(GameObject.Find("QIAN"));
+        Assert.True(Host.RunUntil(() => GameObject.Find("QIAN") != null, 0.5f));
+        Assert.Equal(4f, hero.ResurgenceTime);
+        Assert.True(Host.RunUntil(() => combat.Health == combat.OrigiHealth, 6f), "not revived");
+        Assert.Equal(CharacterState.Idle, hero.State);
         TestGame.AssertCleanLog();
     }
 }
