@@ -339,4 +339,32 @@ public class InLevelTests
         Assert.Equal(CharacterState.Idle, hero.State);
         TestGame.AssertCleanLog();
     }
+
+    // The other skills' set-up and cast (J17): each active skill in slot 1 casts (a tap, or a
+    // tap then a touch moved onto the ghost) and its slot cools down; a passive skill in slot 2
+    // shows its glow and takes no cast, an active one is made ready to aim.
+    [Theory]
+    [InlineData("SkillD", "SkillB", false, true)]
+    [InlineData("SkillG", "SkillF", true, true)]
+    [InlineData("SkillE", "SkillH", true, false)]
+    public void EquippedSkillsCastAndCoolDown(string skill1, string skill2, bool aimed, bool passive2)
+    {
+        EnterLevel1(() =>
+        {
+            XmlOperation.SaveSeletionSkill(ItemName.Skill0, skill1);
+            XmlOperation.SaveSeletionSkill(ItemName.Skill1, skill2);
+        });
+        const string Slots = HUD + "RightBottom/ItemParent/";
+        GameObject enemy = FirstEnemy();
+        Host.RunSeconds(1f);
+        Host.TapUI(Slots + "Skill1/Icon");
+        if (aimed)
+            Host.DragWorld(enemy.transform.position + new Vector3(1, 0, -0.5f), enemy.transform.position + new Vector3(1, 0, 0));
+        Assert.True(Host.RunUntil(() => GameObject.Find(Slots + "Skill1/Mask").GetComponent<Image>().enabled, 2f), skill1 + " not cast");
+        Transform glow = GameObject.Find(Slots + "Skill2").transform.Find("Pass");
+        Assert.Equal(passive2, glow != null && glow.gameObject.activeSelf);
+        Host.TapUI(Slots + "Skill2/Icon");
+        Assert.Equal(passive2, GameObject.Find(HUD + "SkillArea") == null);
+        TestGame.AssertCleanLog();
+    }
 }
