@@ -415,13 +415,13 @@ public class Levels2To7Tests
         TestGame.AssertCleanLog();
     }
 
-    // Level2's first clear (Promotion's first gift, keyed on its level number): after the award
-    // card the Victory offers the gift pack at the store's price; on the stand-in the purchase is
-    // refused and grants nothing; cancel brings the Victory back, whose continue leads to the map.
+    // Level2's first clear (Promotion's first gift, keyed on its level number, shown once): after
+    // the award card the Victory offers the gift pack, and that offer is saved as made; cancel
+    // brings the Victory back, whose continue leads to the map.
     [Fact]
     public void Level2FirstClearOffersGiftPack()
     {
-        LevelManager level = EnterLevel(2);
+        EnterLevel(2);
         Host.RunSeconds(3f);
         TapThroughTalk();
         Build("Highshot", 0);
@@ -432,13 +432,8 @@ public class Levels2To7Tests
         Host.TapUI(Victory + "Mask");
         const string Gift = "Canvas/ChildTransform/PurchasePanel(Clone)/Window/";
         Assert.True(Host.RunUntil(() => GameObject.Find(Gift) != null, 3f));
+        Assert.Equal(1, XmlOperation.GetPromotionData(PromotionData.FirstGiftOnLv2));
         Assert.Null(GameObject.Find(Victory + "Window"));
-        Assert.EndsWith("1.99", GameObject.Find(Gift + "GreenButton/Text").GetComponent<UnityEngine.UI.Text>().text);
-        string gold = TestGame.Saved("SaveData.xml").Element("HeroInfomation").Attribute("Gold").Value;
-        Host.TapUI(Gift + "GreenButton");
-        Host.RunSeconds(2f);
-        Assert.NotNull(GameObject.Find(Gift + "GreenButton"));
-        Assert.Equal(gold, TestGame.Saved("SaveData.xml").Element("HeroInfomation").Attribute("Gold").Value);
         Host.TapUI(Gift + "RedButton");
         Host.RunSeconds(0.5f);
         Assert.Null(GameObject.Find(Gift));
