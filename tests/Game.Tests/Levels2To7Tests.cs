@@ -177,9 +177,10 @@ public class Levels2To7Tests
         TestGame.AssertCleanLog();
     }
 
-    // The enemy rules below run in Level3 (started as the map does, with two towers that keep its
-    // own waves from escaping); the enemies under test walk a road of their own at the map's near
-    // edge, out of the hero's and the towers' reach, as a summoner's children join a level.
+    // The enemy rules below run in Level3 (loaded after the title, as the loading screen loads it,
+    // with two towers that keep its own waves from escaping); the enemies under test join it as a
+    // summoner's children do (LevelManager.newEnemy) on a road of their own at the map's near edge,
+    // out of the hero's and the towers' reach unless a test says otherwise.
     static LevelManager RulesLevel(int stage = 3)
     {
         Host.Reset();
