@@ -583,9 +583,9 @@ public class LevelManager : MonoBehaviour, IMsgReceiver, IMsgSender {
         if (hasTalk)
         {
             showModeComponent.GetSroryOnGame(CurrLevel, null);
-            // While a story dialog is shown the game is resumed for this instance, and paused
-            // again once the level is ready below.
-            TimeScaler.Instance.ResumeGame(GetInstanceID(), false);
+            // While a story dialog is shown the game is paused for this instance, and resumed
+            // once the level is ready below; the story's own pause holds it until the dialog ends.
+            TimeScaler.Instance.PauseGame(GetInstanceID(), false);
         }
         #endregion
 
@@ -606,7 +606,7 @@ public class LevelManager : MonoBehaviour, IMsgReceiver, IMsgSender {
         InputManager.Instance.isRunning = true;
         if (hasTalk)
         {
-            TimeScaler.Instance.PauseGame(GetInstanceID(), false);
+            TimeScaler.Instance.ResumeGame(GetInstanceID(), false);
         }
         yield return null;
         PromotionDataInstance.Instance.OnOpenStage(CurrLevel);
@@ -1688,6 +1688,7 @@ public class LevelManager : MonoBehaviour, IMsgReceiver, IMsgSender {
             {
                 XmlOperation.SaveEnemyMeetDataXML(go.name);
                 XmlOperation.AddRedTipsDataXML(SceneName.Specters, go.name);
+                this.SendGlobalMsg(MsgName.FirstEnemyTips, go.name);
             }
         }
 

@@ -186,6 +186,7 @@ public class ServiceTests
         finally
         {
             LTLocalization.ManualSetLanguage(SystemLanguage.English);
+            JsonOperation.ReadEnemyDataJson(true);
         }
     }
 
