@@ -91,4 +91,57 @@ public class Levels8To14Tests
         Play(() => false, 10f, true);
         TestGame.AssertCleanLog();
     }
+
+    static GameObject Spawned(LevelManager level, string name)
+    {
+        Play(() => level.Enemies != null && level.Enemies.Exists(e => e != null && e.name == name), 20f);
+        return level.Enemies.Find(e => e != null && e.name == name);
+    }
+
+    // J23, the king level (MonitorData.KingLevel, stage 11): the hero fights the King of Ghosts
+    // down; his death wins the level at once (BossBeKill), his death scene plays its dialogue,
+    // and on this first clear the Victory's continue leads to the closing comic, not the map.
+    [Fact]
+    public void KingLevelFirstClearLeadsToClosingComic()
+    {
+        LevelManager level = EnterLevel(11);
+        Assert.Equal(MonitorData.Instance.KingLevel, level.CurrLevel);
+        GameObject king = Spawned(level, "King");
+        Host.RunSeconds(3f);
+        Host.TapWorld(king.transform.position + new Vector3(0, 1, 0));
+        const string victory = "Canvas/ChildTransform/Victory(Clone)/";
+        Play(() => GameObject.Find(victory) != null, 120f);
+        Assert.True(king.GetComponent<Combat>().IsDead());
+        Assert.Equal(1, XmlOperation.LoadUnlockLevelValue(10));
+        Assert.False(GameObject.Find(victory + "Window/RestartButton").GetComponent<UnityEngine.UI.Button>().interactable);
+        Host.RunSeconds(1f);
+        Host.TapUI(victory + "MaskButton");
+        Host.RunSeconds(1f);
+        // the skills the hero's new level unlocks are shown one card a tap
+        while (GameObject.Find(victory + "UnlockPanel(Clone)") != null)
+        {
+            Host.TapUI(victory + "Mask");
+            Host.RunSeconds(1f);
+        }
+        Host.TapUI(victory + "Window/ContinueButton");
+        TestGame.RunUntilScene("ComicOfEnd", 10f);
+        TestGame.AssertCleanLog();
+    }
+
+    // J23, the moving map: stage 13's data sets MoveMapMode, so the level begins through
+    // MoveMapGameBegin, whose round manager brings each round once the last is over and, after
+    // the last, sums the level up: won with health left.
+    [Fact]
+    public void MovingMapLevelPlaysItsRoundsToTheEnd()
+    {
+        Assert.True(JsonOperation.ReadSceneDataHolder(13).MoveMapMode);
+        LevelManager level = EnterLevel(13);
+        Play(() => level.CurrRoundNumber == 2, 60f);
+        Play(() => level.CurrRoundNumber == 3, 60f);
+        Play(() => GameObject.Find("Canvas/ChildTransform/Victory(Clone)") != null, 60f);
+        Assert.False(level.IsRunning);
+        Assert.True(level.HealthValue > 0);
+        Assert.Equal(1, XmlOperation.LoadUnlockLevelValue(12));
+        TestGame.AssertCleanLog();
+    }
 }
