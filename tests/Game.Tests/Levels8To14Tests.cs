@@ -144,4 +144,137 @@ public class Levels8To14Tests
         Assert.Equal(1, XmlOperation.LoadUnlockLevelValue(12));
         TestGame.AssertCleanLog();
     }
+
+    static Combat Hero { get { return GameObject.Find("SAM").GetComponent<Combat>(); } }
+
+    static float Speed(Component c) { return c.GetComponent<UnityEngine.AI.NavMeshAgent>().speed; }
+
+    // Debuffs the ghosts cast on the hero: the Werewolf's shock, 15 s after he comes, slows the
+    // hero hard (0.9: to 0.3 of his speed) for 2 s wherever he is, and speeds the Werewolf up (-0.5)
+    // for 4 s; Frost, on a hero who stays within reach of her, chants and then slows him (0.3).
+    [Fact]
+    public void GhostsSlowTheHero()
+    {
+        LevelManager level = EnterLevel(12);
+        Combat hero = Hero;
+        Combat wolf = Spawned(level, "Werewolf").GetComponent<Combat>();
+        Play(() => hero.HaveSomeDebuff("Shock", "SlowlyDebuffInfo"), 20f);
+        Host.RunFrames(1);
+        Assert.Equal(3.5f * 0.3f, Speed(hero), 3);
+        Assert.True(wolf.HaveSomeDebuff("SuperHigh", "SlowlyDebuffInfo"));
+        Assert.Equal(1.2f * 1.5f, Speed(wolf), 3);
+        Play(() => !hero.HaveSomeDebuff("Shock", "SlowlyDebuffInfo"), 2.1f);
+        Host.RunFrames(1);
+        Assert.Equal(3.5f, Speed(hero), 3);
+        Assert.True(wolf.HaveSomeDebuff("SuperHigh", "SlowlyDebuffInfo"));
+        TestGame.AssertCleanLog();
+
+        level = EnterLevel(14);
+        hero = Hero;
+        Host.TapWorld(new Vector3(-4, 0, 3));
+        FrostControl frost = Spawned(level, "Frost").GetComponent<FrostControl>();
+        Play(() => frost.State == CharacterState.Skill, 6f);
+        Assert.False(hero.HaveSomeDebuff("Frost", "SlowlyDebuffInfo"));
+        Play(() => hero.HaveSomeDebuff("Frost", "SlowlyDebuffInfo"), 5f);
+        Host.RunFrames(1);
+        Assert.Equal(3.5f * 0.7f, Speed(hero), 3);
+        Assert.True(hero.transform.Find("Frost").gameObject.activeSelf);
+        TestGame.AssertCleanLog();
+    }
+
+    // Summons: the Werewolf howls half a second after he comes and calls five dogs, one each 0.75
+    // s, that hold still for a second, then run to the path's end and on to where the hero stood;
+    // the Boar, 5 s after he comes, raises two pillars on two of his summon points.
+    [Fact]
+    public void BossesSummonHelpers()
+    {
+        LevelManager level = EnterLevel(12);
+        Vector3 heroAt = Hero.transform.position;
+        WerewolfControl wolf = Spawned(level, "Werewolf").GetComponent<WerewolfControl>();
+        Play(() => level.Enemies.Exists(e => e != null && e.name == "Doggy"), 3f);
+        Assert.Equal(CharacterState.Skill, wolf.State);
+        DoggyControl dog = level.Enemies.Find(e => e.name == "Doggy").GetComponent<DoggyControl>();
+        Host.RunFrames(1);
+        Assert.True(dog.isCall);
+        Assert.Equal(CharacterState.Uncontrol, dog.State);
+        Assert.Equal(new List<Vector3> { new Vector3(10, 0, 4), heroAt }, dog.path);
+        Play(() => wolf.State == CharacterState.Moving, 5f);
+        Assert.Equal(5, level.Enemies.FindAll(e => e != null && e.name == "Doggy").Count);
+        Assert.Equal(CharacterState.Moving, dog.State);
+        TestGame.AssertCleanLog();
+
+        level = EnterLevel(14);
+        BoarControl boar = Spawned(level, "Boar").GetComponent<BoarControl>();
+        Transform pillars = null;
+        Play(() => (pillars = GameObject.Find("SummonParent")?.transform) != null && pillars.childCount == 2, 8f);
+        Host.RunSeconds(1f);
+        for (int i = 0; i < 2; i++)
+        {
+            Transform pillar = pillars.GetChild(i);
+            Assert.True(pillar.gameObject.activeSelf);
+            Assert.Contains(pillar.position, boar.SummonPositionList);
+            Assert.Equal(0f, pillar.Find("Body").localPosition.y, 3);
+        }
+        Assert.NotEqual(pillars.GetChild(0).position, pillars.GetChild(1).position);
+        TestGame.AssertCleanLog();
+    }
+
+    // An area: a Bomber's death blows up (50) every ghost within 3.5 of him: the hero shoots the
+    // second of two Bombers walking a second apart, and the one ahead dies of the blast; a ghost
+    // farther off keeps its health.
+    [Fact]
+    public void BomberBlastHitsGhostsInReach()
+    {
+        LevelManager level = EnterLevel(13);
+        Play(() => level.CurrRoundNumber == 2, 60f);
+        Play(() => level.Enemies.Count == 3, 10f);
+        List<GameObject> wave = new List<GameObject>(level.Enemies);
+        Assert.Equal(new[] { "Bomber", "Bomber", "Typhoon" }, wave.ConvertAll(e => e.name));
+        Combat ahead = wave[0].GetComponent<Combat>(), shot = wave[1].GetComponent<Combat>(), far = wave[2].GetComponent<Combat>();
+        Host.TapWorld(wave[1].transform.position + new Vector3(0, 1, 0));
+        Play(() => shot.IsDead(), 5f);
+        Assert.True(Vector3.Distance(wave[0].transform.position, wave[1].transform.position) < 3.5f);
+        Assert.True(Vector3.Distance(wave[2].transform.position, wave[1].transform.position) > 3.5f + 3.5f);
+        Assert.True(ahead.IsDead());
+        Assert.Equal(far.OrigiHealth, far.Health);
+        TestGame.AssertCleanLog();
+    }
+
+    // A boss: Dracula, 30 s after he comes, charges a wave at the hero: in its cone the hero is
+    // slowed while it charges and takes 45 at its release; 45 s after he comes he moves to his
+    // spot and drains the hero through his blood line: a second, his attack (10, capped at 25)
+    // taken from the hero and given back to him.
+    [Fact]
+    public void DraculaWavesAndDrainsTheHero()
+    {
+        LevelManager level = EnterLevel(10);
+        Combat hero = Hero;
+        DraculaControl dracula = Spawned(level, "Dracula").GetComponent<DraculaControl>();
+        float came = Time.time;
+        Play(() => dracula.State == CharacterState.Skill, 32f);
+        Assert.InRange(Time.time - came, 30f, 31f);
+        Play(() => hero.HaveSomeDebuff("Wave", "SlowlyDebuffInfo"), 1f);
+        float before = hero.Health;
+        Play(() => hero.Health < before, 3f);
+        Assert.Equal(before - 45, hero.Health);
+
+        Play(() => dracula.transform.position == new Vector3(-0.8f, 0, -1.8f), 20f);
+        Assert.InRange(Time.time - came, 45f, 50f);
+        GameObject line = null;
+        Play(() => (line = GameObject.Find("BloodLine(Clone)")) != null, 3f);
+        Combat boss = dracula.GetComponent<Combat>();
+        int ticks = 0;
+        for (int frame = 0; frame < 3 * 60 + 3; frame++)
+        {
+            float heroWas = hero.Health, bossWas = boss.Health;
+            Host.RunFrames(1);
+            if (hero.Health == heroWas)
+                continue;
+            Assert.Equal(heroWas - 10, hero.Health);
+            Assert.Equal(bossWas + 10, boss.Health);
+            ticks++;
+        }
+        Assert.Equal(3, ticks);
+        TestGame.AssertCleanLog();
+    }
 }
