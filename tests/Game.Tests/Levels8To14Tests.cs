@@ -149,11 +149,12 @@ public class Levels8To14Tests
 
     static float Speed(Component c) { return c.GetComponent<UnityEngine.AI.NavMeshAgent>().speed; }
 
-    // Debuffs the ghosts cast on the hero: the Werewolf's shock, 15 s after he comes, slows the
-    // hero hard (0.9: to 0.3 of his speed) for 2 s wherever he is, and speeds the Werewolf up (-0.5)
-    // for 4 s; Frost, on a hero who stays within reach of her, chants and then slows him (0.3).
+    // Debuffs the ghosts cast: the Werewolf's shock, 15 s after he comes, slows the hero hard
+    // (0.9: to 0.3 of his speed) for 2 s wherever he is, and speeds the Werewolf up (-0.5) for 4 s;
+    // Frost, on a hero who stays within reach of her, chants and then slows him (0.3); the Techie
+    // short-circuits a tower within his reach: it stops for 15 s.
     [Fact]
-    public void GhostsSlowTheHero()
+    public void GhostsSlowTheHeroAndBreakTowers()
     {
         LevelManager level = EnterLevel(12);
         Combat hero = Hero;
@@ -179,6 +180,44 @@ public class Levels8To14Tests
         Host.RunFrames(1);
         Assert.Equal(3.5f * 0.7f, Speed(hero), 3);
         Assert.True(hero.transform.Find("Frost").gameObject.activeSelf);
+        TestGame.AssertCleanLog();
+
+        level = EnterLevel(8);
+        Transform towerBase = GameObject.Find("TowerBase/TowerBase0").transform;
+        Host.TapUI("Canvas/ChildTransform/LeftBottom/ItemParent/Highshot");
+        Host.DragWorld(towerBase.position + new Vector3(0, 0, -0.3f), towerBase.position);
+        Host.RunSeconds(1f);
+        TowerControl tower = towerBase.GetChild(1).GetComponent<TowerControl>();
+        TechControl tech = Spawned(level, "Tech").GetComponent<TechControl>();
+        Assert.False(tower.isBoken);
+        Play(() => tower.isBoken, 5f);
+        float brokeAt = Time.time;
+        Assert.Equal(CharacterState.Skill, tech.State);
+        Assert.True(Vector3.Distance(tech.transform.position, tower.transform.position) < 4f);
+        Play(() => !tower.isBoken, 16f);
+        Assert.InRange(Time.time - brokeAt, 14.9f, 15.1f);
+        TestGame.AssertCleanLog();
+    }
+
+    // Ghosts shield each other: the Poet's verse, once chanted, gives a grade of armour to the
+    // ghosts around him, or to himself when none is near; the Smoker's smoke makes the ghosts in
+    // front of him invincible, he himself staying open to attack.
+    [Fact]
+    public void GhostsShieldEachOther()
+    {
+        LevelManager level = EnterLevel(9);
+        PoetControl poet = Spawned(level, "Poet").GetComponent<PoetControl>();
+        Combat verse = poet.GetComponent<Combat>();
+        Play(() => poet.State == CharacterState.Skill, 5f);
+        Assert.Equal(ArmorValueType.None, verse.Armor);
+        Play(() => verse.Armor == ArmorValueType.Low, 3f);
+        Assert.True(verse.HaveSomeDebuff("SingPoeme", "ArmorDebuffInfo"));
+
+        Combat smoker = Spawned(level, "Smoker").GetComponent<Combat>();
+        Play(() => verse.HaveSomeDebuff("Smoke", "InvincibleDebuffInfo"), 8f);
+        Assert.False(verse.CanBeAttacked);
+        Assert.True(smoker.CanBeAttacked);
+        Assert.NotNull(poet.transform.Find("Smoke"));
         TestGame.AssertCleanLog();
     }
 
