@@ -92,6 +92,36 @@ public class Levels8To14Tests
         TestGame.AssertCleanLog();
     }
 
+    // The first sightings' tips: the oldest goes 10 s after it came; a tap on one opens the
+    // enemy's details (name, skills, grades from JsonData/EnemyData) and pauses the game; a tap on
+    // the details closes them and resumes.
+    [Fact]
+    public void FirstSightingTipOpensTheEnemysDetails()
+    {
+        LevelManager level = EnterLevel(10);
+        const string tips = "Canvas/ChildTransform/EnemyInfoWindow/";
+        Transform tipsWindow = GameObject.Find("Canvas/ChildTransform/EnemyInfoWindow").transform;
+        Play(() => tipsWindow.Find("Sanbad") != null, 10f);
+        float came = Time.time;
+        Spawned(level, "Dracula");
+        Play(() => tipsWindow.Find("Sanbad") == null, 15f);
+        Assert.InRange(Time.time - came, 9.9f, 10.1f);
+        Play(() => GameObject.Find("BossTalkPanel(Clone)") == null, 5f);
+        Host.TapUI(tips + "Dracula");
+        const string window = "Canvas/EnemyInfoWindow(Clone)/";
+        Assert.NotNull(GameObject.Find(window));
+        Assert.Null(GameObject.Find(tips + "Dracula"));
+        Assert.Equal(0f, Time.timeScale);
+        Assert.Equal(LTLocalization.GetText("Enemy_Dracula"), GameObject.Find(window + "Window/Title").GetComponent<UnityEngine.UI.Text>().text);
+        Assert.Equal(LTLocalization.GetText("Enemy_Dracula_SkillName0"), GameObject.Find(window + "Window/ChildWindow/Skill0Name").GetComponent<UnityEngine.UI.Text>().text);
+        Assert.Equal(5, GameObject.Find(window + "Window/HeGrade/Fires").transform.childCount);
+        Assert.NotNull(GameObject.Find(window + "Window/HeGrade/Fires/Fire4"));
+        Host.TapUI("Canvas/EnemyInfoWindow(Clone)");
+        Assert.Null(GameObject.Find(window));
+        Assert.Equal(1f, Time.timeScale);
+        TestGame.AssertCleanLog();
+    }
+
     static GameObject Spawned(LevelManager level, string name)
     {
         Play(() => level.Enemies != null && level.Enemies.Exists(e => e != null && e.name == name), 20f);
