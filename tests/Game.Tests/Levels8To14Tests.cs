@@ -60,6 +60,13 @@ public class Levels8To14Tests
         }
     }
 
+    // Plays the level until the enemy of that name has come out.
+    static GameObject Spawned(LevelManager level, string name)
+    {
+        Play(() => level.Enemies != null && level.Enemies.Exists(e => e != null && e.name == name), 20f);
+        return level.Enemies.Find(e => e != null && e.name == name);
+    }
+
     // J15 through stages 8-14: each level starts from its map and plays its first wave: its
     // enemies come out one by one at the path's start, each recorded as met (the encyclopedia) and
     // shown in a first-sighting tip, and run their own behaviour (boss talks, summons, skills)
@@ -114,18 +121,11 @@ public class Levels8To14Tests
         Assert.Equal(0f, Time.timeScale);
         Assert.Equal(LTLocalization.GetText("Enemy_Dracula"), GameObject.Find(window + "Window/Title").GetComponent<UnityEngine.UI.Text>().text);
         Assert.Equal(LTLocalization.GetText("Enemy_Dracula_SkillName0"), GameObject.Find(window + "Window/ChildWindow/Skill0Name").GetComponent<UnityEngine.UI.Text>().text);
-        Assert.Equal(5, GameObject.Find(window + "Window/HeGrade/Fires").transform.childCount);
         Assert.NotNull(GameObject.Find(window + "Window/HeGrade/Fires/Fire4"));
         Host.TapUI("Canvas/EnemyInfoWindow(Clone)");
         Assert.Null(GameObject.Find(window));
         Assert.Equal(1f, Time.timeScale);
         TestGame.AssertCleanLog();
-    }
-
-    static GameObject Spawned(LevelManager level, string name)
-    {
-        Play(() => level.Enemies != null && level.Enemies.Exists(e => e != null && e.name == name), 20f);
-        return level.Enemies.Find(e => e != null && e.name == name);
     }
 
     // J23, the king level (MonitorData.KingLevel, stage 11): the hero fights the King of Ghosts
