@@ -164,8 +164,8 @@ public class Levels2To7Tests
         Host.TapUI(Tips + "/Dictionary");
         const string Info = "Canvas/EnemyInfoWindow(Clone)/Window/";
         Assert.Equal(LTLocalization.GetText("Enemy_Dictionary"), GameObject.Find(Info + "Title").GetComponent<UnityEngine.UI.Text>().text);
-        Assert.NotNull(GameObject.Find(Info + "SpeedGrade/Fire1"));
-        Assert.Null(GameObject.Find(Info + "SpeedGrade/Fire2"));
+        Assert.NotNull(GameObject.Find(Info + "SpGrade/Fires/Fire1"));
+        Assert.Null(GameObject.Find(Info + "SpGrade/Fires/Fire2"));
         Assert.Equal(0f, Time.timeScale);
         Host.TapUI("Canvas/EnemyInfoWindow(Clone)");
         Assert.Equal(1f, Time.timeScale);
