@@ -6,7 +6,8 @@
 // A prefab instance, as a Unity scene holds one: {"prefab": "Prefabs/Level/SAM", ...} builds the
 // root node of Assets/<path>.prefab.json in its place; the prefab's references name paths from its
 // own root. The instance node may override name, tag, layer, active, position, rotation and scale,
-// and give "components": fields for a component the prefab root has (or a component to add).
+// and give "components": fields for a component the prefab root has (or a component to add), and
+// "children" added under its root.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -128,6 +129,8 @@ namespace UnityEngine
                     JsonElement fields;
                     if (c != null && entry.TryGetProperty("fields", out fields)) ctx.fields.Add((c, fields, map));
                 }
+            if (node.TryGetProperty("children", out v))
+                foreach (JsonElement child in v.EnumerateArray()) Node(child, go.m_Transform, parentPath.Length == 0 ? name : parentPath + "/" + name, ctx, map);
             return go;
         }
 
