@@ -116,6 +116,7 @@ public class NewGuideManager : MonoBehaviour
     void Update()
     {
         if (!isWork) return;
+        if (ProcessBtnQuit()) return;
         switch (currStep)
         {
             case GuideStep.GuideStep1Pre:
@@ -367,7 +368,7 @@ public class NewGuideManager : MonoBehaviour
 
     void ShowTowerSelect(GameObject pos)
     {
-        samScr.GetTowerSeletionUI(currAllowedTouchObject.transform);
+        samScr.GetTowerSeletionUI(currAllowedTouchObject.transform, true);
         Debug.Log("ShowTowerSelect");
     }
 

@@ -36,6 +36,7 @@ public class NewGuideSkipPanel : MonoBehaviour
 
     public void BtnSkip()
     {
+        MonitorData.Instance.SetLoadScene(SceneName.WorldMap, SceneName.Level0);
         SceneManager.LoadScene("LoadingScene");
     }
 

@@ -6,8 +6,8 @@
 // A prefab instance, as a Unity scene holds one: {"prefab": "Prefabs/Level/SAM", ...} builds the
 // root node of Assets/<path>.prefab.json in its place; the prefab's references name paths from its
 // own root. The instance node may override name, tag, layer, active, position, rotation and scale,
-// and give "components": fields for a component the prefab root has (or a component to add), and
-// "children" added under its root.
+// give "components": fields for a component the prefab root has (or a component to add), remove
+// some ("removeComponents": type names) and add "children" under its root.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -120,6 +120,14 @@ namespace UnityEngine
             GameObject go = Node(root, parent, parentPath, ctx, new[] { root.GetProperty("name").GetString(), parentPath.Length == 0 ? name : parentPath + "/" + name }, name);
             Header(node, go);
             Pose(node, go.m_Transform, ctx);
+            if (node.TryGetProperty("removeComponents", out v))
+                foreach (JsonElement removed in v.EnumerateArray())
+                {
+                    Component c = go.m_Components.Find(x => x.GetType() == FindType(removed.GetString()));
+                    if (c == null) { Warn(ctx, "no component " + removed.GetString() + " to remove"); continue; }
+                    ctx.fields.RemoveAll(f => f.Item1 == c);
+                    World.DestroyNow(c);
+                }
             if (node.TryGetProperty("components", out v))
                 foreach (JsonElement entry in v.EnumerateArray())
                 {

@@ -19,6 +19,7 @@ public class InLevelTests
             TestGame.NewRun();
         Host.LoadScene("Main");
         Assert.True(Host.RunUntil(() => GameObject.Find("Homepage/PressKey/StartButton") != null, 10f));
+        TestGame.EmptyLoadout();
         XmlOperation.AutoEquiItem(new List<ItemName> { ItemName.Highshot, ItemName.SuperLaserGun });
         if (save != null)
             save();

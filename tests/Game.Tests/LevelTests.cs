@@ -15,6 +15,7 @@ public class LevelTests
         TestGame.NewPlayer();
         Host.LoadScene("Main");
         Assert.True(Host.RunUntil(() => GameObject.Find("Homepage/PressKey/StartButton") != null, 10f));
+        TestGame.EmptyLoadout();
         XmlOperation.AutoEquiItem(new List<ItemName> { ItemName.Highshot, ItemName.SuperLaserGun });
         XmlOperation.WriteXmlFile();
         Host.LoadScene("WorldMap");

@@ -20,6 +20,7 @@ public class SidePanelTests
         Host.Reset();
         TestGame.NewPlayer();
         StartTitle();
+        TestGame.EmptyLoadout();
         made();
         XmlOperation.WriteXmlFile();
         Host.Reset();

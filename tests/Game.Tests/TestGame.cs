@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.IO;
 using System.Xml.Linq;
 using UnityEngine;
@@ -25,6 +26,13 @@ static class TestGame
         XmlOperation.isLoaded = false;
         MonitorData.Instance.IsFirstMain = true;
         MonitorData.Instance.IsNewDay = false;
+    }
+
+    // Empties the lab's slots, which a new player's save fills with the tutorial's towers and skill.
+    public static void EmptyLoadout()
+    {
+        XmlOperation.SaveLabSelectionInfo(new Dictionary<ItemName, string> { { ItemName.Build0, "Null" }, { ItemName.Build1, "Null" } });
+        XmlOperation.SaveSeletionSkill(ItemName.Skill0, "Null");
     }
 
     // The Archive section of a save file (SaveData.xml, MonitorData2.xml, …).

@@ -15,6 +15,7 @@ public class TowerTests
         TestGame.NewPlayer();
         Host.LoadScene("Main");
         Assert.True(Host.RunUntil(() => GameObject.Find("Homepage/PressKey/StartButton") != null, 10f));
+        TestGame.EmptyLoadout();
         XmlOperation.AutoEquiItem(new List<ItemName>(equipped));
         XmlOperation.WriteXmlFile();
         Host.LoadScene("Level1");

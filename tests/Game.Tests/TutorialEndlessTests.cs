@@ -6,6 +6,171 @@ using Xunit;
 
 public class TutorialEndlessTests
 {
+    const string Talk = "GuideCanvas/TalkWindow/CanvasMask";
+    const string HUD = "Canvas/ChildTransform/";
+
+    // A new player's start: the title's start button, the opening comic's pages, the loading
+    // screen, then Level0, run until the hero has walked in and the first dialogue shows.
+    static void EnterTutorial()
+    {
+        Host.Reset();
+        TestGame.NewPlayer();
+        Host.LoadScene("Main");
+        Assert.True(Host.RunUntil(() => GameObject.Find("Homepage/PressKey/StartButton") != null, 10f));
+        Host.TapUI("Homepage/PressKey/StartButton");
+        TestGame.RunUntilScene("ComicOfBegin", 3f);
+        for (int page = 0; page < 3; page++)
+        {
+            Host.RunSeconds(0.5f);
+            Host.TapUI("Canvas/Background");
+            Host.TapUI("Canvas/SkipButton");
+        }
+        TestGame.RunUntilScene("LoadingScene", 1f);
+        TestGame.RunUntilScene("Level0", 10f);
+        Assert.True(Host.RunUntil(() => GameObject.Find(Talk) != null, 5f), "no dialogue");
+    }
+
+    // Taps the dialogues on, once the next one shows.
+    static void TapDialogues(int count)
+    {
+        for (int i = 0; i < count; i++)
+        {
+            Assert.True(Host.RunUntil(() => GameObject.Find(Talk) != null, 30f), "no dialogue");
+            Host.TapUI(Talk);
+            Host.RunFrames(2);
+        }
+    }
+
+    static void TapWorldObject(string name) { Host.TapWorld(GameObject.Find(name).transform.position); }
+
+    // J25: a new player's start leads to Level0, where the hero walks in and the guide's steps go
+    // by taps on what it points at: dialogues, the laser turret's icon, then its base (built, paid);
+    // when its kills have charged the scarecrow, the scarecrow's icon and a spot on the road (the
+    // ghosts stop to beat it); at half its health the skill's icon and the aim (the hero casts it);
+    // then the turret's base and its upgrade button (level 2). The last wave gone, the
+    // summary's GuidanceVictory shows the unlocks tap by tap and continue leads to the map. Saved:
+    // the two towers and the skill the tutorial unlocks, equipped, with their red tips.
+    [Fact]
+    public void TutorialStepsLeadToMapAndSaveUnlocks()
+    {
+        EnterTutorial();
+        LevelManager level = LevelManager.instance;
+        Assert.True(level.IsGuidance);
+        Assert.False(level.IsRunning);
+        TapDialogues(3);
+        Host.TapUI(HUD + "LeftBottom/ItemParent/AlphaLaserGun");
+        Host.RunFrames(2);
+        TapWorldObject("towerbase1");
+        Host.RunSeconds(1f);
+        Transform turretBase = GameObject.Find("TowerBase/Plane000").transform;
+        TowerControl turret = turretBase.GetChild(1).GetComponent<TowerControl>();
+        Assert.Equal("AlphaLaserGun", turret.name);
+        Assert.Equal(300 - 100, level.EnergyValue);
+
+        TapDialogues(4);
+        Assert.Equal(0f, Time.timeScale);
+        Host.TapUI(HUD + "LeftBottom/ItemParent/ScarecrowI");
+        Host.RunFrames(2);
+        TapWorldObject("ScarecrowIThrowPos");
+        Host.RunSeconds(1f);
+        Combat scarecrow = BuildManager.Instance.Traps[0].GetComponent<Combat>();
+        Assert.Equal("ScarecrowI", scarecrow.name);
+
+        TapDialogues(1);
+        Assert.True(scarecrow.Health <= scarecrow.OrigiHealth / 2);
+        Host.TapUI(HUD + "RightBottom/ItemParent/Skill1/Icon");
+        Host.RunFrames(2);
+        TapWorldObject("ShootPos");
+        Assert.Equal(CharacterState.HardCodeSkill, GameObject.Find("SAM").GetComponent<PlayerControl>().State);
+
+        TapDialogues(2);
+        Host.TapWorld(turretBase.position);
+        Host.RunFrames(2);
+        Host.TapUI(HUD + "TowerSeletion/LvUpBtn");
+        Host.RunSeconds(MonitorData.Instance.UpOpercationTime + 0.5f);
+        Assert.Equal(2, turret.GetCurrLv());
+
+        const string Victory = HUD + "GuidanceVictory/";
+        Assert.True(Host.RunUntil(() => GameObject.Find(Victory + "UnlockPanel") != null, 30f));
+        for (int unlock = 0; unlock < 3; unlock++)   // SkillC, Highshot, SuperLaserGun
+        {
+            Host.RunSeconds(1f);
+            Host.TapUI(Victory + "Mask");
+        }
+        Host.RunSeconds(0.5f);
+        Assert.Null(GameObject.Find(Victory + "UnlockPanel"));
+        Assert.Null(GameObject.Find("NewGuideManager"));
+        Host.TapUI(Victory + "Window/ContinueButton");
+        TestGame.RunUntilScene("WorldMap", 10f);
+        Host.RunSeconds(1f);
+        XElement lab = TestGame.Saved("SaveData.xml").Element("SamLab");
+        Assert.Equal("Highshot", lab.Element("SelectionBuild").Attribute("Build2").Value);
+        Assert.Equal("SuperLaserGun", lab.Element("SelectionBuild").Attribute("Build3").Value);
+        Assert.Equal("SkillC", lab.Element("SelectionSkill").Attribute("Skill1").Value);
+        Assert.Equal("2", GameObject.Find("Canvas/ChildTransform/UI/LB/SamLabButton/RedTips/Text").GetComponent<Text>().text);
+        Assert.Equal("1", GameObject.Find("Canvas/ChildTransform/UI/LB/HeroButton/RedTips/Text").GetComponent<Text>().text);
+        TestGame.AssertCleanLog();
+    }
+
+    // The guide waits for the object it points at: the level stays stopped through the opening
+    // dialogues (no wave comes), and at the turret's step a tap on the ground or on the
+    // scarecrow's icon leaves the step where it is and the turret unbuilt; its icon moves on.
+    [Fact]
+    public void TutorialWaitsForThePointedObject()
+    {
+        EnterTutorial();
+        TapDialogues(3);
+        Host.RunSeconds(10f);
+        LevelManager level = LevelManager.instance;
+        Assert.False(level.IsRunning);
+        Assert.True(level.Enemies == null || level.Enemies.Count == 0);
+        GameObject focus = GameObject.Find("GuideCanvas/GuidanceFocus");
+        Vector3 atIcon = focus.transform.position;
+        Host.TapWorld(new Vector3(3, 0, -2));
+        Host.TapUI(HUD + "LeftBottom/ItemParent/ScarecrowI");
+        Host.RunSeconds(1f);
+        Assert.Equal(atIcon, focus.transform.position);
+        Assert.False(level.IsRunning);
+        Assert.Equal(1, GameObject.Find("TowerBase/Plane000").transform.childCount);
+        Host.TapUI(HUD + "LeftBottom/ItemParent/AlphaLaserGun");
+        Host.RunFrames(2);
+        Assert.NotEqual(atIcon, focus.transform.position);
+        TestGame.AssertCleanLog();
+    }
+
+    const string Skip = "GuideCanvas/NewGuideSkipPanel/Window/";
+
+    // J25's skip: the guide's skip button stops it and slides in the skip panel, which then stops
+    // time; "continue" gives time back and the guide goes on; skip leaves through the loading
+    // screen for the map, nothing of the tutorial saved.
+    [Fact]
+    public void TutorialSkipPanelResumesOrLeavesForMap()
+    {
+        EnterTutorial();
+        Host.TapUI("GuideCanvas/SkipButton");
+        Host.RunSeconds(1f);
+        Assert.Equal(0f, Time.timeScale);
+        NewGuideManager guide = GameObject.Find("NewGuideManager").GetComponent<NewGuideManager>();
+        Assert.False(guide.isWork);
+        Host.TapUI(Skip + "ContinueButton");
+        Host.RunSeconds(1f);
+        Assert.Equal(1f, Time.timeScale);
+        Assert.Null(GameObject.Find("GuideCanvas/NewGuideSkipPanel"));
+        Assert.True(guide.isWork);
+        Host.TapUI(Talk);
+        Host.RunFrames(2);
+        Assert.Equal(LTLocalization.GetText("Plot_Sec_0_0_1").Split(':')[1], GameObject.Find("GuideCanvas/TalkWindow/Content").GetComponent<Text>().text);
+
+        Host.TapUI("GuideCanvas/SkipButton");
+        Host.RunSeconds(1f);
+        Host.TapUI(Skip + "SkipButton");
+        TestGame.RunUntilScene("LoadingScene", 2f);
+        TestGame.RunUntilScene("WorldMap", 10f);
+        Host.RunSeconds(1f);
+        Assert.Equal("Null", TestGame.Saved("SaveData.xml").Element("SamLab").Element("SelectionBuild").Attribute("Build2").Value);
+        TestGame.AssertCleanLog();
+    }
+
     const string EndlessButton = "Canvas/ChildTransform/UI/RB/EndlessButton";
     const string Battle = "Canvas/ChildTransform/Battle(Clone)/Window/";
 

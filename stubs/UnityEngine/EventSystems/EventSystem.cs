@@ -2,7 +2,8 @@
 // raycaster. The UI is a screen overlay: a UI object's world x, y are screen pixels. A UI object is
 // under a screen point when it has an enabled Graphic with its raycast target on, its RectTransform
 // (world position, sizeDelta × scale, pivot at the centre) contains the point and no CanvasGroup
-// above it blocks raycasts; the later in hierarchy order is on top. Touch 0 is processed at the
+// above it blocks raycasts; the later in hierarchy order is on top. Below the UI come the colliders
+// a camera's PhysicsRaycaster finds. Touch 0 is processed at the
 // start of each frame, before the scripts' Update, as Unity's StandaloneInputModule does: press
 // (enter, pointer down, selection), move (enter/exit, drag), release (pointer up, click when
 // released over the pressed object, end drag, exit).
@@ -51,6 +52,9 @@ namespace UnityEngine.EventSystems
             hits.Sort((a, b) => CompareOrder(b.Key, a.Key));
             foreach (var hit in hits)
                 raycastResults.Add(new RaycastResult(hit.Value));
+            foreach (PhysicsRaycaster raycaster in Host.All<PhysicsRaycaster>())
+                if (raycaster.isActiveAndEnabled)
+                    raycaster.Raycast(eventData.position, raycastResults);
         }
 
         static bool Contains(RectTransform rt, Vector2 p)
