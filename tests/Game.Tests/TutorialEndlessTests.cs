@@ -49,7 +49,8 @@ public class TutorialEndlessTests
     // ghosts stop to beat it); at half its health the skill's icon and the aim (the hero casts it);
     // then the turret's base and its upgrade button (level 2). The last wave gone, the
     // summary's GuidanceVictory shows the unlocks tap by tap and continue leads to the map. Saved:
-    // the two towers and the skill the tutorial unlocks, equipped, with their red tips.
+    // the two towers and the skill the tutorial unlocks, equipped, with their red tips; the next
+    // start goes to the map.
     [Fact]
     public void TutorialStepsLeadToMapAndSaveUnlocks()
     {
@@ -110,6 +111,14 @@ public class TutorialEndlessTests
         Assert.Equal("2", GameObject.Find("Canvas/ChildTransform/UI/LB/SamLabButton/RedTips/Text").GetComponent<Text>().text);
         Assert.Equal("1", GameObject.Find("Canvas/ChildTransform/UI/LB/HeroButton/RedTips/Text").GetComponent<Text>().text);
         TestGame.AssertCleanLog();
+
+        Host.Reset();   // the next start leads to the map, not to the tutorial again
+        TestGame.NewRun();
+        Host.LoadScene("Main");
+        Assert.True(Host.RunUntil(() => GameObject.Find("Homepage/PressKey/StartButton") != null, 10f));
+        Host.TapUI("Homepage/PressKey/StartButton");
+        TestGame.RunUntilScene("LoadingScene", 3f);
+        Assert.Equal(SceneName.WorldMap, MonitorData.Instance.GetLoadingScene());
     }
 
     // The guide waits for the object it points at: the level stays stopped through the opening
