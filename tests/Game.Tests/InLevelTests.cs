@@ -8,31 +8,7 @@ public class InLevelTests
 {
     const string HUD = "Canvas/ChildTransform/";
 
-    // A returning player (the tutorial's two towers equipped), new or with the saves of the runs
-    // before, whose save the test may change first, picks stage 1 on the map and starts it from the battle window.
-    static void EnterLevel1(Action save = null, bool newPlayer = true)
-    {
-        Host.Reset();
-        if (newPlayer)
-            TestGame.NewPlayer();
-        else
-            TestGame.NewRun();
-        Host.LoadScene("Main");
-        Assert.True(Host.RunUntil(() => GameObject.Find("Homepage/PressKey/StartButton") != null, 10f));
-        TestGame.EmptyLoadout();
-        XmlOperation.AutoEquiItem(new List<ItemName> { ItemName.Highshot, ItemName.SuperLaserGun });
-        if (save != null)
-            save();
-        XmlOperation.WriteXmlFile();
-        Host.LoadScene("WorldMap");
-        Host.RunSeconds(1f);
-        Host.TapWorld(GameObject.Find("Canvas/ChildTransform/ScrollRect/WroldMap/Parent/Level1/Area").transform.position);
-        Host.RunSeconds(1f);
-        Host.TapUI("Canvas/ChildTransform/Battle(Clone)/Window/ToBattleButton");
-        TestGame.RunUntilScene("LoadingScene", 3f);
-        TestGame.RunUntilScene("Level1", 10f);
-        Assert.True(Host.RunUntil(() => LevelManager.instance.IsRunning, 5f), "level not running");
-    }
+    static void EnterLevel1(Action save = null, bool newPlayer = true) { TestGame.EnterLevel(1, save, newPlayer); }
 
     static GameObject FirstEnemy()
     {

@@ -6,27 +6,7 @@ using Xunit;
 
 public class LevelTests
 {
-    // A returning player who has played the tutorial (its summary equips the two towers it
-    // unlocks) picks stage 1 on the map; the battle window's start leads through the loading
-    // screen to Level1, which runs until its game is under way.
-    static void EnterLevel1()
-    {
-        Host.Reset();
-        TestGame.NewPlayer();
-        Host.LoadScene("Main");
-        Assert.True(Host.RunUntil(() => GameObject.Find("Homepage/PressKey/StartButton") != null, 10f));
-        TestGame.EmptyLoadout();
-        XmlOperation.AutoEquiItem(new List<ItemName> { ItemName.Highshot, ItemName.SuperLaserGun });
-        XmlOperation.WriteXmlFile();
-        Host.LoadScene("WorldMap");
-        Host.RunSeconds(1f);
-        Host.TapWorld(GameObject.Find("Canvas/ChildTransform/ScrollRect/WroldMap/Parent/Level1/Area").transform.position);
-        Host.RunSeconds(1f);
-        Host.TapUI("Canvas/ChildTransform/Battle(Clone)/Window/ToBattleButton");
-        TestGame.RunUntilScene("LoadingScene", 3f);
-        TestGame.RunUntilScene("Level1", 10f);
-        Assert.True(Host.RunUntil(() => LevelManager.instance.IsRunning, 5f), "level not running");
-    }
+    static void EnterLevel1() { TestGame.EnterLevel(1); }
 
     const string Icons = "Canvas/ChildTransform/LeftBottom/ItemParent/";
     const string Seletion = "Canvas/ChildTransform/TowerSeletion/";

@@ -6,35 +6,6 @@ public class Levels2To7Tests
 {
     const string Map = "Canvas/ChildTransform/ScrollRect/WroldMap/Parent/";
 
-    // A returning player who cleared the stages before this one (three stars each) taps it on the
-    // map; the Battle window's start leads through the loading screen to the level, run until its
-    // game is under way.
-    static LevelManager EnterLevel(int stage)
-    {
-        Host.Reset();
-        TestGame.NewPlayer();
-        Host.LoadScene("Main");
-        Assert.True(Host.RunUntil(() => GameObject.Find("Homepage/PressKey/StartButton") != null, 10f));
-        XmlOperation.AutoEquiItem(new List<ItemName> { ItemName.Highshot, ItemName.SuperLaserGun });
-        XmlOperation.WriteXmlFile();
-        for (int i = 0; i < stage - 1; i++)
-        {
-            XmlOperation.SaveUnlockLevelValue(i, 1);
-            XmlOperation.SaveFirstFinishLevelValue(i, "Done");
-            XmlOperation.SaveLevelGradeValue(i, 3);
-        }
-        XmlOperation.WriteLevelXmlFile();
-        Host.LoadScene("WorldMap");
-        Host.RunSeconds(1f);
-        Host.TapWorld(GameObject.Find(Map + "Level" + stage + "/Area").transform.position);
-        Host.RunSeconds(2f);
-        Host.TapUI("Canvas/ChildTransform/Battle(Clone)/Window/ToBattleButton");
-        TestGame.RunUntilScene("LoadingScene", 3f);
-        TestGame.RunUntilScene("Level" + stage, 10f);
-        Assert.True(Host.RunUntil(() => LevelManager.instance.IsRunning, 5f), "level not running");
-        return LevelManager.instance;
-    }
-
     // Taps a shown dialogue (TalkWindow) until it is closed.
     static void TapThroughTalk()
     {
@@ -82,7 +53,7 @@ public class Levels2To7Tests
     [InlineData(7, new[] { "Dictionary", "Syringe", "Thief" })]
     public void LevelStartsFromMapAndPlaysFirstWave(int stage, string[] wave)
     {
-        LevelManager level = EnterLevel(stage);
+        LevelManager level = TestGame.EnterLevel(stage);
         Host.RunSeconds(3f);
         TapThroughTalk();
         if (!level.IsFightLevel)
@@ -101,7 +72,7 @@ public class Levels2To7Tests
     [Fact]
     public void FightLevelLostWhenTimeRunsOut()
     {
-        LevelManager level = EnterLevel(2);
+        LevelManager level = TestGame.EnterLevel(2);
         Assert.True(level.IsFightLevel && level.CurrSceneData.IsFightMode);
         Host.RunSeconds(3f);
         TapThroughTalk();
@@ -126,7 +97,7 @@ public class Levels2To7Tests
     [Fact]
     public void EscortLostWhenQianDies()
     {
-        LevelManager level = EnterLevel(7);
+        LevelManager level = TestGame.EnterLevel(7);
         Assert.True(level.CurrSceneData.IsFightMode && level.CurrSceneData.WacthQianMode);
         GameObject qian = GameObject.Find("FightQIAN");
         Combat qianCombat = qian.GetComponent<Combat>();
@@ -153,7 +124,7 @@ public class Levels2To7Tests
     [Fact]
     public void FirstSightingShowsTipAndRecordsMet()
     {
-        LevelManager level = EnterLevel(2);
+        LevelManager level = TestGame.EnterLevel(2);
         Host.RunSeconds(3f);
         TapThroughTalk();
         const string Tips = "Canvas/ChildTransform/EnemyInfoWindow";
@@ -422,7 +393,7 @@ public class Levels2To7Tests
     [Fact]
     public void Level2FirstClearOffersGiftPack()
     {
-        EnterLevel(2);
+        TestGame.EnterLevel(2);
         Host.RunSeconds(3f);
         TapThroughTalk();
         Build("Highshot", 0);

@@ -6,36 +6,6 @@ public class Levels8To14Tests
 {
     static string PathOf(Transform t) { return t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name; }
 
-    // A returning player who cleared every stage before this one (three stars each) picks it on
-    // its map (stages 12 on are on map 2); the Battle window's start leads through the loading
-    // screen to the level, which runs until its game is under way.
-    static LevelManager EnterLevel(int stage)
-    {
-        Host.Reset();
-        TestGame.NewPlayer();
-        Host.LoadScene("Main");
-        Assert.True(Host.RunUntil(() => GameObject.Find("Homepage/PressKey/StartButton") != null, 10f));
-        XmlOperation.AutoEquiItem(new List<ItemName> { ItemName.Highshot, ItemName.SuperLaserGun });
-        XmlOperation.WriteXmlFile();
-        for (int i = 0; i < stage - 1; i++)
-        {
-            XmlOperation.SaveUnlockLevelValue(i, 1);
-            XmlOperation.SaveFirstFinishLevelValue(i, "Done");
-            XmlOperation.SaveLevelGradeValue(i, 3);
-        }
-        XmlOperation.WriteLevelXmlFile();
-        Host.LoadScene(stage < 12 ? "WorldMap" : "WorldMap2");
-        Host.RunSeconds(1f);
-        Host.TapWorld(GameObject.Find("Canvas/ChildTransform/ScrollRect/WroldMap/Parent/Level" + stage + "/Area").transform.position);
-        const string start = "Canvas/ChildTransform/Battle(Clone)/Window/ToBattleButton";
-        Play(() => GameObject.Find(start) != null, 5f);
-        Host.TapUI(start);
-        TestGame.RunUntilScene("LoadingScene", 3f);
-        TestGame.RunUntilScene("Level" + stage, 10f);
-        Play(() => LevelManager.instance.IsRunning, 10f);
-        return LevelManager.instance;
-    }
-
     // Runs the level until the condition holds, tapping through the dialogues it opens (stories,
     // guides, boss talks).
     static void Play(System.Func<bool> until, float seconds, bool timeOut = false)
@@ -81,7 +51,7 @@ public class Levels8To14Tests
     [InlineData(14, "Frost,Typhoon,Boar")]
     public void LevelPlaysItsFirstWave(int stage, string enemies)
     {
-        LevelManager level = EnterLevel(stage);
+        LevelManager level = TestGame.EnterLevel(stage);
         Assert.Equal(stage - 1, level.CurrLevel);
         string[] names = enemies.Split(',');
         Transform tips = GameObject.Find("Canvas/ChildTransform").transform.Find("EnemyInfoWindow");
@@ -105,7 +75,7 @@ public class Levels8To14Tests
     [Fact]
     public void FirstSightingTipOpensTheEnemysDetails()
     {
-        LevelManager level = EnterLevel(10);
+        LevelManager level = TestGame.EnterLevel(10);
         const string tips = "Canvas/ChildTransform/EnemyInfoWindow/";
         Transform tipsWindow = GameObject.Find("Canvas/ChildTransform/EnemyInfoWindow").transform;
         Play(() => tipsWindow.Find("Sanbad") != null, 10f);
@@ -134,7 +104,7 @@ public class Levels8To14Tests
     [Fact]
     public void KingLevelFirstClearLeadsToClosingComic()
     {
-        LevelManager level = EnterLevel(11);
+        LevelManager level = TestGame.EnterLevel(11);
         Assert.Equal(MonitorData.Instance.KingLevel, level.CurrLevel);
         GameObject king = Spawned(level, "King");
         Host.RunSeconds(3f);
@@ -165,7 +135,7 @@ public class Levels8To14Tests
     public void MovingMapLevelPlaysItsRoundsToTheEnd()
     {
         Assert.True(JsonOperation.ReadSceneDataHolder(13).MoveMapMode);
-        LevelManager level = EnterLevel(13);
+        LevelManager level = TestGame.EnterLevel(13);
         Play(() => level.CurrRoundNumber == 2, 60f);
         Play(() => level.CurrRoundNumber == 3, 60f);
         Play(() => GameObject.Find("Canvas/ChildTransform/Victory(Clone)") != null, 60f);
@@ -186,7 +156,7 @@ public class Levels8To14Tests
     [Fact]
     public void GhostsSlowTheHeroAndBreakTowers()
     {
-        LevelManager level = EnterLevel(12);
+        LevelManager level = TestGame.EnterLevel(12);
         Combat hero = Hero;
         Combat wolf = Spawned(level, "Werewolf").GetComponent<Combat>();
         Play(() => hero.HaveSomeDebuff("Shock", "SlowlyDebuffInfo"), 20f);
@@ -200,7 +170,7 @@ public class Levels8To14Tests
         Assert.True(wolf.HaveSomeDebuff("SuperHigh", "SlowlyDebuffInfo"));
         TestGame.AssertCleanLog();
 
-        level = EnterLevel(14);
+        level = TestGame.EnterLevel(14);
         hero = Hero;
         Host.TapWorld(new Vector3(-4, 0, 3));
         FrostControl frost = Spawned(level, "Frost").GetComponent<FrostControl>();
@@ -212,7 +182,7 @@ public class Levels8To14Tests
         Assert.True(hero.transform.Find("Frost").gameObject.activeSelf);
         TestGame.AssertCleanLog();
 
-        level = EnterLevel(8);
+        level = TestGame.EnterLevel(8);
         Transform towerBase = GameObject.Find("TowerBase/TowerBase0").transform;
         Host.TapUI("Canvas/ChildTransform/LeftBottom/ItemParent/Highshot");
         Host.DragWorld(towerBase.position + new Vector3(0, 0, -0.3f), towerBase.position);
@@ -235,7 +205,7 @@ public class Levels8To14Tests
     [Fact]
     public void GhostsShieldEachOther()
     {
-        LevelManager level = EnterLevel(9);
+        LevelManager level = TestGame.EnterLevel(9);
         PoetControl poet = Spawned(level, "Poet").GetComponent<PoetControl>();
         Combat verse = poet.GetComponent<Combat>();
         Play(() => poet.State == CharacterState.Skill, 5f);
@@ -257,7 +227,7 @@ public class Levels8To14Tests
     [Fact]
     public void BossesSummonHelpers()
     {
-        LevelManager level = EnterLevel(12);
+        LevelManager level = TestGame.EnterLevel(12);
         Vector3 heroAt = Hero.transform.position;
         WerewolfControl wolf = Spawned(level, "Werewolf").GetComponent<WerewolfControl>();
         Play(() => level.Enemies.Exists(e => e != null && e.name == "Doggy"), 3f);
@@ -272,7 +242,7 @@ public class Levels8To14Tests
         Assert.Equal(CharacterState.Moving, dog.State);
         TestGame.AssertCleanLog();
 
-        level = EnterLevel(14);
+        level = TestGame.EnterLevel(14);
         BoarControl boar = Spawned(level, "Boar").GetComponent<BoarControl>();
         Transform pillars = null;
         Play(() => (pillars = GameObject.Find("SummonParent")?.transform) != null && pillars.childCount == 2, 8f);
@@ -294,7 +264,7 @@ public class Levels8To14Tests
     [Fact]
     public void BomberBlastHitsGhostsInReach()
     {
-        LevelManager level = EnterLevel(13);
+        LevelManager level = TestGame.EnterLevel(13);
         Play(() => level.CurrRoundNumber == 2, 60f);
         Play(() => level.Enemies.Count == 3, 10f);
         List<GameObject> wave = new List<GameObject>(level.Enemies);
@@ -316,7 +286,7 @@ public class Levels8To14Tests
     [Fact]
     public void DraculaWavesAndDrainsTheHero()
     {
-        LevelManager level = EnterLevel(10);
+        LevelManager level = TestGame.EnterLevel(10);
         Combat hero = Hero;
         DraculaControl dracula = Spawned(level, "Dracula").GetComponent<DraculaControl>();
         float came = Time.time;

@@ -28,6 +28,61 @@ static class TestGame
         MonitorData.Instance.IsNewDay = false;
     }
 
+    // A returning player (new, or with the saves of the runs before) who has the tutorial's two
+    // towers equipped and has cleared the stages before this one (three stars each), whose save
+    // the test may change first, taps the stage on its map (stages 12 on are on map 2); the Battle
+    // window's start leads through the loading screen to the level, run until its game is under way.
+    public static LevelManager EnterLevel(int stage, System.Action save = null, bool newPlayer = true)
+    {
+        Host.Reset();
+        if (newPlayer)
+            NewPlayer();
+        else
+            NewRun();
+        Host.LoadScene("Main");
+        Assert.True(Host.RunUntil(() => GameObject.Find("Homepage/PressKey/StartButton") != null, 10f));
+        EmptyLoadout();
+        XmlOperation.AutoEquiItem(new List<ItemName> { ItemName.Highshot, ItemName.SuperLaserGun });
+        if (save != null)
+            save();
+        XmlOperation.WriteXmlFile();
+        for (int i = 0; i < stage - 1; i++)
+        {
+            XmlOperation.SaveUnlockLevelValue(i, 1);
+            XmlOperation.SaveFirstFinishLevelValue(i, "Done");
+            XmlOperation.SaveLevelGradeValue(i, 3);
+        }
+        XmlOperation.WriteLevelXmlFile();
+        Host.LoadScene(stage < 12 ? "WorldMap" : "WorldMap2");
+        Host.RunSeconds(1f);
+        Host.TapWorld(GameObject.Find("Canvas/ChildTransform/ScrollRect/WroldMap/Parent/Level" + stage + "/Area").transform.position);
+        const string start = "Canvas/ChildTransform/Battle(Clone)/Window/ToBattleButton";
+        Assert.True(RunTappingTalk(() => GameObject.Find(start) != null, 5f), "no Battle window");
+        Host.TapUI(start);
+        RunUntilScene("LoadingScene", 3f);
+        RunUntilScene("Level" + stage, 10f);
+        Assert.True(RunTappingTalk(() => LevelManager.instance.IsRunning, 10f), "level not running");
+        return LevelManager.instance;
+    }
+
+    // Runs until done() is true, tapping through the dialogues (TalkWindow) shown meanwhile: the
+    // map's story, a level's entry story.
+    static bool RunTappingTalk(System.Func<bool> done, float seconds)
+    {
+        return Host.RunUntil(() =>
+        {
+            GameObject talk = GameObject.Find("TalkWindow(Clone)");
+            if (talk != null && !done())
+            {
+                string path = talk.name;
+                for (Transform t = talk.transform.parent; t != null; t = t.parent)
+                    path = t.name + "/" + path;
+                Host.TapUI(path);
+            }
+            return done();
+        }, seconds);
+    }
+
     // Empties the lab's slots, which a new player's save fills with the tutorial's towers and skill.
     public static void EmptyLoadout()
     {
