@@ -11,17 +11,6 @@ public class LevelTests
     const string Icons = "Canvas/ChildTransform/LeftBottom/ItemParent/";
     const string Seletion = "Canvas/ChildTransform/TowerSeletion/";
 
-    static Transform TowerBase(int i) { return GameObject.Find("TowerBase/TowerBase" + i).transform; }
-
-    // Builds the tower of the icon on a free base. In the click control a placement is a touch
-    // on the base whose finger moves a little: the ghost follows the pointer's moves.
-    static void Build(string icon, Transform towerBase)
-    {
-        Host.TapUI(Icons + icon);
-        Host.DragWorld(towerBase.position + new Vector3(0, 0, -0.3f), towerBase.position);
-        Host.RunSeconds(1f);
-    }
-
     // The first escape of a new player stops the game for a dialogue (ShowMode.GuidanceHealthValue);
     // taps go on until it is closed.
     static void TapThroughTalk()
@@ -42,8 +31,8 @@ public class LevelTests
     public void BuildUpgradeAndSellTower()
     {
         EnterLevel1();
-        Transform towerBase = TowerBase(1);
-        Build("Highshot", towerBase);
+        Transform towerBase = TestGame.TowerBase(1);
+        TestGame.Build("Highshot", towerBase.position);
         TowerControl tower = towerBase.GetChild(1).GetComponent<TowerControl>();
         Assert.Equal("Highshot", tower.name);
         Assert.Equal(300 - 100, LevelManager.instance.EnergyValue);
@@ -69,16 +58,16 @@ public class LevelTests
     {
         EnterLevel1();
         for (int i = 0; i < 3; i++)
-            Build("Highshot", TowerBase(i));
+            TestGame.Build("Highshot", TestGame.TowerBase(i).position);
         Assert.Equal(0, LevelManager.instance.EnergyValue);
         Host.TapUI(Icons + "Highshot");
         Assert.False(BuildManager.Instance.MoveGoIsActive());
 
-        Host.TapWorld(TowerBase(0).position);
+        Host.TapWorld(TestGame.TowerBase(0).position);
         Assert.False(GameObject.Find(Seletion + "LvUpBtn").GetComponent<UnityEngine.UI.Button>().interactable);
         Host.TapUI(Seletion + "LvUpBtn");
         Host.RunSeconds(3.5f);
-        Assert.Equal(1, TowerBase(0).GetChild(1).GetComponent<TowerControl>().GetCurrLv());
+        Assert.Equal(1, TestGame.TowerBase(0).GetChild(1).GetComponent<TowerControl>().GetCurrLv());
         TestGame.AssertCleanLog();
     }
 
@@ -100,7 +89,7 @@ public class LevelTests
         Assert.Equal("4", GameObject.Find("Canvas/ChildTransform/LeftTop/Health/HealthText").GetComponent<UnityEngine.UI.Text>().text);
         TapThroughTalk();
 
-        Build("Highshot", TowerBase(0));
+        TestGame.Build("Highshot", TestGame.TowerBase(0).position);
         Assert.True(Host.RunUntil(() => level.getEXP > 0, 5f));
         Assert.Equal(4, level.HealthValue);
         Assert.Equal(300 - 100 + 20, level.EnergyValue);
@@ -213,8 +202,8 @@ public class LevelTests
     public void WonLevelSavesGradeAndOpensStage2()
     {
         EnterLevel1();
-        Build("Highshot", TowerBase(0));
-        Build("Highshot", TowerBase(1));
+        TestGame.Build("Highshot", TestGame.TowerBase(0).position);
+        TestGame.Build("Highshot", TestGame.TowerBase(1).position);
         const string Victory = "Canvas/ChildTransform/Victory(Clone)/";
         Assert.True(Host.RunUntil(() => GameObject.Find(Victory + "UnlockPanel(Clone)") != null, 90f));
         Assert.Equal(5, LevelManager.instance.HealthValue);

@@ -16,17 +16,6 @@ public class Levels2To7Tests
         }
     }
 
-    const string Icons = "Canvas/ChildTransform/LeftBottom/ItemParent/";
-
-    // Builds the icon's tower on a base (as LevelTests.Build: a short drag onto the base).
-    static void Build(string icon, int towerBase)
-    {
-        Transform tb = GameObject.Find("TowerBase/TowerBase" + towerBase).transform;
-        Host.TapUI(Icons + icon);
-        Host.DragWorld(tb.position + new Vector3(0, 0, -0.3f), tb.position);
-        Host.RunSeconds(1f);
-    }
-
     // Runs until done, closing each dialogue the level shows meanwhile.
     static bool RunTalking(System.Func<bool> done, float seconds)
     {
@@ -58,8 +47,8 @@ public class Levels2To7Tests
         TapThroughTalk();
         if (!level.IsFightLevel)
         {
-            Build("Highshot", 0);
-            Build("Highshot", 1);
+            TestGame.Build("Highshot", TestGame.TowerBase(0).position);
+            TestGame.Build("Highshot", TestGame.TowerBase(1).position);
         }
         Assert.True(RunTalking(() => level.CurrRoundNumber == 2, 90f), "round 2 not reached");
         foreach (string enemy in wave)
@@ -161,8 +150,8 @@ public class Levels2To7Tests
         XmlOperation.AutoEquiItem(new List<ItemName> { ItemName.Highshot, ItemName.SuperLaserGun });
         Host.LoadScene("Level" + stage);
         Assert.True(Host.RunUntil(() => LevelManager.instance != null && LevelManager.instance.IsRunning, 10f));
-        Build("Highshot", 0);
-        Build("Highshot", 1);
+        TestGame.Build("Highshot", TestGame.TowerBase(0).position);
+        TestGame.Build("Highshot", TestGame.TowerBase(1).position);
         return LevelManager.instance;
     }
 
@@ -396,8 +385,8 @@ public class Levels2To7Tests
         TestGame.EnterLevel(2);
         Host.RunSeconds(3f);
         TapThroughTalk();
-        Build("Highshot", 0);
-        Build("Highshot", 1);
+        TestGame.Build("Highshot", TestGame.TowerBase(0).position);
+        TestGame.Build("Highshot", TestGame.TowerBase(1).position);
         const string Victory = "Canvas/ChildTransform/Victory(Clone)/";
         Assert.True(RunTalking(() => GameObject.Find(Victory + "UnlockPanel(Clone)") != null, 120f));
         Host.RunSeconds(1f);

@@ -83,6 +83,17 @@ static class TestGame
         }, seconds);
     }
 
+    public static Transform TowerBase(int i) { return GameObject.Find("TowerBase/TowerBase" + i).transform; }
+
+    // Builds the icon's tower or trap on the spot (a free base, or the road): in the click control a
+    // placement is a touch there whose finger moves a little, as the ghost follows the pointer's moves.
+    public static void Build(string icon, Vector3 spot)
+    {
+        Host.TapUI("Canvas/ChildTransform/LeftBottom/ItemParent/" + icon);
+        Host.DragWorld(spot + new Vector3(0, 0, -0.3f), spot);
+        Host.RunSeconds(1f);
+    }
+
     // Empties the lab's slots, which a new player's save fills with the tutorial's towers and skill.
     public static void EmptyLoadout()
     {

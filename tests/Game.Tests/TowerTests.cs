@@ -4,7 +4,6 @@ using Xunit;
 
 public class TowerTests
 {
-    const string Icons = "Canvas/ChildTransform/LeftBottom/ItemParent/";
     const string Seletion = "Canvas/ChildTransform/TowerSeletion/";
 
     // A returning player with these items equipped in the lab starts Level1 (the scene's name gives
@@ -35,25 +34,17 @@ public class TowerTests
         Host.RunSeconds(3.5f);
     }
 
-    static Transform TowerBase(int i) { return GameObject.Find("TowerBase/TowerBase" + i).transform; }
-
-    // The icon, then a short drag onto the spot, as LevelTests.Build does: a tower on a free base,
-    // a trap on the road at x (the enemies walk the road from x -10 to 10).
+    // A tower on a free base, a trap on the road at x (the enemies walk the road from x -10 to 10).
     static GameObject BuildTower(string icon, Transform towerBase)
     {
-        Host.TapUI(Icons + icon);
-        Host.DragWorld(towerBase.position + new Vector3(0, 0, -0.3f), towerBase.position);
-        Host.RunSeconds(1f);
+        TestGame.Build(icon, towerBase.position);
         Assert.Equal(icon, towerBase.GetChild(1).name);
         return towerBase.GetChild(1).gameObject;
     }
 
     static GameObject BuildTrap(string icon, float x)
     {
-        Vector3 spot = new Vector3(x, 0, 4);
-        Host.TapUI(Icons + icon);
-        Host.DragWorld(spot + new Vector3(0, 0, -0.3f), spot);
-        Host.RunSeconds(1f);
+        TestGame.Build(icon, new Vector3(x, 0, 4));
         GameObject trap = BuildManager.Instance.Traps[BuildManager.Instance.Traps.Count - 1];
         Assert.Equal(icon, trap.name);
         return trap;
@@ -82,7 +73,7 @@ public class TowerTests
         string[] towers = { tower0, tower1, tower2, tower3 };
         LevelManager level = EnterLevel1(System.Array.ConvertAll(towers, t => (ItemName)System.Enum.Parse(typeof(ItemName), t)));
         for (int i = 0; i < 4; i++)
-            BuildTower(towers[i], TowerBase(i));
+            BuildTower(towers[i], TestGame.TowerBase(i));
         var attackers = new List<string>();
         SturdyEnemy(level, attackers);
         Assert.True(Host.RunUntil(() => System.Array.TrueForAll(towers, t => attackers.Exists(a => a.StartsWith(t))), 12f), string.Join(",", attackers));
@@ -132,10 +123,10 @@ public class TowerTests
     public void SlowAndPoisonHoldWhileHitThenRunOut()
     {
         LevelManager level = EnterLevel1(ItemName.FreezeLaser, ItemName.VirusShooter);
-        GameObject freeze = BuildTower("FreezeLaser", TowerBase(0));
-        Upgrade(TowerBase(0));
+        GameObject freeze = BuildTower("FreezeLaser", TestGame.TowerBase(0));
+        Upgrade(TestGame.TowerBase(0));
         Assert.True(freeze.transform.Find("Dummy001/Dummy002/bingdongleishepao2_1 (1)").gameObject.activeSelf);
-        GameObject virus = BuildTower("VirusShooter", TowerBase(2));
+        GameObject virus = BuildTower("VirusShooter", TestGame.TowerBase(2));
         var poison = new List<float>();   // its ticks (its bullet's hits deal 12)
         Combat enemy = SturdyEnemy(level);
         enemy.AddAfterTakeDamageCallBack((sender, attacker, damage) => { if (attacker == virus && damage != 12) poison.Add(damage); });
@@ -182,13 +173,13 @@ public class TowerTests
                 if (attacker.name == tower) hits.Add(new KeyValuePair<GameObject, float>(sender, damage));
             });
         }
-        BuildTower(tower, TowerBase(0));
+        BuildTower(tower, TestGame.TowerBase(0));
         AssertOneVolley(hits, 18, 18, 18);
 
         tower = "SuperLaserGun";
-        BuildTower(tower, TowerBase(2));
+        BuildTower(tower, TestGame.TowerBase(2));
         AssertOneVolley(hits, 15, 15 * 0.8f, 15 * 0.6f);
-        Upgrade(TowerBase(2));
+        Upgrade(TestGame.TowerBase(2));
         AssertOneVolley(hits, 22, 22 * 0.85f, 22 * 0.7f);
         TestGame.AssertCleanLog();
     }
@@ -267,7 +258,7 @@ public class TowerTests
     public void EnergyMachinePaysWhileItRuns()
     {
         LevelManager level = EnterLevel1();
-        GameObject machine = Object.Instantiate(level.GetPrefabInDict("EnergyMachineI"), TowerBase(3), false);
+        GameObject machine = Object.Instantiate(level.GetPrefabInDict("EnergyMachineI"), TestGame.TowerBase(3), false);
         var paid = new List<float>();
         int energy = level.EnergyValue;
         System.Func<int, bool> paidTimes = n =>

@@ -228,18 +228,6 @@ public class TutorialEndlessTests
         StartEndless();
     }
 
-    const string Icons = "Canvas/ChildTransform/LeftBottom/ItemParent/";
-
-    static Transform TowerBase(int i) { return GameObject.Find("TowerBase/TowerBase" + i).transform; }
-
-    // Builds the tower of the icon on a free base (a touch on the base whose finger moves a little).
-    static void Build(string icon, Transform towerBase)
-    {
-        Host.TapUI(Icons + icon);
-        Host.DragWorld(towerBase.position + new Vector3(0, 0, -0.3f), towerBase.position);
-        Host.RunSeconds(1f);
-    }
-
     const string Victory = "Canvas/ChildTransform/EndlessVictory(Clone)/";
 
     // J24: the map's endless button opens the Battle window's endless panel (the best wave so far),
@@ -254,7 +242,7 @@ public class TutorialEndlessTests
             GameObject.Find(Battle + "EndlessContent/EndlessContent(Clone)/Info1/Description").GetComponent<Text>().text);
         StartEndless();
 
-        Build("Highshot", TowerBase(0));
+        TestGame.Build("Highshot", TestGame.TowerBase(0).position);
         Assert.True(Host.RunUntil(() => GameObject.Find(Victory + "MaskButton") != null, 90f));
         Assert.Equal(0, LevelManager.instance.HealthValue);
         Assert.Equal(string.Format(LTLocalization.GetText("Battle_FinishRoundDescr"), 1), GameObject.Find(Victory + "Window/Wave").GetComponent<Text>().text);
@@ -317,7 +305,7 @@ public class TutorialEndlessTests
     {
         EnterEndless();
         LevelManager level = LevelManager.instance;
-        Transform locked = TowerBase(2);
+        Transform locked = TestGame.TowerBase(2);
         Assert.False(locked.GetComponent<BoxCollider>().enabled);
         Host.TapWorld(locked.position);
         Assert.Equal("100", GameObject.Find(Locker + "LvUpBtn/Text").GetComponent<Text>().text);
@@ -338,7 +326,7 @@ public class TutorialEndlessTests
         Host.TapUI(Upgrade + "LvUpBtn");
         Host.RunSeconds(MonitorData.Instance.SellOpercationTime + 0.5f);
         Assert.Equal(300 - 60 - 90, level.EnergyValue);
-        Build("Highshot", locked);
+        TestGame.Build("Highshot", locked.position);
         Combat tower = locked.GetChild(1).GetComponent<Combat>();
         Assert.Equal(tower.AttackOri * 1.2f, tower.AttackMax, 3);
 
