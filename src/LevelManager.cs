@@ -2816,7 +2816,7 @@ public class LevelManager : MonoBehaviour, IMsgReceiver, IMsgSender {
         {
             XmlOperation.SaveChangeHeroInfomationValue(HeroInfomationType.EXP, getEXP);
             XmlOperation.SaveChangeHeroInfomationValue(HeroInfomationType.Gold, getGold);
-            XmlOperation.SaveChangeHeroInfomationValue(HeroInfomationType.MaxScore, getScore);
+            XmlOperation.SaveHeroInfomationValue(HeroInfomationType.MaxScore, getScore);
             bool levelUp = XmlOperation.SetHeroLevel();
             if (levelUp)
             {

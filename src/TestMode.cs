@@ -64,7 +64,7 @@ public class TestMode : MonoBehaviour, IMsgReceiver
         }
         else
         {
-            string oldCoolDown = JsonOperation.ReadShopItemJson(false)["TreasureBox"][ShopItemDataType.Interval];
+            string oldCoolDown = JsonOperation.ReadShopItemJson(true)["TreasureBox"][ShopItemDataType.Interval];
 
             data["WeaponGun"][ShopItemDataType.Interval] = oldCoolDown;
             data["TreasureBox"][ShopItemDataType.Interval] = oldCoolDown;

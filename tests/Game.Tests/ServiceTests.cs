@@ -224,7 +224,8 @@ public class ServiceTests
     }
 
     // J30: the title's test button turns test mode on (its button shows, the two shop intervals
-    // become 2 s); on a later visit of the title, whose new button it finds, it turns it off.
+    // become 2 s); on a later visit of the title, whose new button it finds, it turns it off (the
+    // data file's 30 s again).
     [Fact]
     public void TestButtonTogglesTestMode()
     {
@@ -237,11 +238,9 @@ public class ServiceTests
             Host.TapUI("Homepage/Button");
             Assert.Equal(visit == 0, TestMode.Instance.isTest);
             Assert.Equal(visit == 0 ? 1f : 0f, GameObject.Find("Homepage/Button").GetComponent<Image>().color.a);
-            if (visit == 0)
-            {
-                Assert.Equal("2", JsonOperation.ReadShopItemJson()["WeaponGun"][ShopItemDataType.Interval]);
-                Assert.Equal("2", JsonOperation.ReadShopItemJson()["TreasureBox"][ShopItemDataType.Interval]);
-            }
+            string interval = visit == 0 ? "2" : "30";
+            Assert.Equal(interval, JsonOperation.ReadShopItemJson()["WeaponGun"][ShopItemDataType.Interval]);
+            Assert.Equal(interval, JsonOperation.ReadShopItemJson()["TreasureBox"][ShopItemDataType.Interval]);
         }
         TestGame.AssertCleanLog();
     }

@@ -233,7 +233,8 @@ public class TutorialEndlessTests
     // J24: the map's endless button opens the Battle window's endless panel (the best wave so far),
     // whose start leads to Level99. A tower clears wave 1 (its kills and the wave's score); wave 2,
     // stronger, gets through and ends the run: EndlessVictory shows the wave held, continue leads
-    // to the map. Saved: MaxWave 2 (each wave begun), MaxScore (kills and finished waves), EXP.
+    // to the map. Saved: MaxWave 2 (each wave begun), MaxScore (kills and finished waves, the best
+    // run's), EXP.
     [Fact]
     public void EndlessRunSavesMaxWaveAndScore()
     {
@@ -256,6 +257,14 @@ public class TutorialEndlessTests
         Assert.Equal("2", hero.Attribute("MaxWave").Value);
         Assert.Equal(2 * 10 + 50, int.Parse(hero.Attribute("MaxScore").Value));
         Assert.Equal("20", hero.Attribute("EXP").Value);
+
+        // A second run that scores no more leaves the best score as it was.
+        Host.TapUI(EndlessButton);
+        Host.RunSeconds(1f);
+        StartEndless();
+        TestGame.Build("Highshot", TestGame.TowerBase(0).position);
+        Assert.True(Host.RunUntil(() => GameObject.Find(Victory + "MaskButton") != null, 90f));
+        Assert.Equal(2 * 10 + 50, int.Parse(TestGame.Saved("SaveData.xml").Element("HeroInfomation").Attribute("MaxScore").Value));
         TestGame.AssertCleanLog();
     }
 
