@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -165,7 +166,7 @@ public class WorldMapTests
         TapStage(5);
         Host.RunSeconds(2f);
         Host.TapUI(Battle + "ChallengeTag");
-        Assert.Equal(string.Format(LTLocalization.GetText("Mission_ChallengeRule1"), 5), TextOf(Battle + "NormalContent/ChallengeParent/Rule1/Text"));
+        Assert.Equal(string.Format(LTLocalization.GetText("Mission_ChallengeRule1"), 1), TextOf(Battle + "NormalContent/ChallengeParent/Rule1/Text"));
         Assert.Equal(LTLocalization.GetText("Mission_ChallengeRule6"), TextOf(Battle + "NormalContent/ChallengeParent/Rule2/Text"));
 
         Host.TapUI(Battle + "ToBattleButton");
@@ -178,6 +179,32 @@ public class WorldMapTests
         Host.TapUI(Battle + "ItemArea");
         Assert.True(MonitorData.Instance.needDisplayBattle);
         Assert.NotNull(GameObject.Find("Canvas/ChangeEffect"));
+    }
+
+    // J5, each stage's challenge: the rule's prefab (SceneDataHolder.ChallengeTypeToName) and its
+    // text with the stage's value, for the rule types the level data uses (each stage the next to play).
+    [Fact]
+    public void ChallengeTagShowsEachStagesRule()
+    {
+        var rules = new[] { (1, "RuleEnemyHealthUp", 8, "50%"), (9, "RuleEnergyDown", 4, "30%"), (10, "RuleChallengeBoss", 9, ""), (12, "RuleEnemyHealthUp", 8, "50%") };
+        foreach (var (stage, prefab, type, value) in rules)
+        {
+            Player(Enumerable.Repeat(3, stage - 1).ToArray());
+            OpenMap(stage < 12 ? "WorldMap" : "WorldMap2");
+            TapStage(stage);
+            Assert.True(Host.RunUntil(() =>
+            {
+                if (GameObject.Find("Canvas/TalkWindow(Clone)") != null)
+                    Host.TapUI("Canvas/TalkWindow(Clone)");
+                return GameObject.Find(Battle) != null;
+            }, 5f), "no Battle window on stage " + stage);
+            Host.RunSeconds(1f);
+            Host.TapUI(Battle + "ChallengeTag");
+            const string rule = Battle + "NormalContent/ChallengeParent/Rule1/";
+            Assert.Equal(string.Format(LTLocalization.GetText("Mission_ChallengeRule" + type), value), TextOf(rule + "Text"));
+            Assert.NotNull(GameObject.Find(rule + prefab));
+            TestGame.AssertCleanLog();
+        }
     }
 
     // J5, not enough stars: the pay-star panel asks 1000 gold a missing star; with too little gold
