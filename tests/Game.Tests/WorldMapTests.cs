@@ -207,6 +207,36 @@ public class WorldMapTests
         }
     }
 
+    // J5, the window's views filled from the save: the stage's grade stars, the chosen difficulty's
+    // missions and tag colours, the stage's mode, the equipped towers and skill.
+    [Fact]
+    public void BattleWindowShowsGradeMissionsAndLoadout()
+    {
+        Player(3, 3, 2);
+        XmlOperation.SaveLabSelectionInfo(new Dictionary<ItemName, string> { { ItemName.Build0, "Highshot" }, { ItemName.Build1, "SuperLaserGun" } });
+        XmlOperation.SaveSeletionSkill(ItemName.Skill0, "SkillA");
+        OpenMap("WorldMap");
+        TapStage(3);
+        Host.RunSeconds(1f);
+        Host.TapUI(Battle + "NormalTag");
+
+        Assert.NotNull(GameObject.Find(Battle + "LeftStar"));
+        Assert.NotNull(GameObject.Find(Battle + "MiddleStar"));
+        Assert.Null(GameObject.Find(Battle + "RightStar"));
+        const string missions = Battle + "NormalContent/NormalParent/";
+        Assert.Equal(LTLocalization.GetText("Common_Achieved"), TextOf(missions + "Mission1/Completed"));
+        Assert.Equal(LTLocalization.GetText("Mission_NormalRule1"), TextOf(missions + "Mission2/Content"));
+        Assert.Equal(LTLocalization.GetText("Mission_NormalRule2"), TextOf(missions + "Mission3/Content"));
+        Assert.Equal(Color.white, GameObject.Find(Battle + "NormalTag/Text").GetComponent<Text>().color);
+        Assert.Equal(1f, GameObject.Find(Battle + "EasyTag/Text").GetComponent<Text>().color.a);
+        Assert.Equal(LTLocalization.GetText("WolrdMap_BattleClassicMode"), TextOf(Battle + "FightModeTag/Text"));
+        Assert.Equal("Highshot_1", GameObject.Find(Battle + "ItemArea/Item1").GetComponent<Image>().sprite.name);
+        Assert.Equal("SuperLaserGun_1", GameObject.Find(Battle + "ItemArea/Item2").GetComponent<Image>().sprite.name);
+        Assert.False(GameObject.Find(Battle + "ItemArea/Item3").GetComponent<Image>().enabled);
+        Assert.Equal("SkillA", GameObject.Find(Battle + "SkillArea/Skill1").GetComponent<Image>().sprite.name);
+        TestGame.AssertCleanLog();
+    }
+
     // J5, not enough stars: the pay-star panel asks 1000 gold a missing star; with too little gold
     // the unlock is refused (the coins window opens, nothing is spent); with enough, the gold is
     // spent, the stage saved as paid, and its Battle window opens.
