@@ -237,9 +237,9 @@ public class WorldMapTests
         TestGame.AssertCleanLog();
     }
 
-    // J5, not enough stars: the pay-star panel asks 1000 gold a missing star; with too little gold
-    // the unlock is refused (the coins window opens, nothing is spent); with enough, the gold is
-    // spent, the stage saved as paid, and its Battle window opens.
+    // J5, not enough stars: the pay-star panel shows the stars missing and asks 1000 gold a missing
+    // star; with too little gold the unlock is refused (the coins window opens, nothing is spent);
+    // with enough, the gold is spent, the stage saved as paid, and its Battle window opens.
     [Fact]
     public void PayStarPanelUnlocksStageForGold()
     {
@@ -248,6 +248,8 @@ public class WorldMapTests
         TapStage(4);
         Host.RunSeconds(0.5f);
         Assert.Equal("1000", TextOf("Canvas/PayStarPanel(Clone)/Window/UnlockButton/Text"));
+        Assert.Equal(string.Format(LTLocalization.GetText("PayStar_LessStar"), 1), TextOf("Canvas/PayStarPanel(Clone)/Window/StarDescr"));
+        Assert.Equal("1000 X <Color=Yellow>1</Color>", TextOf("Canvas/PayStarPanel(Clone)/Window/Cost"));
         Host.TapUI("Canvas/PayStarPanel(Clone)/Window/UnlockButton");
         Host.RunSeconds(0.5f);
         Assert.Null(GameObject.Find("Canvas/PayStarPanel(Clone)"));
