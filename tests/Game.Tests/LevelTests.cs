@@ -8,6 +8,8 @@ public class LevelTests
 {
     static void EnterLevel1() { TestGame.EnterLevel(1); }
 
+    static string TextOf(string path) { return GameObject.Find(path).GetComponent<UnityEngine.UI.Text>().text; }
+
     const string Icons = "Canvas/ChildTransform/LeftBottom/ItemParent/";
     const string Seletion = "Canvas/ChildTransform/TowerSeletion/";
 
@@ -25,8 +27,8 @@ public class LevelTests
     }
 
     // J14: a tower icon, then a free base: built after the build time, its cost paid; a tap on the
-    // built base opens TowerSeletion: upgrade (the level-2 cost, after 3 s), then sell (the level-2
-    // refund). Round 1's first enemy comes after this.
+    // built base opens TowerSeletion, its upgrade cost and sell value in its texts: upgrade (the
+    // level-2 cost, after 3 s), then sell (the level-2 refund). Round 1's first enemy comes after this.
     [Fact]
     public void BuildUpgradeAndSellTower()
     {
@@ -38,6 +40,8 @@ public class LevelTests
         Assert.Equal(300 - 100, LevelManager.instance.EnergyValue);
 
         Host.TapWorld(towerBase.position);
+        Assert.Equal("80", TextOf(Seletion + "LvUpBtn/Text"));
+        Assert.Equal("50", TextOf(Seletion + "SaleBtn/Text"));
         Host.TapUI(Seletion + "LvUpBtn");
         Host.RunSeconds(3.5f);
         Assert.Equal(2, tower.GetCurrLv());
