@@ -64,8 +64,8 @@ public class WorldMapTests
     }
 
     // J4, the story: the first return after a first clear of stage 4 plays its plot lines in the
-    // talk window with the map's buttons hidden; taps finish a line, then go on; after the last the
-    // buttons are back and the clear is marked as seen.
+    // talk window (each speaker's name and portrait) with the map's buttons hidden; taps finish a
+    // line, then go on; after the last the buttons are back and the clear is marked as seen.
     [Fact]
     public void FirstReturnAfterClearPlaysStory()
     {
@@ -75,10 +75,15 @@ public class WorldMapTests
         OpenMap("WorldMap");
 
         Assert.Null(GameObject.Find(UI + "RU/StarCount"));
+        const string talk = "Canvas/TalkWindow(Clone)/";
+        var speakers = new[] { ("NameA", "Qian"), ("NameB", "Sam") };
         for (int line = 0; line < 2; line++)
         {
             Host.TapUI("Canvas/TalkWindow(Clone)");
-            Assert.Equal(LTLocalization.GetText("Plot_Tri_3_FinishLevel_" + line, true).Split(':')[1], TextOf("Canvas/TalkWindow(Clone)/ContentText"));
+            Assert.Equal(LTLocalization.GetText("Plot_Tri_3_FinishLevel_" + line, true).Split(':')[1], TextOf(talk + "ContentText"));
+            Assert.Equal(LTLocalization.GetText(speakers[line].Item2), TextOf(talk + speakers[line].Item1));
+            Assert.NotNull(GameObject.Find(talk + speakers[line].Item2));
+            Assert.Null(GameObject.Find(talk + speakers[1 - line].Item2));
             Host.TapUI("Canvas/TalkWindow(Clone)");
         }
         Host.RunFrames(1);
