@@ -44,8 +44,9 @@ public class SidePanelTests
         return GameObject.Find(path).GetComponent<Text>().text;
     }
 
-    // J6: a locked tower shows the stage that unlocks it; an open one shows its level info; two are
-    // equipped, the first removed (the second moves up a slot), and the lab saves that on back.
+    // J6: a locked tower shows the stage that unlocks it; an open one shows its level info (the chosen
+    // level's cost and description, its row marked); two are equipped, the first removed (the second
+    // moves up a slot), and the lab saves that on back.
     [Fact]
     public void LabEquipsTowersAndSavesOnBack()
     {
@@ -69,6 +70,9 @@ public class SidePanelTests
         Assert.Equal(LTLocalization.GetText("Build_Highshot"), TextOf(lab + "DescrWindow/ItemName"));
         Host.TapUI(lab + "DescrWindow/LvButtons/Lv2Button");
         Assert.Equal(JsonOperation.ReadBuildLvData("Highshot").Cost2.ToString(), TextOf(lab + "DescrWindow/ItemCost"));
+        Assert.Equal(JsonOperation.ReadBuildLvData().GetDescr(ItemName.Highshot, 2), TextOf(lab + "DescrWindow/ItemDescr"));
+        Assert.NotEqual(GameObject.Find(lab + "DescrWindow/LvButtons/Lv2Button/Text").GetComponent<Text>().color,
+            GameObject.Find(lab + "DescrWindow/LvButtons/Lv1Button/Text").GetComponent<Text>().color);
         Host.TapUI(lab + "DescrWindow/DescrButton");   // removes it
         Host.RunSeconds(0.5f);
 
