@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -63,8 +64,8 @@ public class WorldMapTests
     }
 
     // J4, the story: the first return after a first clear of stage 4 plays its plot lines in the
-    // talk window with the map's buttons hidden; taps finish a line, then go on; after the last the
-    // buttons are back and the clear is marked as seen.
+    // talk window (each speaker's name and portrait) with the map's buttons hidden; taps finish a
+    // line, then go on; after the last the buttons are back and the clear is marked as seen.
     [Fact]
     public void FirstReturnAfterClearPlaysStory()
     {
@@ -74,10 +75,15 @@ public class WorldMapTests
         OpenMap("WorldMap");
 
         Assert.Null(GameObject.Find(UI + "RU/StarCount"));
+        const string talk = "Canvas/TalkWindow(Clone)/";
+        var speakers = new[] { ("NameA", "Qian"), ("NameB", "Sam") };
         for (int line = 0; line < 2; line++)
         {
             Host.TapUI("Canvas/TalkWindow(Clone)");
-            Assert.Equal(LTLocalization.GetText("Plot_Tri_3_FinishLevel_" + line, true).Split(':')[1], TextOf("Canvas/TalkWindow(Clone)/ContentText"));
+            Assert.Equal(LTLocalization.GetText("Plot_Tri_3_FinishLevel_" + line, true).Split(':')[1], TextOf(talk + "ContentText"));
+            Assert.Equal(LTLocalization.GetText(speakers[line].Item2), TextOf(talk + speakers[line].Item1));
+            Assert.NotNull(GameObject.Find(talk + speakers[line].Item2));
+            Assert.Null(GameObject.Find(talk + speakers[1 - line].Item2));
             Host.TapUI("Canvas/TalkWindow(Clone)");
         }
         Host.RunFrames(1);
@@ -165,7 +171,7 @@ public class WorldMapTests
         TapStage(5);
         Host.RunSeconds(2f);
         Host.TapUI(Battle + "ChallengeTag");
-        Assert.Equal(string.Format(LTLocalization.GetText("Mission_ChallengeRule1"), 5), TextOf(Battle + "NormalContent/ChallengeParent/Rule1/Text"));
+        Assert.Equal(string.Format(LTLocalization.GetText("Mission_ChallengeRule1"), 1), TextOf(Battle + "NormalContent/ChallengeParent/Rule1/Text"));
         Assert.Equal(LTLocalization.GetText("Mission_ChallengeRule6"), TextOf(Battle + "NormalContent/ChallengeParent/Rule2/Text"));
 
         Host.TapUI(Battle + "ToBattleButton");
@@ -180,9 +186,65 @@ public class WorldMapTests
         Assert.NotNull(GameObject.Find("Canvas/ChangeEffect"));
     }
 
-    // J5, not enough stars: the pay-star panel asks 1000 gold a missing star; with too little gold
-    // the unlock is refused (the coins window opens, nothing is spent); with enough, the gold is
-    // spent, the stage saved as paid, and its Battle window opens.
+    // J5, each stage's challenge: the rule's prefab (SceneDataHolder.ChallengeTypeToName) and its
+    // text with the stage's value, for the rule types the level data uses (each stage the next to play).
+    [Fact]
+    public void ChallengeTagShowsEachStagesRule()
+    {
+        var rules = new[] { (1, "RuleEnemyHealthUp", 8, "50%"), (9, "RuleEnergyDown", 4, "30%"), (10, "RuleChallengeBoss", 9, ""), (12, "RuleEnemyHealthUp", 8, "50%") };
+        foreach (var (stage, prefab, type, value) in rules)
+        {
+            Player(Enumerable.Repeat(3, stage - 1).ToArray());
+            OpenMap(stage < 12 ? "WorldMap" : "WorldMap2");
+            TapStage(stage);
+            Assert.True(Host.RunUntil(() =>
+            {
+                if (GameObject.Find("Canvas/TalkWindow(Clone)") != null)
+                    Host.TapUI("Canvas/TalkWindow(Clone)");
+                return GameObject.Find(Battle) != null;
+            }, 5f), "no Battle window on stage " + stage);
+            Host.RunSeconds(1f);
+            Host.TapUI(Battle + "ChallengeTag");
+            const string rule = Battle + "NormalContent/ChallengeParent/Rule1/";
+            Assert.Equal(string.Format(LTLocalization.GetText("Mission_ChallengeRule" + type), value), TextOf(rule + "Text"));
+            Assert.NotNull(GameObject.Find(rule + prefab));
+            TestGame.AssertCleanLog();
+        }
+    }
+
+    // J5, the window's views filled from the save: the stage's grade stars, the chosen difficulty's
+    // missions and tag colours, the stage's mode, the equipped towers and skill.
+    [Fact]
+    public void BattleWindowShowsGradeMissionsAndLoadout()
+    {
+        Player(3, 3, 2);
+        XmlOperation.SaveLabSelectionInfo(new Dictionary<ItemName, string> { { ItemName.Build0, "Highshot" }, { ItemName.Build1, "SuperLaserGun" } });
+        XmlOperation.SaveSeletionSkill(ItemName.Skill0, "SkillA");
+        OpenMap("WorldMap");
+        TapStage(3);
+        Host.RunSeconds(1f);
+        Host.TapUI(Battle + "NormalTag");
+
+        Assert.NotNull(GameObject.Find(Battle + "LeftStar"));
+        Assert.NotNull(GameObject.Find(Battle + "MiddleStar"));
+        Assert.Null(GameObject.Find(Battle + "RightStar"));
+        const string missions = Battle + "NormalContent/NormalParent/";
+        Assert.Equal(LTLocalization.GetText("Common_Achieved"), TextOf(missions + "Mission1/Completed"));
+        Assert.Equal(LTLocalization.GetText("Mission_NormalRule1"), TextOf(missions + "Mission2/Content"));
+        Assert.Equal(LTLocalization.GetText("Mission_NormalRule2"), TextOf(missions + "Mission3/Content"));
+        Assert.Equal(Color.white, GameObject.Find(Battle + "NormalTag/Text").GetComponent<Text>().color);
+        Assert.Equal(1f, GameObject.Find(Battle + "EasyTag/Text").GetComponent<Text>().color.a);
+        Assert.Equal(LTLocalization.GetText("WolrdMap_BattleClassicMode"), TextOf(Battle + "FightModeTag/Text"));
+        Assert.Equal("Highshot_1", GameObject.Find(Battle + "ItemArea/Item1").GetComponent<Image>().sprite.name);
+        Assert.Equal("SuperLaserGun_1", GameObject.Find(Battle + "ItemArea/Item2").GetComponent<Image>().sprite.name);
+        Assert.False(GameObject.Find(Battle + "ItemArea/Item3").GetComponent<Image>().enabled);
+        Assert.Equal("SkillA", GameObject.Find(Battle + "SkillArea/Skill1").GetComponent<Image>().sprite.name);
+        TestGame.AssertCleanLog();
+    }
+
+    // J5, not enough stars: the pay-star panel shows the stars missing and asks 1000 gold a missing
+    // star; with too little gold the unlock is refused (the coins window opens, nothing is spent);
+    // with enough, the gold is spent, the stage saved as paid, and its Battle window opens.
     [Fact]
     public void PayStarPanelUnlocksStageForGold()
     {
@@ -191,6 +253,8 @@ public class WorldMapTests
         TapStage(4);
         Host.RunSeconds(0.5f);
         Assert.Equal("1000", TextOf("Canvas/PayStarPanel(Clone)/Window/UnlockButton/Text"));
+        Assert.Equal(string.Format(LTLocalization.GetText("PayStar_LessStar"), 1), TextOf("Canvas/PayStarPanel(Clone)/Window/StarDescr"));
+        Assert.Equal("1000 X <Color=Yellow>1</Color>", TextOf("Canvas/PayStarPanel(Clone)/Window/Cost"));
         Host.TapUI("Canvas/PayStarPanel(Clone)/Window/UnlockButton");
         Host.RunSeconds(0.5f);
         Assert.Null(GameObject.Find("Canvas/PayStarPanel(Clone)"));
