@@ -2,7 +2,8 @@
 // world point, or drags across the world. Each call runs the frames it takes (see Input.cs): a key
 // goes down in the first frame and up in the second; a tap is touch 0 beginning in the first frame
 // and ending in the second at the same screen point; a drag begins at one point, moves in ten equal
-// steps over ten frames and ends at the other (12 frames).
+// steps over ten frames and ends at the other (12 frames). A finger reaches the screen alone: a tap
+// or drag at a point outside the 1920×1080 screen touches nothing (its frames still run).
 using System;
 using System.Collections.Generic;
 using UnityEngine.EventSystems;
@@ -23,8 +24,8 @@ namespace UnityEngine
 
         /// <summary>
         /// Taps the centre of the active UI object at path (as GameObject.Find takes it); two frames.
-        /// Throws when the scene has no EventSystem or the object, or one of its children, is not the
-        /// topmost UI there.
+        /// Throws when the scene has no EventSystem, the centre is off the screen or the object, or
+        /// one of its children, is not the topmost UI there.
         /// </summary>
         public static void TapUI(string path)
         {
@@ -35,6 +36,8 @@ namespace UnityEngine
             if (es == null)
                 throw new InvalidOperationException("TapUI: the scene has no enabled EventSystem");
             var data = new PointerEventData(es) { position = go.transform.position };
+            if (!OnScreen(data.position))
+                throw new InvalidOperationException("TapUI: " + path + " is off the screen, at " + data.position);
             var hits = new List<RaycastResult>();
             es.RaycastAll(data, hits);
             string topPath = null;
@@ -57,6 +60,11 @@ namespace UnityEngine
         public static void DragWorld(Vector3 from, Vector3 to)
         {
             Vector2 a = ScreenPoint(from), b = ScreenPoint(to);
+            if (!OnScreen(a) || !OnScreen(b))
+            {
+                RunFrames(DragSteps + 2);
+                return;
+            }
             Input.Enqueue(() => Input.Touch0(a, true, false));
             for (int i = 1; i <= DragSteps; i++)
             {
@@ -70,10 +78,15 @@ namespace UnityEngine
 
         static void Tap(Vector2 p)
         {
-            Input.Enqueue(() => Input.Touch0(p, true, false));
-            Input.Enqueue(() => Input.Touch0(p, false, true));
+            if (OnScreen(p))
+            {
+                Input.Enqueue(() => Input.Touch0(p, true, false));
+                Input.Enqueue(() => Input.Touch0(p, false, true));
+            }
             RunFrames(2);
         }
+
+        static bool OnScreen(Vector2 p) { return p.x >= 0f && p.x < Screen.width && p.y >= 0f && p.y < Screen.height; }
 
         static Vector2 ScreenPoint(Vector3 world)
         {

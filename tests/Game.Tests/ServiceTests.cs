@@ -122,6 +122,11 @@ public class ServiceTests
         Assert.Equal("$ 0.99", GameObject.Find(Items + "Page1/Item1/PriceButton/Price").GetComponent<Text>().text);
         foreach (string item in new[] { "Page1/Item1", "Page1/Item3/PriceButton", "Page2/StageItem", "Page2/RestoreItem" })
         {
+            if (item == "Page2/StageItem")
+            {
+                Host.TapUI(Store + "Window/RightButton");   // its arrow scrolls the second page onto the screen
+                Host.RunSeconds(1.5f);
+            }
             Host.TapUI(Items + item);
             Host.RunSeconds(0.5f);
             Assert.NotNull(GameObject.Find(Store + "TipsParent/Failed"));
@@ -134,6 +139,8 @@ public class ServiceTests
         Assert.Equal(0, SavedGold());
         Assert.False(PromotionDataInstance.Instance.IsStagePayer());
 
+        Host.TapUI(Store + "Window/LeftButton");
+        Host.RunSeconds(1.5f);
         Host.ApproveNextPurchase();
         Host.TapUI(Items + "Page1/Item1");
         Host.RunSeconds(0.5f);

@@ -181,7 +181,8 @@ public class SidePanelTests
     }
 
     // J10: of the enemies met (Nurse, Doctor) the first in the book's order is shown with its
-    // data; an unmet one is dark and does nothing; a met one is selected; the pages go up and down.
+    // data; an unmet one is dark and does nothing; a met one is selected; the up and down buttons
+    // scroll the pages into view.
     [Fact]
     public void EncyclopediaShowsMetEnemiesWithTheirData()
     {
@@ -209,12 +210,18 @@ public class SidePanelTests
         Assert.Equal(data["Doctor"][EnemyDataType.DamageGrade], TextOf(book + "RightContent/Atk"));
 
         ScrollPage pages = GameObject.Find(book + "LeftContent/Scroll").GetComponent<ScrollPage>();
+        System.Func<int, float> offView = page => System.Math.Abs(GameObject.Find(book + "LeftContent/Scroll/Icons/Page" + page).transform.position.x
+            - pages.transform.position.x);
         Host.TapUI(book + "LeftContent/DownButton");
         Assert.Equal(0, pages.currentPageIndex);
         Host.TapUI(book + "LeftContent/UpButton");
         Assert.Equal(1, pages.currentPageIndex);
+        Host.RunSeconds(2f);
+        Assert.True(offView(2) < 1f, "page 2 not scrolled into view");
         Host.TapUI(book + "LeftContent/DownButton");
         Assert.Equal(0, pages.currentPageIndex);
+        Host.RunSeconds(2f);
+        Assert.True(offView(1) < 1f, "page 1 not scrolled back");
 
         Host.TapUI(book + "CloseButton");
         Host.RunSeconds(0.5f);

@@ -153,6 +153,27 @@ public class WorldMapTests
         TestGame.AssertCleanLog();
     }
 
+    // J5, the map under a finger: with map 1 cleared the map opens at its end, stage 10 left of the
+    // screen, where a tap reaches nothing; a drag to the right brings it on, and a tap on it opens
+    // its Battle window.
+    [Fact]
+    public void DragBringsStageOnScreen()
+    {
+        Player(3, 3, 3, 3, 3, 3, 3, 3, 3, 3, 3);
+        OpenMap("WorldMap");
+        Assert.True(GameObject.Find(Map + "Level10/Area").transform.position.x < 0f);
+        TapStage(10);
+        Host.RunSeconds(2f);
+        Assert.Null(GameObject.Find(Battle));
+
+        Host.DragWorld(new Vector3(300f, 540f, 0f), new Vector3(1700f, 540f, 0f));   // the map's camera shows world x, y as pixels
+        Assert.InRange(GameObject.Find(Map + "Level10/Area").transform.position.x, 100f, 1820f);
+        TapStage(10);
+        Host.RunSeconds(2f);
+        Assert.Equal(LTLocalization.GetText("Common_Level9_Title"), TextOf(Battle + "LevelTitle"));
+        TestGame.AssertCleanLog();
+    }
+
     // J5, the challenge: its tag shows the stage's rules; with a tower equipped on a stage that bans
     // towers the start is refused with the ban's tip, and the window's shortcut to the lab opens it
     // over the map (the Battle window to be shown again on return).

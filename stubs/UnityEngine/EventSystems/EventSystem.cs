@@ -1,7 +1,7 @@
 // Stand-in for UnityEngine.EventSystems.EventSystem with its touch input module and graphic
 // raycaster. The UI is a screen overlay: a UI object's world x, y are screen pixels. A UI object is
 // under a screen point when it has an enabled Graphic with its raycast target on, its RectTransform
-// (world position, sizeDelta × scale, pivot at the centre) contains the point and no CanvasGroup
+// (world position, sizeDelta × scale, about its pivot) contains the point and no CanvasGroup
 // above it blocks raycasts; the later in hierarchy order is on top. Below the UI come the colliders
 // a camera's PhysicsRaycaster finds. Touch 0 is processed at the
 // start of each frame, before the scripts' Update, as Unity's StandaloneInputModule does: press
@@ -61,7 +61,8 @@ namespace UnityEngine.EventSystems
         {
             Vector3 c = rt.position;
             Vector2 size = new Vector2(rt.sizeDelta.x * rt.lossyScale.x, rt.sizeDelta.y * rt.lossyScale.y);
-            return System.Math.Abs(p.x - c.x) <= System.Math.Abs(size.x) / 2f && System.Math.Abs(p.y - c.y) <= System.Math.Abs(size.y) / 2f;
+            float x = p.x - c.x + (rt.m_Pivot.x - 0.5f) * size.x, y = p.y - c.y + (rt.m_Pivot.y - 0.5f) * size.y;
+            return System.Math.Abs(x) <= System.Math.Abs(size.x) / 2f && System.Math.Abs(y) <= System.Math.Abs(size.y) / 2f;
         }
 
         static bool Blocked(Transform t)
