@@ -3,8 +3,9 @@
 // each of its methods gives the answer a device without the publisher's services gives: the
 // signature never matches a licence value, the store lists its products with their prices but billing
 // answers unpaid (a purchase succeeds only after a test's own Host.ApproveNextPurchase), a blank ad
-// is there and completes, there are no online parameters; analytics, e-mail and back-press calls
-// are only recorded. Every call on the activity is recorded in Host.AndroidCalls; answers come back
+// is there and completes, an online parameter answers with its value when the parameter server holds
+// it (Host.SetOnlineParam) and fails with "0" otherwise; analytics, e-mail and back-press calls are
+// only recorded. Every call on the activity is recorded in Host.AndroidCalls; answers come back
 // as UnitySendMessage does (Host.Android.cs).
 using System;
 
@@ -78,7 +79,11 @@ namespace UnityEngine
                     Host.SendToUnity("OnVideoCompleted", "true");
                     return null;
                 case "getOnlineParam":
-                    Host.SendToUnity("GetOnlineParamFailed", "0");
+                    string value = Host.OnlineParam(arg);
+                    if (value != null)
+                        Host.SendToUnity("GetOnlineParamOK", value);
+                    else
+                        Host.SendToUnity("GetOnlineParamFailed", "0");
                     return null;
                 case "LevelStart":
                 case "LevelEnd":

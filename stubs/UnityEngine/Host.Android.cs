@@ -1,7 +1,8 @@
 // Stand-in for the device and the publisher's Java SDK, host side: the record of the Java calls made
-// through the Android bridge (AndroidJava.cs), the one way a test approves a purchase, and the
-// answers that Java sends back with UnitySendMessage("SDKInterface", method, message), delivered at
-// the start of the next frame.
+// through the Android bridge (AndroidJava.cs), the one way a test approves a purchase, the online
+// parameters the publisher's parameter server holds (none until a test sets one; Reset empties
+// them), and the answers that Java sends back with UnitySendMessage("SDKInterface", method,
+// message), delivered at the start of the next frame.
 using System;
 using System.Collections.Generic;
 
@@ -13,6 +14,7 @@ namespace UnityEngine
         public static List<string> AndroidCalls { get; } = new List<string>();
 
         static readonly List<KeyValuePair<string, string>> androidAnswers = new List<KeyValuePair<string, string>>();
+        static readonly Dictionary<string, string> onlineParams = new Dictionary<string, string>();
         static bool purchaseApproved;
         static bool androidHooked;
 
@@ -21,6 +23,20 @@ namespace UnityEngine
         {
             HookAndroid();
             purchaseApproved = true;
+        }
+
+        /// <summary>Sets the online parameter key to value on the parameter server, until Reset.</summary>
+        public static void SetOnlineParam(string key, string value)
+        {
+            HookAndroid();
+            onlineParams[key] = value;
+        }
+
+        // The online parameter's value, null when it is not set.
+        internal static string OnlineParam(string key)
+        {
+            string value;
+            return onlineParams.TryGetValue(key, out value) ? value : null;
         }
 
         internal static bool TakePurchaseApproval()
@@ -52,6 +68,7 @@ namespace UnityEngine
             {
                 AndroidCalls.Clear();
                 androidAnswers.Clear();
+                onlineParams.Clear();
                 purchaseApproved = false;
             };
         }

@@ -203,8 +203,8 @@ public class ServiceTests
 
     // J13: on the first return after clearing stage 3 the map asks for the rating switch
     // ("pinglun") and the enemy health tuning ("health_config"); with no online parameters no
-    // rating panel opens and the health factors keep their default. The panel, as the map opens it
-    // on a "1", sends 1-3 stars as a mail and saves that the player has rated.
+    // rating panel opens and the health factors keep their default. With "pinglun" at "1" the same
+    // return opens the panel, which sends 1-3 stars as a mail and saves that the player has rated.
     [Fact]
     public void RatingPromptFollowsTheOnlineParameters()
     {
@@ -220,13 +220,32 @@ public class ServiceTests
         Assert.Null(GameObject.Find("Canvas/GradePanel(Clone)"));
         Assert.Equal(1f, MonitorData.Instance.normalHealthOnlineParam);
 
-        WorldMap.instance.GetGradePanel();
-        Host.RunFrames(1);
+        Host.SetOnlineParam("pinglun", "1");
+        XmlOperation.SaveFirstFinishLevelValue(2, "True");
+        XmlOperation.WriteLevelXmlFile();
+        Host.LoadScene("WorldMap");
+        Host.RunSeconds(1f);
         Host.TapUI("Canvas/GradePanel(Clone)/Window/Star2");
         Host.TapUI("Canvas/GradePanel(Clone)/Window/SendButton");
         Assert.Contains("SendEmailToUs", Host.AndroidCalls);
         Assert.Equal("1", TestGame.Saved("MonitorData2.xml").Element("Promotion").Element("IsGraded").Value);
         Assert.Null(GameObject.Find("Canvas/GradePanel(Clone)"));
+        TestGame.AssertCleanLog();
+    }
+
+    // J13, the enemy health tuning: with "health_config" at "1.5|2|3" (easy|normal|challenge) a
+    // level's enemies on Normal have twice the health they have with nothing set.
+    [Fact]
+    public void HealthConfigScalesEnemiesOnNormal()
+    {
+        var health = new System.Collections.Generic.List<float>();
+        foreach (string config in new[] { null, "1.5|2|3" })
+        {
+            LevelManager level = TestGame.EnterLevel(1, () => { if (config != null) Host.SetOnlineParam("health_config", config); }, difficultyTag: "NormalTag");
+            Assert.True(Host.RunUntil(() => level.Enemies != null && level.Enemies.Count > 0, 10f));
+            health.Add(level.Enemies[0].GetComponent<Combat>().OrigiHealth);
+        }
+        Assert.Equal(2 * health[0], health[1]);
         TestGame.AssertCleanLog();
     }
 

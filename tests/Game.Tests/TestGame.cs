@@ -26,13 +26,15 @@ static class TestGame
         XmlOperation.isLoaded = false;
         MonitorData.Instance.IsFirstMain = true;
         MonitorData.Instance.IsNewDay = false;
+        MonitorData.Instance.easyHealthOnlineParam = MonitorData.Instance.normalHealthOnlineParam = MonitorData.Instance.challengeHealthOnlineParam = 1f;
     }
 
     // A returning player (new, or with the saves of the runs before) who has the tutorial's two
     // towers equipped and has cleared the stages before this one (three stars each), whose save
     // the test may change first, taps the stage on its map (stages 12 on are on map 2); the Battle
-    // window's start leads through the loading screen to the level, run until its game is under way.
-    public static LevelManager EnterLevel(int stage, System.Action save = null, bool newPlayer = true)
+    // window's start (after its difficulty tag, if given) leads through the loading screen to the
+    // level, run until its game is under way.
+    public static LevelManager EnterLevel(int stage, System.Action save = null, bool newPlayer = true, string difficultyTag = null)
     {
         Host.Reset();
         if (newPlayer)
@@ -58,6 +60,8 @@ static class TestGame
         Host.TapWorld(GameObject.Find("Canvas/ChildTransform/ScrollRect/WroldMap/Parent/Level" + stage + "/Area").transform.position);
         const string start = "Canvas/ChildTransform/Battle(Clone)/Window/ToBattleButton";
         Assert.True(RunTappingTalk(() => GameObject.Find(start) != null, 5f), "no Battle window");
+        if (difficultyTag != null)
+            Host.TapUI("Canvas/ChildTransform/Battle(Clone)/Window/" + difficultyTag);
         Host.TapUI(start);
         RunUntilScene("LoadingScene", 3f);
         RunUntilScene("Level" + stage, 10f);
