@@ -7,7 +7,8 @@
 // root node of Assets/<path>.prefab.json in its place; the prefab's references name paths from its
 // own root. The instance node may override name, tag, layer, active, position, rotation and scale,
 // give "components": fields for a component the prefab root has (or a component to add), remove
-// some ("removeComponents": type names) and add "children" under its root.
+// some ("removeComponents": type names) and add "children" under its root, or under the object of
+// the prefab that a child's "parent" names by its path from the root.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -138,7 +139,14 @@ namespace UnityEngine
                     if (c != null && entry.TryGetProperty("fields", out fields)) ctx.fields.Add((c, fields, map));
                 }
             if (node.TryGetProperty("children", out v))
-                foreach (JsonElement child in v.EnumerateArray()) Node(child, go.m_Transform, parentPath.Length == 0 ? name : parentPath + "/" + name, ctx, map);
+                foreach (JsonElement child in v.EnumerateArray())
+                {
+                    JsonElement p;
+                    string under = child.TryGetProperty("parent", out p) ? "/" + p.GetString() : "";
+                    Transform at = go.m_Transform.Find(under);
+                    if (at == null) { Warn(ctx, "no object " + name + under + " for a child"); continue; }
+                    Node(child, at, (parentPath.Length == 0 ? name : parentPath + "/" + name) + under, ctx, map);
+                }
             return go;
         }
 
