@@ -188,10 +188,10 @@ public class AchievementEvent : MonoBehaviour, IMsgSender{
     void OnTheStrongScarecrow(int value) {
         //此处value为成就提供，原始数值在后。
         AchiValue[AchievementName.TheStrongScarecrow] += value;
-        // The value is added rather than counted once, so the unlock fires only when the sum lands
-        // exactly on the target. For example, target 10 with a current sum of 8 unlocks on +2 but
-        // not on +3.
-        if (AchiValue[AchievementName.TheStrongScarecrow] == achievementJsonData[AchievementName.TheStrongScarecrow].value) {
+        // The value is added rather than counted once, so the unlock fires when the sum reaches
+        // or passes the target. For example, target 10 with a current sum of 8 unlocks on +2 or
+        // on +3.
+        if (AchiValue[AchievementName.TheStrongScarecrow] >= achievementJsonData[AchievementName.TheStrongScarecrow].value) {
             XmlOperation.SaveAchievementDataXML(AchievementName.TheStrongScarecrow, AchiValue[AchievementName.TheStrongScarecrow]);
             XmlOperation.AddRedTipsDataXML(SceneName.Achievement, AchievementName.TheStrongScarecrow.ToString());
             DisplayTips(AchievementName.TheStrongScarecrow);
