@@ -606,7 +606,9 @@ public class AudioController : MonoBehaviour
             float duration = Mathf.Clamp(clip.length * Time.timeScale, 0.25f, float.MaxValue);
             yield return Yielders.GetWaitForSeconds(duration);
         }
-        if (theSource != null)
+        bool stillOwned = playingSoundSourceDict.ContainsKey(audioName) && playingSoundSourceDict[audioName].ContainsKey(audioParent)
+            && playingSoundSourceDict[audioName][audioParent] == theSource;
+        if (theSource != null && stillOwned)
         {
             GameObject soundObj = theSource.gameObject;
             if (soundObj != null)
@@ -616,7 +618,7 @@ public class AudioController : MonoBehaviour
         }
 
         //删除
-        if (playingSoundSourceDict.ContainsKey(audioName) && playingSoundSourceDict[audioName].ContainsKey(audioParent))
+        if (stillOwned)
         {
             playingSoundSourceDict[audioName].Remove(audioParent);
         }
