@@ -165,7 +165,7 @@ public class Battle : MonoBehaviour
 			Button imgBtn = currMiniMap.GetComponent<Button>();
 			// The listener is added only when the minimap is created, so a reused minimap does not
 			// stack extra handlers.
-			imgBtn.onClick.AddListener(OnToBattleBtnClick);
+			imgBtn.onClick.AddListener(() => ToBattleButton.onClick.Invoke());
         }
         else
         {
@@ -246,6 +246,8 @@ public class Battle : MonoBehaviour
             {
                 EndlessInit();
             }
+            ToBattleButton.onClick.RemoveAllListeners();
+            ToBattleButton.onClick.AddListener(OnToBattleBtnClick);
             NormalContent.SetActive(false);
             EndlessContent.SetActive(true);
         }

@@ -268,6 +268,30 @@ public class TutorialEndlessTests
         TestGame.AssertCleanLog();
     }
 
+    // J24 beside J5's ban: after the endless window was open once, a challenge refused for the
+    // equipped tower leaves the endless window's start working.
+    [Fact]
+    public void EndlessStartsAfterRefusedChallenge()
+    {
+        OpenEndlessWindow();
+        Host.TapUI(Battle + "CloseButton");
+        Host.RunSeconds(1f);
+        for (int i = 0; i < 3; i++)   // the map opens at its end; stage 5 is three drags to the right
+            Host.DragWorld(new Vector3(300f, 540f, 0f), new Vector3(1700f, 540f, 0f));
+        Host.TapWorld(GameObject.Find("Canvas/ChildTransform/ScrollRect/WroldMap/Parent/Level5/Area").transform.position);
+        Host.RunSeconds(2f);
+        Host.TapUI(Battle + "ChallengeTag");
+        Host.TapUI(Battle + "ToBattleButton");
+        Host.RunSeconds(0.5f);
+        Assert.Equal("WorldMap", TestGame.Scene);
+        Host.TapUI(Battle + "CloseButton");
+        Host.RunSeconds(1f);
+        Host.TapUI(EndlessButton);
+        Host.RunSeconds(1f);
+        StartEndless();
+        TestGame.AssertCleanLog();
+    }
+
     // J24's lock: before the King level is cleared the endless button is hidden and a tap on it
     // opens nothing.
     [Fact]
