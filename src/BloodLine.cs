@@ -87,8 +87,8 @@ public class BloodLine:MonoBehaviour {
     }
 
     /// <summary>
-    /// The outer loop yields nothing, so if isRunning turns false while this runs, the frame never
-    /// returns control.
+    /// The outer loop waits a frame while isRunning is false, so the check pauses without blocking
+    /// the frame.
     /// </summary>
     private IEnumerator CheckResist() {
         while (true) {
@@ -127,6 +127,7 @@ public class BloodLine:MonoBehaviour {
                     }
                 }
             }
+            yield return null;
         }
     }
 
@@ -146,6 +147,7 @@ public class BloodLine:MonoBehaviour {
                         resumeAc(); ;
                 }
             }
+            yield return null;
         }
     }
 
