@@ -646,7 +646,7 @@ public class BoarControl : EnemyControl
             {
                 for (int i = 0; i < summonList.Count; i++)
                 {
-                    Destroy(summonList[i].gameObject);
+                    Destroy(summonList[i].transform.parent.gameObject);
                 }
                 summonList = null;
             }
