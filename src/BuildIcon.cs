@@ -97,7 +97,7 @@ public class BuildIcon : MonoBehaviour, IMsgSender, IMsgReceiver, IPointerDownHa
 
     protected virtual void OnBuildIconClick(PointerEventData eventData) {
         if (!unAllowedClick && !buildManager.IsBuilding && CheckCanBuild() && samCom.Health != 0 && !buildManager.MoveGoIsActive() && !samScr.InUnControlState() && 
-            LevelManager.instance.IsRunning || LevelManager.instance.IsGuidance) {
+            (LevelManager.instance.IsRunning || LevelManager.instance.IsGuidance)) {
             QMsgDispatcher.SendGlobalMsg(this, MsgName.BuildIconClick, name, itemName, labType, cost);
             AudioController.Instance.SoundPlay(AudioName.UI_Common_Select, transform, false, true, 0, false, 1);
             selectEffectTr.transform.localPosition = V3;
