@@ -512,13 +512,13 @@ public class BuildManager : MonoBehaviour, IMsgSender, IMsgReceiver
 
     /// <summary>
     /// Unregisters cursor following, restores the original materials and clears the build
-    /// permission. The base effects are hidden only when a tower is selected.
+    /// permission. The base effects are hidden only when a tower or energy item is selected.
     /// </summary>
     public void ResetMoveGo()
     {
         InputManager.Instance.RemoveNormalAction(InputType.Mouse, MoveBuildGo);
         //Hide the base effect
-        if (BuildType == LabType.TowerItem)
+        if (BuildType == LabType.TowerItem || BuildType == LabType.EnergyItem)
         {
             DisplayBaseEffect(false, ItemName.Build0);
         }
