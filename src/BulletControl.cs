@@ -6,7 +6,8 @@ using Object = UnityEngine.Object;
 
 /// <summary>
 /// Moves one reusable bullet effect to a target and fires the onHit or onLost callbacks. A
-/// SetTarget call during flight is queued until the current shot ends.
+/// SetTarget call during flight is queued, and the next Update fires it in place of the current
+/// shot.
 /// </summary>
 public class BulletControl : MonoBehaviour, IMsgReceiver
 {
@@ -242,9 +243,16 @@ public class BulletControl : MonoBehaviour, IMsgReceiver
         // replaced, so the earlier shot's callback never fires.
         if (nextTarget != null && nextOnHit != null)
         {
-            SetTarget(nextTarget, targetCombat, nextOnHit);
+            var queuedTarget = nextTarget;
+            var queuedOnHit = nextOnHit;
             nextTarget = null;
             nextOnHit = null;
+            lost = false;
+            flying = false;
+            // A hit still on show is cut short, or the end of Stay would hide the new shot.
+            StopAllCoroutines();
+            staying = false;
+            SetTarget(queuedTarget, targetCombat, queuedOnHit);
         }
 
         // A lost target ends the shot right away through Over with lost set, which fires onLost
@@ -324,8 +332,8 @@ public class BulletControl : MonoBehaviour, IMsgReceiver
             temp2?.Invoke();
         }
 
-        // With a queued target the bullet stays flying, and the next Update retargets it from
-        // where it is.
+        // With a queued target the bullet stays flying, and the next Update fires it at the
+        // queued target.
         if (nextTarget == null)
         {
             // On a hit, the bullet stays visible for stayTime before it is hidden and reset. A
