@@ -117,6 +117,7 @@ public class ChoiceWindow : MonoBehaviour, IPointerDownHandler {
         GameObject go = eventData.pointerPressRaycast.gameObject.transform.parent.gameObject;
         if (go == null || go == this.gameObject) return;
         if (readyCount < targetCount) return;
+        readyCount = 0;
 
         int index = 0;
         index = (go == Choice1) ? 1 : index;
