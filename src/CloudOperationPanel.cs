@@ -46,6 +46,7 @@ public class CloudOperationPanel : MonoBehaviour, IMsgReceiver
     /// field; an unknown name in a callback throws KeyNotFoundException.
     /// </summary>
     private Dictionary<string, retData> savedFileResultsDic = new Dictionary<string, retData>();
+    private Dictionary<string, string> downloadedContentsDic = new Dictionary<string, string>();
     private CloudType currType = CloudType.Null;
     private bool isUpload = true;
     /// <summary>
@@ -67,6 +68,7 @@ public class CloudOperationPanel : MonoBehaviour, IMsgReceiver
             item.hasRecieved = false;
             item.result = false;
         }
+        downloadedContentsDic.Clear();
     }
     /// <summary>
     /// Reports only once every file has answered, and only while frozen, so late or stray callbacks
@@ -95,6 +97,10 @@ public class CloudOperationPanel : MonoBehaviour, IMsgReceiver
             }
             else
             {
+                foreach (var item in downloadedContentsDic)
+                {
+                    File.WriteAllText(XmlOperation.dataOutXmlPath + item.Key, item.Value);
+                }
                 DisplayTips(LTLocalization.GetText("Cloud_DownloadSuccess"));
             }
 
@@ -367,7 +373,7 @@ public class CloudOperationPanel : MonoBehaviour, IMsgReceiver
         Debug.LogFormat("下载文档回调文本：{0}",retStr);
         // Payload format: success flag, file name and, on download success, the file contents,
         // separated by eight '$'. RemoveEmptyEntries drops empty contents, so an empty downloaded
-        // file leaves fewer than three parts and index 2 throws.
+        // file leaves fewer than three parts and is read as empty text.
         string[] retContents = retStr.Split(new string[] { "$$$$$$$$" }, System.StringSplitOptions.RemoveEmptyEntries);
 
         bool isSuccess = bool.Parse(retContents[0]);
@@ -377,12 +383,10 @@ public class CloudOperationPanel : MonoBehaviour, IMsgReceiver
 
         if (isSuccess)
         {
-            string str = retContents[2];
-            string filePath = XmlOperation.dataOutXmlPath + funcName;
+            string str = retContents.Length > 2 ? retContents[2] : string.Empty;
 
-            // Overwrites the local save file before the whole batch is known to have succeeded, so
-            // a partial failure can leave local files mixed.
-            File.WriteAllText(filePath, str);
+            // Kept until the whole batch is known to have succeeded; CheckDic writes the files then.
+            downloadedContentsDic[funcName] = str;
         }
 
         CheckDic();
