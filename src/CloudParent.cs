@@ -37,9 +37,9 @@ public class CloudParent : MonoBehaviour
         for (int i = 0; i < objs.Length; i++)
         {
             childArray.Add(objs[i].transform);
-            // The bounds are already in world space, so the width also takes in the local scale.
+            // The bounds are already in world space, so the width already takes in the local scale.
             // Children are expected to sit side by side in list order, starting at x = 0.
-            float width = objs[i].bounds.size.x * childArray[i].localScale.x;
+            float width = objs[i].bounds.size.x;
 
             widthHalfArray.Add(width / 2);
             totalWidth += width;
