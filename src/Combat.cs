@@ -766,6 +766,8 @@ public class Combat : MonoBehaviour
 		while (info.dotTime > 0)
 		{
 			yield return Yielders.GetWaitForSeconds(info.dotInterval);
+			if (!DotDebuffList.Contains(info))
+				break;
 			TakeDamage(info.caster, info.dotDamage, info.canKill, true);
 			// Ticks run while time remains, e.g. 3 s at 1 s interval gives 3 ticks, plus one at
 			// once if firstDamage is set.
