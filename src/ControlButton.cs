@@ -23,6 +23,7 @@ public class ControlButton : MonoBehaviour, IMsgReceiver {
     }
 
     void OnDestroy() {
+        InputManager.Instance.RemoveNormalAction(InputType.EscUp, OnSettingClick);
         UnRegisterMsg();
     }
 
