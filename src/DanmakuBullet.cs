@@ -29,7 +29,7 @@ public class DanmakuBullet:MonoBehaviour {
     void Update() {
         // Speed is ln(t+1.25)/ln 2 divided by speed, so a larger speed value makes the bullet
         // slower; at t 0.75 it is 1/speed.
-        runningSp = Mathf.Log(2,Time.time - spawnTime+1.25f) / speed;
+        runningSp = Mathf.Log(Time.time - spawnTime+1.25f,2) / speed;
         transform.Translate(0, 0, runningSp * Time.deltaTime, Space.Self);
         // Width and depth widen as elapsed time grows; the log base 0.35 stays negative after t 0
         // because t+1.2 is above 1.
@@ -69,10 +69,11 @@ public class DanmakuBullet:MonoBehaviour {
     }
 
     private void OnEnable() {
+        StartCoroutine(BeginClose());
     }
 
     /// <summary>
-    /// Nothing shown starts this coroutine.
+    /// Started from OnEnable; closes the bullet after deadTime seconds.
     /// </summary>
     private IEnumerator BeginClose() {
         yield return Yielders.GetWaitForSeconds(deadTime);

@@ -128,6 +128,26 @@ public class Levels8To14Tests
         TestGame.AssertCleanLog();
     }
 
+    // The King's barrage: its bullets speed up as they fly (ln(t+1.25)/ln 2 over the bullet
+    // speed, 5), so a bullet covers more ground in its fifth second than in its first.
+    [Fact]
+    public void KingBarrageBulletsSpeedUp()
+    {
+        LevelManager level = TestGame.EnterLevel(11);
+        Spawned(level, "King");
+        Transform bullet = null;
+        Play(() => (bullet = level.transform.Find("Danmaku(Clone)/DanmakuBullet")) != null, 40f);
+        Vector3 start = bullet.position;
+        Host.RunSeconds(1f);
+        float first = Vector3.Distance(start, bullet.position);
+        Host.RunSeconds(3f);
+        Vector3 fourth = bullet.position;
+        Host.RunSeconds(1f);
+        Assert.True(bullet.gameObject.activeInHierarchy);
+        Assert.True(Vector3.Distance(fourth, bullet.position) > 2 * first);
+        TestGame.AssertCleanLog();
+    }
+
     // J23, the moving map: stage 13's data sets MoveMapMode, so the level begins through
     // MoveMapGameBegin, whose round manager brings each round once the last is over and, after
     // the last, sums the level up: won with health left.
