@@ -103,6 +103,11 @@ public class EnergyMachineControl : MonoBehaviour, IMsgReceiver
             freezeDuration -= 2;
             if (freezeDuration <= 0)
             {
+                var ice = transform.Find("IceStorm");
+                if (ice != null)
+                {
+                    Destroy(ice.gameObject);
+                }
                 RunningState();
             }
         }
@@ -128,8 +133,7 @@ public class EnergyMachineControl : MonoBehaviour, IMsgReceiver
         }
 
         // This loop ends by itself once State leaves Running, but only after the current wait
-        // finishes. Each RunningState call starts a new copy, so only this loop's State check
-        // stops the copies from producing in parallel.
+        // finishes. Each RunningState call stops any earlier copy before starting a new one.
         while (State == BuildState.Running)
         {
             // Energy is paid out before the first wait, so each restart produces immediately.
@@ -153,6 +157,10 @@ public class EnergyMachineControl : MonoBehaviour, IMsgReceiver
     }
 
     public void Resume() {
+        if (State == BuildState.Running)
+        {
+            return;
+        }
         RunningState();
     }
 
@@ -208,6 +216,7 @@ public class EnergyMachineControl : MonoBehaviour, IMsgReceiver
     {
         State = BuildState.Running;
         isBoken = false;
+        StopCoroutine("BeginProduction");
         StartCoroutine("BeginProduction");
     }
 
