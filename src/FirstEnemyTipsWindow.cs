@@ -204,9 +204,9 @@ public class FirstEnemyTipsWindow : MonoBehaviour, IMsgReceiver
     {
         float time = 0.5f;
 
-        images = transform.GetComponentsInChildren<Image>();
-        texts = transform.GetComponentsInChildren<Text>();
-        buttons = transform.GetComponentsInChildren<Button>();
+        images = transform.GetComponentsInChildren<Image>(true);
+        texts = transform.GetComponentsInChildren<Text>(true);
+        buttons = transform.GetComponentsInChildren<Button>(true);
         for (int i = 0; i < images.Length; i++)
         {
             if (DOTween.IsTweening(images[i]))
@@ -238,8 +238,8 @@ public class FirstEnemyTipsWindow : MonoBehaviour, IMsgReceiver
                 buttons[i].enabled = true;
             }
         });
-        // The object is activated after the tweens are set up. GetComponentsInChildren skips
-        // inactive children by default, so components on inactive tips aren't collected.
+        // The object is activated after the tweens are set up. GetComponentsInChildren is called
+        // with includeInactive, so components are collected even while the window is inactive.
         transform.gameObject.SetActive(true);
     }
     #endregion

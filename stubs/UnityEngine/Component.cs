@@ -27,10 +27,12 @@ namespace UnityEngine
 
         public T GetComponentInChildren<T>() { return m_GameObject.GetComponentInChildren<T>(); }
 
-        public T[] GetComponentsInChildren<T>()
+        public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
+
+        public T[] GetComponentsInChildren<T>(bool includeInactive)
         {
             var found = new List<T>();
-            m_GameObject.Collect(found, false, false);
+            m_GameObject.Collect(found, includeInactive, false);
             return found.ToArray();
         }
 
