@@ -116,9 +116,10 @@ public class FrostControl : EnemyControl
 
         MovingState();
         
-        if (currSamCombat != null && !currSamCombat.IsDead() && currSamCombat.CanBeAttacked)
+        if (currSamCombat != null && !currSamCombat.IsDead() && currSamCombat.CanBeAttacked
+            && Vector3.Distance(transform.position, currSamCombat.transform.position) <= FrostDistance)
         {
-            var frostTransfrom = FightTarget.transform.Find("Frost");
+            var frostTransfrom = currSamCombat.transform.Find("Frost");
             if (frostTransfrom == null)
             {
                 frostTransfrom = GetGuitarSlowlyEffect(currSamCombat.transform).transform;

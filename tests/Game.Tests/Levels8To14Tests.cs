@@ -219,6 +219,24 @@ public class Levels8To14Tests
         TestGame.AssertCleanLog();
     }
 
+    // Frost's slow reaches only as far as her frost goes (3.5): a hero who walks off while she
+    // chants is not slowed, and her chant ends with nothing logged amiss.
+    [Fact]
+    public void FrostMissesHeroWhoWalksAway()
+    {
+        LevelManager level = TestGame.EnterLevel(14);
+        Combat hero = Hero;
+        Host.TapWorld(new Vector3(-4, 0, 3));
+        FrostControl frost = Spawned(level, "Frost").GetComponent<FrostControl>();
+        Play(() => frost.State == CharacterState.Skill, 6f);
+        Host.TapWorld(new Vector3(0, 0, -3));
+        Play(() => hero.HaveSomeDebuff("Frost", "SlowlyDebuffInfo"), 6f, true);
+        Assert.False(hero.HaveSomeDebuff("Frost", "SlowlyDebuffInfo"));
+        Assert.NotEqual(CharacterState.Skill, frost.State);
+        Assert.True(Vector3.Distance(frost.transform.position, hero.transform.position) > 3.5f);
+        TestGame.AssertCleanLog();
+    }
+
     // Ghosts shield each other: the Poet's verse, once chanted, gives a grade of armour to the
     // ghosts around him, or to himself when none is near; the Smoker's smoke makes the ghosts in
     // front of him invincible, he himself staying open to attack.
