@@ -539,6 +539,7 @@ public class GameUITitle : MonoBehaviour, IMsgSender, IMsgReceiver
             currTime -= Time.deltaTime;
             if (currTime <= 0)
             {
+                totalTime = -1;
                 SetTimerValue("0:00", 0);
                 if (TimerOverAction != null)
                 {
