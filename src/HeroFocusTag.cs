@@ -14,6 +14,8 @@ public class HeroFocusTag : TailAfterUI, IMsgReceiver
     public float UnActiveTime = 0.25f;
     public Combat targetCombat;
     Coroutine DCor = null;
+    float baseOffset;
+    bool baseOffsetSet = false;
     protected override void Update()
     {
         // Only targets set through SetTargetCombat are followed here, from their combat mode
@@ -90,9 +92,9 @@ public class HeroFocusTag : TailAfterUI, IMsgReceiver
 
     public override void SetTarget(Transform tt, bool autoDestory = false)
     {
-        // Height scaling is applied only when the target changes. Offset is multiplied, so it
-        // compounds over changes: a bounds extent of 2 clamps to 1.5, turning an offset of 40 into
-        // 60.
+        // Height scaling is applied only when the target changes. Offset is the original offset
+        // scaled, so it does not compound over changes: a bounds extent of 2 clamps to 1.5, turning
+        // an offset of 40 into 60.
         if (target == null || target.GetInstanceID() != tt.GetInstanceID())
         {
             float objOffset = 0;
@@ -115,7 +117,12 @@ public class HeroFocusTag : TailAfterUI, IMsgReceiver
                 }
             }
             objOffset = Mathf.Clamp(objOffset, 1.0f, 1.5f);
-            offset *= objOffset;
+            if (!baseOffsetSet)
+            {
+                baseOffset = offset;
+                baseOffsetSet = true;
+            }
+            offset = baseOffset * objOffset;
             this.autoDestory = autoDestory;
         }
 
