@@ -128,7 +128,7 @@ public class InputManager : MonoBehaviour, IMsgReceiver
             return;
         // A pending must-use handler is told it was displaced by a call with null. The flag is
         // cleared first so a re-entrant registration inside that callback does not loop.
-        if (MustBeUse && MustBeUseAction != null && MustBeUseAction != action)
+        if (MustBeUse && MustBeUseAction != null && MustBeUseAction != action && priorityAction.ContainsValue(MustBeUseAction))
         {
             MustBeUse = false;
             MustBeUseAction(null);
@@ -513,9 +513,8 @@ public class InputManager : MonoBehaviour, IMsgReceiver
                                 Action action = normalAction[InputType.Fire1HoldUp][i];
                                 action();
                             }
-                            // holding is cleared only when a handler ran. With no Fire1HoldUp
-                            // handlers, Fire1hold keeps accumulating until the next press resets
-                            // it.
+                            // holding is also cleared after the release is handled, even with no
+                            // Fire1HoldUp handlers.
                             holding = false;
                         }
                     }
@@ -569,6 +568,7 @@ public class InputManager : MonoBehaviour, IMsgReceiver
                     }
                 }
             }
+            holding = false;
         }
     }
 
