@@ -2047,7 +2047,7 @@ public class LevelManager : MonoBehaviour, IMsgReceiver, IMsgSender {
             //手机震动
             SDKInterface.Instance().Vibrate(0.5f);
             GameUITitle.instance.SetHealthText(HealthValue);
-            if (HealthValue <= 0)
+            if (HealthValue <= 0 && IsRunning)
             {
                 SummarizeAction((int)GameOverType.EnemyFinfish);
             }
@@ -2547,8 +2547,9 @@ public class LevelManager : MonoBehaviour, IMsgReceiver, IMsgSender {
                 }
                 break;
             case GameOverType.EnemyFinfish:
-                // On a health-out ending the result counts as a win only when no enemies remain.
-                bool win = Enemies.Count == 0;
+                // On a health-out ending the result counts as a win only when no enemies remain
+                // and health is left.
+                bool win = Enemies.Count == 0 && HealthValue > 0;
                 StartCoroutine(SummarizeLevel(!firstUnlock, win, win ? grade : 0, isFightMaster));
                 StartCoroutine(GameAndUIOpertation(!firstUnlock, win, beginLevel, beginExp, grade));
                 break;

@@ -198,6 +198,29 @@ public class LevelTests
         TestGame.AssertCleanLog();
     }
 
+    // J22: a tower kills five enemies and is sold; the other five walk through, the last enemy of
+    // the last round taking the level's last health: a loss though no enemy is left, saving only
+    // the kills' gold (halved on easy), not the level's award gold.
+    [Fact]
+    public void LastEnemyTakingLastHealthLosesLevel()
+    {
+        EnterLevel1();
+        LevelManager level = LevelManager.instance;
+        Transform towerBase = TestGame.TowerBase(1);
+        TestGame.Build("Highshot", towerBase.position);
+        Assert.True(Host.RunUntil(() => level.getEXP == 40, 60f));
+        Host.TapWorld(towerBase.position);
+        Host.TapUI(Seletion + "SaleBtn");
+        Assert.True(Host.RunUntil(() => level.HealthValue < 5, 30f));
+        TapThroughTalk();
+        Assert.True(Host.RunUntil(() => GameObject.Find("Canvas/ChildTransform/Defeat(Clone)") != null, 60f));
+        Assert.Equal(0, level.HealthValue);
+        Assert.Empty(level.Enemies);
+        Assert.Equal(50, level.getEXP);
+        Assert.Equal(5 * 5 / 2, int.Parse(TestGame.Saved("SaveData.xml").Element("HeroInfomation").Attribute("Gold").Value));
+        TestGame.AssertCleanLog();
+    }
+
     // J21: two towers kill every enemy of the three rounds: a first clear on easy. Victory shows
     // the level's award (AlphaLaserGun) on a card tapped away; continue leads to the map. Saved:
     // grade 1 (easy), stage 1 cleared so that stage 2 is the map's open target, the award
