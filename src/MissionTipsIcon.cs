@@ -39,6 +39,8 @@ public class MissionTipsIcon : MonoBehaviour
 
     int GetFrame;
 
+    Coroutine waitRoutine;
+
     PlayerControl samScr;
     SkillMoudle skillManager;
 
@@ -100,6 +102,12 @@ public class MissionTipsIcon : MonoBehaviour
     public void SetTarget(Transform tt, InteractionObj tc, InteractionTipsType tipsType, int intTarget = -1)
     {
         gameObject.SetActive(true);
+        if (waitRoutine != null)
+        {
+            StopCoroutine(waitRoutine);
+            waitRoutine = null;
+            Reset();
+        }
         // realOffset is taken from the target before Center is computed, and is added in screen
         // space here but in world space in Update.
         realOffset = tc.tipsVecOffect;
@@ -196,6 +204,7 @@ public class MissionTipsIcon : MonoBehaviour
             case InteractionTipsType.Trigger:
             case InteractionTipsType.Cost:
                 TrigerGo.SetActive(false);
+                InteractionBtn.interactable = true;
                 break;
             case InteractionTipsType.Count:
                 TrigerGo.SetActive(false);
@@ -266,13 +275,14 @@ public class MissionTipsIcon : MonoBehaviour
         }
         else
         {
-            StartCoroutine(Wait(wait));
+            waitRoutine = StartCoroutine(Wait(wait));
         }
     }
 
     IEnumerator Wait(float time)
     {
         yield return Yielders.GetWaitForSeconds(time);
+        waitRoutine = null;
         Reset();
         gameObject.SetActive(false);
     }
