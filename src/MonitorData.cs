@@ -454,7 +454,7 @@ public class MonitorData
             return false;
         }
         // Returns true whenever a KillEnemy list exists, even if its handlers do nothing.
-        RunAction(MonitorDataEventType.KillEnemy, killer, beKiller);
+        RunAction(MonitorDataEventType.KillEnemy, killer, beKiller, paramsList);
         return true;
     }
 
