@@ -66,11 +66,12 @@ public class MultipleBulletControl : MonoBehaviour, IMsgReceiver, IMsgSender {
 
 
         if (muzzleEffect != null) {
-            // This spawned copy is never stored, while the muzzleEffect field keeps the passed
-            // prefab; that field is what SetTargetYiled activates and ClearEffect destroys.
+            // The spawned copy is stored in the muzzleEffect field; that field is what
+            // SetTargetYiled activates and ClearEffect destroys.
             GameObject obj = (GameObject) GameObject.Instantiate(muzzleEffect);
             obj.AddComponent<ParticleAutoDestruction>();
             ScriptHelper.LocalReset(obj.transform, parent, false);
+            this.muzzleEffect = obj;
         }
     
         // Registration happens here, not in Awake, so a component that is never initialised never
