@@ -9,7 +9,8 @@ public class NewGuideSkipPanel : MonoBehaviour
 {
 
     public GameObject window;
-    float oriTimeScale;
+    float oriTimeScale = 1;
+    Sequence showSequence;
     public NewGuideManager newGuideManager;
 
     #region
@@ -27,9 +28,9 @@ public class NewGuideSkipPanel : MonoBehaviour
     {
         // Time is frozen only after the 0.4 s slide-in ends, since the tween itself needs time to
         // run; the previous scale is kept for BtnNoSkip.
-        DOTween.Sequence().Append(window.transform.DOLocalMoveY(0, 0.4f)).AppendCallback(() =>
+        oriTimeScale = Time.timeScale;
+        showSequence = DOTween.Sequence().Append(window.transform.DOLocalMoveY(0, 0.4f)).AppendCallback(() =>
         {
-            oriTimeScale = Time.timeScale;
             Time.timeScale = 0;
         });
     }
@@ -37,6 +38,7 @@ public class NewGuideSkipPanel : MonoBehaviour
     public void BtnSkip()
     {
         MonitorData.Instance.SetLoadScene(SceneName.WorldMap, SceneName.Level0);
+        if (showSequence != null) showSequence.Kill();
         SceneManager.LoadScene("LoadingScene");
     }
 
@@ -44,6 +46,7 @@ public class NewGuideSkipPanel : MonoBehaviour
     {
         // The time scale is restored before the slide-out so that tween can play, and the guide
         // resumes once the panel is hidden.
+        if (showSequence != null) showSequence.Kill();
         Time.timeScale = oriTimeScale;
         DOTween.Sequence().Append(window.transform.DOLocalMoveY(window.transform.localPosition.y + 1080, 0.4f)).AppendCallback(() =>
         {

@@ -180,6 +180,27 @@ public class TutorialEndlessTests
         TestGame.AssertCleanLog();
     }
 
+    // J25's skip panel tapped while it still slides in: "continue" leaves time running, and skip
+    // leaves through the loading screen for the map with time running there.
+    [Fact]
+    public void TutorialSkipPanelGivesTimeBack()
+    {
+        EnterTutorial();
+        Host.TapUI("GuideCanvas/SkipButton");
+        Host.RunSeconds(0.3f);
+        Host.TapUI(Skip + "ContinueButton");
+        Host.RunSeconds(1f);
+        Assert.Equal(1f, Time.timeScale);
+
+        Host.TapUI("GuideCanvas/SkipButton");
+        Host.RunSeconds(0.3f);
+        Host.TapUI(Skip + "SkipButton");
+        TestGame.RunUntilScene("LoadingScene", 2f);
+        TestGame.RunUntilScene("WorldMap", 10f);
+        Assert.Equal(1f, Time.timeScale);
+        TestGame.AssertCleanLog();
+    }
+
     const string EndlessButton = "Canvas/ChildTransform/UI/RB/EndlessButton";
     const string Battle = "Canvas/ChildTransform/Battle(Clone)/Window/";
 
