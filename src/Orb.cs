@@ -14,13 +14,22 @@ public class Orb : MonoBehaviour,IMsgReceiver
     {
         // The object name must be "Orb" followed by an integer, or int.Parse throws.
         thisNumber = int.Parse(transform.name.Replace("Orb", string.Empty));
-        // GameObject.Find searches the whole scene, so every orb gets the first match of each
-        // name, not its own children.
-        unActive = GameObject.Find("UnActiveEffect");
-        chargeIng = GameObject.Find("ChargeIng");
-        chargeCompleted = GameObject.Find("ChargeCompleted");
-        actived = GameObject.Find("Actived");
+        // Each orb looks up its own child effects, including ones that start inactive.
+        unActive = FindChild("UnActiveEffect");
+        chargeIng = FindChild("ChargeIng");
+        chargeCompleted = FindChild("ChargeCompleted");
+        actived = FindChild("Actived");
         ReceiveMsg();
+    }
+
+    private GameObject FindChild(string childName)
+    {
+        foreach (Transform t in GetComponentsInChildren<Transform>(true))
+        {
+            if (t.name == childName)
+                return t.gameObject;
+        }
+        return null;
     }
 
     private void OnDestroy()
