@@ -1184,7 +1184,7 @@ public class PlayerControl : MonoBehaviour ,IMsgReceiver,IMsgSender
 	}
 	public void IdleState()
     {
-		if (State == CharacterState.Moving && AudioController.Instance.HasSound (AudioName.Footsteps, transform)) {
+		if ((State == CharacterState.Moving || State == CharacterState.FightMoving) && AudioController.Instance.HasSound (AudioName.Footsteps, transform)) {
 			AudioController.Instance.SoundStop (AudioName.Footsteps, transform);
 		}
         // Going Idle drops both the current and the nearest target, which forces a fresh search.
