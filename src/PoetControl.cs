@@ -159,8 +159,8 @@ public class PoetControl : EnemyControl
         // the starting sphere, so this gathers Enemy-layer units around this one.
         RaycastHit[] targetHits = Physics.SphereCastAll(transform.position, skillDistance, Vector3.up, skillDistance, layer);
 
-        // Uses <=, so up to skillTargetLimit + 1 targets are taken; with the default 3 that is 4.
-        for (int i = 0; i < targetHits.Length && targetList.Count <= skillTargetLimit; i++)
+        // Uses <, so up to skillTargetLimit targets are taken; with the default 3 that is 3.
+        for (int i = 0; i < targetHits.Length && targetList.Count < skillTargetLimit; i++)
         {
             GameObject target = targetHits[i].transform.gameObject;
             if (target.activeInHierarchy)
