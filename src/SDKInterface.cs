@@ -479,7 +479,7 @@ public class SDKInterface : MetaUnity, IMsgSender
 
         if (Application.platform == RuntimePlatform.IPhonePlayer)
         {
-            var jsonData = "{\"enable\":\"true\"}";
+            var jsonData = "{\"enable\":\"" + (enable ? "true" : "false") + "\"}";
             MetaUnity.invokeMeta(YF_SET_PUSH_ENABLE, jsonData);
         }
     }
