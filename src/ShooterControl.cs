@@ -205,6 +205,7 @@ public class ShooterControl : EnemyControl
         collimation = false;
         muzzlePosition.gameObject.SetActive(true);
 
+        if (combat.TargetObject == null) return;
         ShooterRPG bulletGo = GetBulletGo();
 
         bulletGo.gameObject.SetActive(true);
