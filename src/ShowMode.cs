@@ -436,6 +436,12 @@ public class ShowMode : MonoBehaviour, IMsgReceiver, IMsgSender
             case 13:
                 InitLevel14();
                 break;
+            case 14:
+                InitLevel15();
+                break;
+            case 18:
+                InitLevel19();
+                break;
             case 98:
                 InitLevel99();
                 break;
