@@ -10,6 +10,7 @@ public class SignInAwardPanel : MonoBehaviour, IPointerDownHandler, IPointerUpHa
    
     private bool inited;
     private bool opening;
+    private float maskAlpha;
     public Transform window;
     public Image mask;
     public AnimationCurve curve;
@@ -102,6 +103,7 @@ public class SignInAwardPanel : MonoBehaviour, IPointerDownHandler, IPointerUpHa
         LTLocalization.GetText(dayTagText6, "SighInAward_Day6", false);
         LTLocalization.GetText(dayTagText7, "SighInAward_Day7", false);
         TipsCg.alpha = 0;
+        maskAlpha = mask.color.a;
 
         holder = Resources.Load<SignInAwardHolder>("AssetData/SignInAwardData");
         InitAwardItem();
@@ -151,6 +153,7 @@ public class SignInAwardPanel : MonoBehaviour, IPointerDownHandler, IPointerUpHa
         // Slides the window back to its resting position; the close path moves it to 1300, so
         // every open must undo that.
         window.transform.DOLocalMoveY(0, curveDuration).SetEase(curve);
+        mask.DOFade(maskAlpha, curveDuration);
         gameObject.SetActive(true);
         opening = true;
 
@@ -215,8 +218,12 @@ public class SignInAwardPanel : MonoBehaviour, IPointerDownHandler, IPointerUpHa
     void SetIsSecondDay(int index)
     {
         var dayImage = GetImageWithIndex(index - 1);
-        var dayBg = dayImage.transform.parent.GetComponent<Image>();
-        dayBg.sprite = SPBottom;
+        Image dayBg;
+        if (dayImage != null)
+        {
+            dayBg = dayImage.transform.parent.GetComponent<Image>();
+            dayBg.sprite = SPBottom;
+        }
 
         dayImage = GetImageWithIndex(index);
         dayBg = dayImage.transform.parent.GetComponent<Image>();
