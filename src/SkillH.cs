@@ -54,7 +54,7 @@ public class SkillH : SkillInstance
                 StartCoroutine(SetFollow(other, x));
             }
         }
-        else if (other.CompareTag("Wall"))
+        else if (other.CompareTag("Wall") && running)
         {
             HitWall();
         }
