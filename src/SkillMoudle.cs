@@ -312,8 +312,7 @@ public class SkillMoudle : MonoBehaviour,IMsgSender,IMsgReceiver
         {
             // Cooldown shrinks as round × efficiency grows: with base 20, round 3 and efficiency
             // 0.5, k = 1.5 and the value is 20 − 20·1.5/2.5 = 8. The result is truncated to an
-            // int, so a short base can reach 0, and a later fill-ratio division by 0 gives NaN or
-            // infinity.
+            // int, so a short base can reach 0; a slot with no cooldown is ready again at once.
             coolDown1 = (int)(oriCoolDown1 - oriCoolDown1 * (round * samCoolDownEfficiency) / (round * samCoolDownEfficiency + 1));
         }
         if (index == 2)
@@ -334,7 +333,7 @@ public class SkillMoudle : MonoBehaviour,IMsgSender,IMsgReceiver
         {
             delta1 -= Time.deltaTime;
 
-            if (delta1 <= 0)
+            if (delta1 <= 0 || coolDown1 <= 0)
             {
                 delta1 = -1f;
                 GameUISkillWindow.instance.SetCoolDown(1,0,0);
@@ -359,7 +358,7 @@ public class SkillMoudle : MonoBehaviour,IMsgSender,IMsgReceiver
         {
             delta2 -= Time.deltaTime;
 
-            if (delta2 <= 0)
+            if (delta2 <= 0 || coolDown2 <= 0)
             {
                 delta2 = -1f;
                 GameUISkillWindow.instance.SetCoolDown(2,0,0);
@@ -452,14 +451,16 @@ public class SkillMoudle : MonoBehaviour,IMsgSender,IMsgReceiver
     {
         if (UIIndex == 1)
         {
-            delta1 = coolDown1;
+            delta1 = coolDown1 > 0 ? coolDown1 : -1f;
         }
         else
         {
-            delta2 = coolDown2;
+            delta2 = coolDown2 > 0 ? coolDown2 : -1f;
         }
-        // Starts the UI at full fill with the whole number of seconds left.
-        GameUISkillWindow.instance.SetCoolDown(UIIndex, 1, (int)(UIIndex == 1?delta1:delta2));
+        // Starts the UI at full fill with the whole number of seconds left, or empty when there is
+        // no cooldown.
+        float d = UIIndex == 1 ? delta1 : delta2;
+        GameUISkillWindow.instance.SetCoolDown(UIIndex, d > 0 ? 1 : 0, d > 0 ? (int)d : 0);
     }
 
     /// <summary>
