@@ -294,12 +294,12 @@ public class Specters : MonoBehaviour
 
     private void OnLeftBtnClick()
     {
-        if (pressed || leftBtnCG.alpha == 0f)
+        if (pressed || leftBtnCG.alpha == 0f || string.IsNullOrEmpty(skillDescrList[0]))
             return;
         AudioController.Instance.SoundPlay(AudioName.UI_Common_Select, transform);
         --skillIndex;
-        // Wraps to the last slot and then recurses past empty slots. This ends because the arrow
-        // is only visible when slot 0 holds a skill.
+        // Wraps to the last slot and then recurses past empty slots. This ends because the click
+        // is ignored unless slot 0 holds a skill.
         if (skillIndex < 0)
             skillIndex = 2;
         if (string.IsNullOrEmpty(skillDescrList[skillIndex]))

@@ -184,6 +184,21 @@ public class SidePanelTests
         TestGame.AssertCleanLog();
     }
 
+    // J10 for a player who has met no enemy: nothing is shown, and the skill arrows (no skills to
+    // page through) do nothing.
+    [Fact]
+    public void EncyclopediaWithNoEnemyMetIgnoresSkillArrows()
+    {
+        OpenMap(() => { });
+        OpenPanel("RB/SpectersButton", "Specters");
+        const string book = "Canvas/SceneSpecters/";
+        Host.TapUI(book + "RightContent/SkillLeft");
+        Host.TapUI(book + "RightContent/SkillRight");
+        Host.RunSeconds(0.5f);
+        Assert.Equal("", TextOf(book + "RightContent/Skill/Text"));
+        TestGame.AssertCleanLog();
+    }
+
     // J10: of the enemies met (Nurse, Doctor) the first in the book's order is shown with its
     // data; an unmet one is dark and does nothing; a met one is selected; the up and down buttons
     // scroll the pages into view.
