@@ -15,6 +15,7 @@ public class SpeechBubble : TailAfterUI
     private Outline outline;
 
     private Sequence tween;
+    private int appliedOffectY;     //当前已叠加到跟随高度上的偏移
 
     //第一次初始化
     private void Init()
@@ -57,8 +58,9 @@ public class SpeechBubble : TailAfterUI
             Init();//第一次调用时初始化
         }
         LTLocalization.GetText(text, key);
-        // Added, not assigned: every call raises the follow height by offectY again.
-        offset += offectY;
+        // Replaces the previously applied offectY so repeated calls do not stack.
+        offset += offectY - appliedOffectY;
+        appliedOffectY = offectY;
         //调整气泡宽度
         float height = text.preferredHeight + 5;//hight 居中对其时会出妖变形所以+5
         float width = text.preferredWidth + 15;//设置文字偏移15显示更好
