@@ -79,6 +79,7 @@ public class StormControl : EnemyControl
     IEnumerator FlashAndCoolDown()
     {
         skillUsed = true;
+        disappear.SetActive(false);
         disappear.SetActive(true);
         StopAgent();
         if (skillClip != null)
