@@ -279,6 +279,7 @@ public class TalkWindow : MonoBehaviour, IPointerDownHandler, IMsgSender
             RoleQianSad.localScale = roleScale;
             RoleKing.localScale = roleScale;
             RoleWerewolf.localScale = roleScale;
+            RoleSamNoWeapon.localScale = Vector3.Scale(RoleSamNoWeapon.localScale, roleScale);
             NameA.rectTransform.anchoredPosition = new Vector3(490, 326);
             NameB.rectTransform.anchoredPosition = new Vector3(-480, 326);
             NameATr.anchoredPosition = new Vector3(490, 330);
