@@ -72,7 +72,7 @@ public class TimeScaler : MonoBehaviour
     {
         get
         {
-            return Time.deltaTime * currSpeed;
+            return Time.deltaTime;
         }
     }
 
