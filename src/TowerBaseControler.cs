@@ -98,9 +98,13 @@ public class TowerBaseControler : InteractionObj, IMsgReceiver
         {
             DOTween.Kill(mover2);
         }
-        lastDir = dir;
+        if (dir != MoverDir.Idle)
+        {
+            lastDir = dir;
+        }
         dir = MoverDir.Idle;
         StopAllCoroutines();
+        IsBegining = false;
     }
 
     void ContinueMove()
@@ -177,7 +181,7 @@ public class TowerBaseControler : InteractionObj, IMsgReceiver
             StartCoroutine(MoveToNext(WaitForArrive, true));
         });
 
-        float angle = Vector3.Angle(mover.forward, PointList[currIndex] - mover.forward);
+        float angle = Vector3.Angle(mover.forward, PointList[currIndex] - mover.position);
         // Rotation time is the angle in degrees divided by RotationSpeed. For example, 90 at 90
         // gives 1 s.
         float time2 = angle / RotationSpeed;
@@ -187,7 +191,7 @@ public class TowerBaseControler : InteractionObj, IMsgReceiver
         {
             // mover2 reuses mover's durations, so both arrive together.
             mover2.DOMove(PointList2[currIndex], time).SetEase(Ease.Linear);
-            angle = Vector3.Angle(mover2.forward, PointList2[currIndex] - mover2.forward);
+            angle = Vector3.Angle(mover2.forward, PointList2[currIndex] - mover2.position);
             mover2.DOLookAt(PointList2[currIndex], time2).SetEase(Ease.Linear);
         }
     }
