@@ -74,6 +74,7 @@ public class TowerControl : MonoBehaviour, IMsgReceiver
     protected Dictionary<int, float> atkBuffDict;       //多个攻击增益，instanceId为key
     protected float freezeDuration;
     protected GameObject Rune;
+    protected int overloadCount;
 
     protected virtual void Awake()
     {
@@ -138,7 +139,7 @@ public class TowerControl : MonoBehaviour, IMsgReceiver
         {
             combat.AttackOri = currLvConfig.Attack1;
             // The current buff multiplier is kept across level changes.
-            combat.AttackMax = combat.AttackOri * atkBuffPercent;
+            combat.AttackMax = combat.AttackOri * atkBuffPercent + combat.AttackOri * overloadCount;
             combat.attackSpeed = currLvConfig.Rate1;
             sphereCollider.radius = currLvConfig.range1;
             skillPercent = currLvConfig.effect1;
@@ -146,7 +147,7 @@ public class TowerControl : MonoBehaviour, IMsgReceiver
         else if (lv == 2)
         {
             combat.AttackOri = currLvConfig.Attack2;
-            combat.AttackMax = combat.AttackOri * atkBuffPercent;
+            combat.AttackMax = combat.AttackOri * atkBuffPercent + combat.AttackOri * overloadCount;
             combat.attackSpeed = currLvConfig.Rate2;
             sphereCollider.radius = currLvConfig.range2;
             skillPercent = currLvConfig.effect2;
@@ -154,7 +155,7 @@ public class TowerControl : MonoBehaviour, IMsgReceiver
         else
         {
             combat.AttackOri = currLvConfig.Attack3;
-            combat.AttackMax = combat.AttackOri * atkBuffPercent;
+            combat.AttackMax = combat.AttackOri * atkBuffPercent + combat.AttackOri * overloadCount;
             combat.attackSpeed = currLvConfig.Rate3;
             sphereCollider.radius = currLvConfig.range3;
             skillPercent = currLvConfig.effect3;
@@ -226,9 +227,8 @@ public class TowerControl : MonoBehaviour, IMsgReceiver
         {
             atkBuffPercent *= (1 + i);
         }
-        // This overwrites AttackMax, so an overload bonus active at this moment is lost and then
-        // subtracted later.
-        combat.AttackMax = combat.AttackOri * atkBuffPercent;
+        // This overwrites AttackMax, keeping one base attack for each active overload.
+        combat.AttackMax = combat.AttackOri * atkBuffPercent + combat.AttackOri * overloadCount;
     }
 
 
@@ -285,6 +285,11 @@ public class TowerControl : MonoBehaviour, IMsgReceiver
             freezeDuration -= 2f;
             if (freezeDuration <= 0)
             {
+                Transform t = transform.Find("IceStorm");
+                if (t != null)
+                {
+                    Destroy(t.gameObject);
+                }
                 RunningState();
             }
         }
@@ -504,8 +509,10 @@ public class TowerControl : MonoBehaviour, IMsgReceiver
         Rune.SetActive(true);
         // Adds one base attack for the duration, so overload doubles unbuffed damage. Stacked
         // overloads each add and later remove their own share.
+        overloadCount++;
         combat.AttackMax += combat.AttackOri;
         yield return Yielders.GetWaitForSeconds(time);
+        overloadCount--;
         combat.AttackMax -= combat.AttackOri;
         Rune.SetActive(false);
     }
