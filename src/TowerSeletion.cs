@@ -99,6 +99,7 @@ public class TowerSeletion : MonoBehaviour, IPointerDownHandler
             currRenderer = tt.GetComponentInChildren<UnityEngine.Renderer>();
         }
         
+        realOffset = offset;
         Center = currRenderer.bounds.center;
         // Initial placement, before the first Update repositions the menu.
         transform.position = UnityEngine.Camera.main.WorldToScreenPoint(Center + realOffset);
