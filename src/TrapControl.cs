@@ -201,6 +201,11 @@ public class TrapControl : MonoBehaviour,IMsgReceiver
             freezeDuration -= 2f;
             if (freezeDuration <= 0)
             {
+                Transform iceStorm = transform.Find("IceStorm");
+                if (iceStorm != null)
+                {
+                    Destroy(iceStorm.gameObject);
+                }
                 RunningState();
             }
         }
