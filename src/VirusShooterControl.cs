@@ -41,7 +41,7 @@ public class VirusShooterControl : TowerControl
         if (lv == 1)
         {
             combat.AttackOri = currLvConfig.Attack1;
-            combat.AttackMax = combat.AttackOri * atkBuffPercent;
+            combat.AttackMax = combat.AttackOri * atkBuffPercent + combat.AttackOri * overloadCount;
             combat.attackSpeed = currLvConfig.Rate1;
             sphereCollider.radius = currLvConfig.range1;
             dotDamage = currLvConfig.effect1;
@@ -49,7 +49,7 @@ public class VirusShooterControl : TowerControl
         else if (lv == 2)
         {
             combat.AttackOri = currLvConfig.Attack2;
-            combat.AttackMax = combat.AttackOri * atkBuffPercent;
+            combat.AttackMax = combat.AttackOri * atkBuffPercent + combat.AttackOri * overloadCount;
             combat.attackSpeed = currLvConfig.Rate2;
             sphereCollider.radius = currLvConfig.range2;
             dotDamage = currLvConfig.effect2;
@@ -57,7 +57,7 @@ public class VirusShooterControl : TowerControl
         else
         {
             combat.AttackOri = currLvConfig.Attack3;
-            combat.AttackMax = combat.AttackOri * atkBuffPercent;
+            combat.AttackMax = combat.AttackOri * atkBuffPercent + combat.AttackOri * overloadCount;
             combat.attackSpeed = currLvConfig.Rate3;
             sphereCollider.radius = currLvConfig.range3;
             dotDamage = currLvConfig.effect3;
@@ -90,9 +90,8 @@ public class VirusShooterControl : TowerControl
             // change cannot alter a bullet already in flight.
             Combat currTarget = combat.TargetCombat;
             float theAtk = combat.AttackMax;
-            // With atkBuffPercent as 1 and dotDamage as 10, this gives 20, so poison doubles even
-            // with no buff present, unlike direct damage.
-            float theDot = dotDamage * (1f + atkBuffPercent);
+            // Poison scales by the same buff multiplier as direct damage.
+            float theDot = dotDamage * atkBuffPercent;
             bulletCon.SetTarget(combat.TargetObject.transform, combat.TargetCombat, () =>
             {
 

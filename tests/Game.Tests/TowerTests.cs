@@ -115,7 +115,7 @@ public class TowerTests
     }
 
     // The FreezeLaser's slow (its level's effect: 0.4 once upgraded to level 2, whose idle effect
-    // it then shows) and the VirusShooter's poison (3 s of ticks of twice its effect, stacking up
+    // it then shows) and the VirusShooter's poison (3 s of ticks of its effect, stacking up
     // to 3 on a tower's hits) hold while the towers hit the enemy; once it is out of their reach
     // they run out (the slow 3 s after the last hit), the enemy's speed comes back and their marks
     // under OtherEffect are hidden.
@@ -138,9 +138,9 @@ public class TowerTests
         Assert.True(Host.RunUntil(() => poison.Count > 0, 5f));
         Assert.True(marks.Find("Du1").gameObject.activeSelf);
         Assert.True(Host.RunUntil(() => enemy.transform.position.x > 2f, 10f));
-        Assert.Equal(6, poison[0]);
-        Assert.Equal(18, poison[poison.Count - 1]);
-        Assert.DoesNotContain(poison, d => d > 18);
+        Assert.Equal(3, poison[0]);
+        Assert.Equal(9, poison[poison.Count - 1]);
+        Assert.DoesNotContain(poison, d => d > 9);
         Assert.Equal(2.5f * 0.6f, agent.speed);
 
         Assert.True(Host.RunUntil(() => agent.speed == 2.5f, 3.5f));
