@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
+using System.Globalization;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.SceneManagement;
@@ -567,11 +568,11 @@ public partial class WorldMap : MonoBehaviour, IMsgReceiver, IMsgSender
             string[] param = result.Split('|');
             if(param.Length >= 3)
             {
-                float easy = float.Parse(param[0]);
+                float easy = float.Parse(param[0], CultureInfo.InvariantCulture);
                 MonitorData.Instance.easyHealthOnlineParam = easy;
-                float normal = float.Parse(param[1]);
+                float normal = float.Parse(param[1], CultureInfo.InvariantCulture);
                 MonitorData.Instance.normalHealthOnlineParam = normal;
-                float challenge = float.Parse(param[2]);
+                float challenge = float.Parse(param[2], CultureInfo.InvariantCulture);
                 MonitorData.Instance.challengeHealthOnlineParam = challenge;
 
                 Debug.Log(string.Format("easy: {0} normal: {1} challenge: {2}", easy, normal, challenge));

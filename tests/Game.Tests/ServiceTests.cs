@@ -249,6 +249,32 @@ public class ServiceTests
         TestGame.AssertCleanLog();
     }
 
+    // J13 on a device whose region writes decimals with a comma (German): the tuning's "1.5" is
+    // still one and a half.
+    [Fact]
+    public void HealthConfigReadsAlikeInEveryRegion()
+    {
+        var culture = System.Globalization.CultureInfo.CurrentCulture;
+        try
+        {
+            Host.Reset();
+            TestGame.NewPlayer();
+            Host.LoadScene("Main");
+            Assert.True(Host.RunUntil(() => XmlOperation.isLoaded, 5f));
+            Host.SetOnlineParam("health_config", "1.5|2|3");
+            System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            Host.LoadScene("WorldMap");
+            Host.RunSeconds(1f);
+            Assert.Equal(1.5f, MonitorData.Instance.easyHealthOnlineParam);
+            Assert.Equal(2f, MonitorData.Instance.normalHealthOnlineParam);
+        }
+        finally
+        {
+            System.Globalization.CultureInfo.CurrentCulture = culture;
+        }
+        TestGame.AssertCleanLog();
+    }
+
     // J30: the title's test button turns test mode on (its button shows, the two shop intervals
     // become 2 s); on a later visit of the title, whose new button it finds, it turns it off (the
     // data file's 30 s again).
