@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Text;
 using System.Xml;
 using System.IO;
@@ -153,12 +154,13 @@ public static class XmlOperation
                         return;
                     }
                 }
-                File.WriteAllBytes(dataOut, www.bytes);
-                Debuger.Log("读取本地文本完成");
                 if (www.error != null)
                 {
                     Debuger.Log("www.error=" + www.error);
+                    return;
                 }
+                File.WriteAllBytes(dataOut, www.bytes);
+                Debuger.Log("读取本地文本完成");
             }
             else
             {
@@ -252,12 +254,13 @@ public static class XmlOperation
                         return;
                     }
                 }
-                File.WriteAllBytes(dataOut, www.bytes);
-                Debuger.Log("读取本地文本完成");
                 if (www.error != null)
                 {
                     Debuger.Log("www.error=" + www.error);
+                    return;
                 }
+                File.WriteAllBytes(dataOut, www.bytes);
+                Debuger.Log("读取本地文本完成");
             }
             else
             {
@@ -1036,12 +1039,13 @@ public static class XmlOperation
                         return;
                     }
                 }
-                File.WriteAllBytes(dataOut, www.bytes);
-                Debuger.Log("读取本地文本完成");
                 if (www.error != null)
                 {
                     Debuger.Log("www.error=" + www.error);
+                    return;
                 }
+                File.WriteAllBytes(dataOut, www.bytes);
+                Debuger.Log("读取本地文本完成");
             }
             else
             {
@@ -2120,12 +2124,13 @@ public static class XmlOperation
                         return;
                     }
                 }
-                File.WriteAllBytes(dataOut, www.bytes);
-                Debuger.Log("读取本地文本完成");
                 if (www.error != null)
                 {
                     Debuger.Log("www.error=" + www.error);
+                    return;
                 }
+                File.WriteAllBytes(dataOut, www.bytes);
+                Debuger.Log("读取本地文本完成");
             }
             else
             {
@@ -2228,9 +2233,9 @@ public static class XmlOperation
         tempNode = childNode.SelectSingleNode("Gat");
         if (tempNode == null)
         {
-            // Random.Range with int bounds excludes the maximum, so the tag is 0 to 999. A missing
+            // Random.Range with int bounds excludes the maximum, so the tag is 1 to 999. A missing
             // node gets a new tag and writes it to the file at once.
-            int value = UnityEngine.Random.Range(0, (int)1000);
+            int value = UnityEngine.Random.Range(1, (int)1000);
             AppendNode(xml, 2, "Gat", value.ToString());
             promotionDataDict.Add(PromotionData.Gat, value.ToString());
         }
@@ -2241,7 +2246,7 @@ public static class XmlOperation
             // verification.
             if (tempNode.FirstChild.Value.ToString() == "0")
             {
-                int value = UnityEngine.Random.Range(0, (int)1000);
+                int value = UnityEngine.Random.Range(1, (int)1000);
                 // SavedNode writes the new tag into the same loaded document and saves the file,
                 // so the tag survives a restart.
                 SavedNode(xml, 2, "Gat", value.ToString());
@@ -2385,8 +2390,9 @@ public static class XmlOperation
         XmlNodeList childList = childNode.ChildNodes;
 
         XmlNode tempNode = childNode.SelectSingleNode("FirstRun");
-        // Dates are written and parsed with the current culture's default format. A save made
-        // under one culture may not parse under another.
+        // Dates are written with the current culture's default format. A save made under another
+        // culture is read with the invariant culture, and one that still does not parse counts as
+        // now.
         string tempString = System.DateTime.Now.ToString();
         if (tempNode == null)
         {
@@ -2401,7 +2407,7 @@ public static class XmlOperation
                 // the new time, not "0".
                 SaveNode(xml, 3, "FirstRun", tempString);
             }
-            firstRun = DateTime.Parse(tempNode.FirstChild.Value.ToString());
+            firstRun = ParseSavedDate(tempNode.FirstChild.Value.ToString());
         }
 
         tempNode = childNode.SelectSingleNode("DayVideoDate");
@@ -2416,7 +2422,7 @@ public static class XmlOperation
             {
                 SaveNode(xml, 3, "DayVideoDate", tempString);
             }
-            dayVideoDate = DateTime.Parse(tempNode.FirstChild.Value.ToString());
+            dayVideoDate = ParseSavedDate(tempNode.FirstChild.Value.ToString());
         }
 
         tempNode = childNode.SelectSingleNode("LastLoginDate");
@@ -2431,8 +2437,18 @@ public static class XmlOperation
             {
                 SaveNode(xml, 3, "LastLoginDate", tempString);
             }
-            lastLoginDate = DateTime.Parse(tempNode.FirstChild.Value.ToString());
+            lastLoginDate = ParseSavedDate(tempNode.FirstChild.Value.ToString());
         }
+    }
+
+    private static DateTime ParseSavedDate(string text)
+    {
+        DateTime date;
+        if (DateTime.TryParse(text, out date) || DateTime.TryParse(text, CultureInfo.InvariantCulture, DateTimeStyles.None, out date))
+        {
+            return date;
+        }
+        return DateTime.Now;
     }
 
     /// <summary>
@@ -3013,7 +3029,10 @@ public static class XmlOperation
             XmlNodeList xleList = noteList[2].ChildNodes;
             for (int i = 0; i < xleList.Count; i++)
             {
-                xleList[i].Attributes[0].Value = string.Empty;
+                if (xleList[i].Attributes.Count > 0)
+                {
+                    xleList[i].Attributes[0].Value = string.Empty;
+                }
                 if (xleList[i].Attributes.Count > 1)
                 {
                     xleList[i].Attributes[1].Value = string.Empty;
@@ -3053,12 +3072,13 @@ public static class XmlOperation
                         return;
                     }
                 }
-                File.WriteAllBytes(dataOut, www.bytes);
-                Debuger.Log("读取本地文本完成");
                 if (www.error != null)
                 {
                     Debuger.Log("www.error=" + www.error);
+                    return;
                 }
+                File.WriteAllBytes(dataOut, www.bytes);
+                Debuger.Log("读取本地文本完成");
             }
             else
             {
@@ -3749,12 +3769,13 @@ public static class XmlOperation
                         return;
                     }
                 }
-                File.WriteAllBytes(dataOut, www.bytes);
-                Debuger.Log("读取本地文本完成");
                 if (www.error != null)
                 {
                     Debuger.Log("www.error=" + www.error);
+                    return;
                 }
+                File.WriteAllBytes(dataOut, www.bytes);
+                Debuger.Log("读取本地文本完成");
             }
             else
             {

@@ -80,6 +80,25 @@ public class StartTests
         TestGame.AssertCleanLog();
     }
 
+    // J1 after the device's region changed: dates the save holds as another region wrote them
+    // (German, day first) still let the save data load and the title come up.
+    [Fact]
+    public void ReturningPlayerStartsAfterTheRegionChanged()
+    {
+        Host.Reset();
+        TestGame.NewPlayer();
+        StartTitle();
+        string file = System.IO.Path.Combine(Application.persistentDataPath, "Data", "MonitorData2.xml");
+        var doc = System.Xml.Linq.XDocument.Load(file);
+        foreach (var date in doc.Root.Element("Archive").Element("Date").Elements())
+            date.Value = "20.01.2026 18:30:00";
+        doc.Save(file);
+        Host.Reset();
+        TestGame.NewRun();
+        StartTitle();
+        TestGame.AssertCleanLog();
+    }
+
     // J3, the closing comic: its pages tap through to the loading screen for the world map.
     [Fact]
     public void ClosingComicTapsThroughToWorldMap()
