@@ -51,7 +51,7 @@ public class HeavyLaserControl : TowerControl {
         if (lv == 1)
         {
             combat.AttackOri = currLvConfig.Attack1;
-            combat.AttackMax = combat.AttackOri * atkBuffPercent;
+            combat.AttackMax = combat.AttackOri * atkBuffPercent + combat.AttackOri * overloadCount;
             combat.attackSpeed = currLvConfig.Rate1;
             skillDistance = currLvConfig.range1;
             skillPercent = currLvConfig.effect1;
@@ -65,7 +65,7 @@ public class HeavyLaserControl : TowerControl {
         else if (lv == 2)
         {
             combat.AttackOri = (int)currLvConfig.Attack2;
-            combat.AttackMax = combat.AttackOri * atkBuffPercent;
+            combat.AttackMax = combat.AttackOri * atkBuffPercent + combat.AttackOri * overloadCount;
             combat.attackSpeed = currLvConfig.Rate2;
             skillDistance = currLvConfig.range2;
             skillPercent = currLvConfig.effect2;
@@ -75,7 +75,7 @@ public class HeavyLaserControl : TowerControl {
         else
         {
             combat.AttackOri = (int)currLvConfig.Attack3;
-            combat.AttackMax = combat.AttackOri * atkBuffPercent;
+            combat.AttackMax = combat.AttackOri * atkBuffPercent + combat.AttackOri * overloadCount;
             combat.attackSpeed = currLvConfig.Rate3;
             skillDistance = currLvConfig.range3;
             skillPercent = currLvConfig.effect3;
