@@ -132,6 +132,11 @@ public class CorpseFlowerControl : TrapControl
             freezeDuration -= 2f;
             if (freezeDuration <= 0)
             {
+                Transform iceStorm = transform.Find("IceStorm");
+                if (iceStorm != null)
+                {
+                    Destroy(iceStorm.gameObject);
+                }
                 RunningState();
             }
         }
