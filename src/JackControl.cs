@@ -195,6 +195,11 @@ public class JackControl : TrapControl
             freezeDuration -= 2;
             if (freezeDuration <= 0)
             {
+                Transform iceStorm = transform.Find("IceStorm");
+                if (iceStorm != null)
+                {
+                    Destroy(iceStorm.gameObject);
+                }
                 RunningState();
                 // Restores the attackable flag saved when the ice storm hit.
                 combat.CanBeAttacked = oriCanbeAttack;
