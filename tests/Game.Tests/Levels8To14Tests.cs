@@ -128,6 +128,26 @@ public class Levels8To14Tests
         TestGame.AssertCleanLog();
     }
 
+    // The King's barrage: its bullets speed up as they fly (ln(t+1.25)/ln 2 over the bullet
+    // speed, 5), so a bullet covers more ground in its fifth second than in its first.
+    [Fact]
+    public void KingBarrageBulletsSpeedUp()
+    {
+        LevelManager level = TestGame.EnterLevel(11);
+        Spawned(level, "King");
+        Transform bullet = null;
+        Play(() => (bullet = level.transform.Find("Danmaku(Clone)/DanmakuBullet")) != null, 40f);
+        Vector3 start = bullet.position;
+        Host.RunSeconds(1f);
+        float first = Vector3.Distance(start, bullet.position);
+        Host.RunSeconds(3f);
+        Vector3 fourth = bullet.position;
+        Host.RunSeconds(1f);
+        Assert.True(bullet.gameObject.activeInHierarchy);
+        Assert.True(Vector3.Distance(fourth, bullet.position) > 2 * first);
+        TestGame.AssertCleanLog();
+    }
+
     // J23, the moving map: stage 13's data sets MoveMapMode, so the level begins through
     // MoveMapGameBegin, whose round manager brings each round once the last is over and, after
     // the last, sums the level up: won with health left.
@@ -196,6 +216,24 @@ public class Levels8To14Tests
         Assert.True(Vector3.Distance(tech.transform.position, tower.transform.position) < 4f);
         Play(() => !tower.isBoken, 16f);
         Assert.InRange(Time.time - brokeAt, 14.9f, 15.1f);
+        TestGame.AssertCleanLog();
+    }
+
+    // Frost's slow reaches only as far as her frost goes (3.5): a hero who walks off while she
+    // chants is not slowed, and her chant ends with nothing logged amiss.
+    [Fact]
+    public void FrostMissesHeroWhoWalksAway()
+    {
+        LevelManager level = TestGame.EnterLevel(14);
+        Combat hero = Hero;
+        Host.TapWorld(new Vector3(-4, 0, 3));
+        FrostControl frost = Spawned(level, "Frost").GetComponent<FrostControl>();
+        Play(() => frost.State == CharacterState.Skill, 6f);
+        Host.TapWorld(new Vector3(0, 0, -3));
+        Play(() => hero.HaveSomeDebuff("Frost", "SlowlyDebuffInfo"), 6f, true);
+        Assert.False(hero.HaveSomeDebuff("Frost", "SlowlyDebuffInfo"));
+        Assert.NotEqual(CharacterState.Skill, frost.State);
+        Assert.True(Vector3.Distance(frost.transform.position, hero.transform.position) > 3.5f);
         TestGame.AssertCleanLog();
     }
 

@@ -180,6 +180,27 @@ public class TutorialEndlessTests
         TestGame.AssertCleanLog();
     }
 
+    // J25's skip panel tapped while it still slides in: "continue" leaves time running, and skip
+    // leaves through the loading screen for the map with time running there.
+    [Fact]
+    public void TutorialSkipPanelGivesTimeBack()
+    {
+        EnterTutorial();
+        Host.TapUI("GuideCanvas/SkipButton");
+        Host.RunSeconds(0.3f);
+        Host.TapUI(Skip + "ContinueButton");
+        Host.RunSeconds(1f);
+        Assert.Equal(1f, Time.timeScale);
+
+        Host.TapUI("GuideCanvas/SkipButton");
+        Host.RunSeconds(0.3f);
+        Host.TapUI(Skip + "SkipButton");
+        TestGame.RunUntilScene("LoadingScene", 2f);
+        TestGame.RunUntilScene("WorldMap", 10f);
+        Assert.Equal(1f, Time.timeScale);
+        TestGame.AssertCleanLog();
+    }
+
     const string EndlessButton = "Canvas/ChildTransform/UI/RB/EndlessButton";
     const string Battle = "Canvas/ChildTransform/Battle(Clone)/Window/";
 
@@ -265,6 +286,30 @@ public class TutorialEndlessTests
         TestGame.Build("Highshot", TestGame.TowerBase(0).position);
         Assert.True(Host.RunUntil(() => GameObject.Find(Victory + "MaskButton") != null, 90f));
         Assert.Equal(2 * 10 + 50, int.Parse(TestGame.Saved("SaveData.xml").Element("HeroInfomation").Attribute("MaxScore").Value));
+        TestGame.AssertCleanLog();
+    }
+
+    // J24 beside J5's ban: after the endless window was open once, a challenge refused for the
+    // equipped tower leaves the endless window's start working.
+    [Fact]
+    public void EndlessStartsAfterRefusedChallenge()
+    {
+        OpenEndlessWindow();
+        Host.TapUI(Battle + "CloseButton");
+        Host.RunSeconds(1f);
+        for (int i = 0; i < 3; i++)   // the map opens at its end; stage 5 is three drags to the right
+            Host.DragWorld(new Vector3(300f, 540f, 0f), new Vector3(1700f, 540f, 0f));
+        Host.TapWorld(GameObject.Find("Canvas/ChildTransform/ScrollRect/WroldMap/Parent/Level5/Area").transform.position);
+        Host.RunSeconds(2f);
+        Host.TapUI(Battle + "ChallengeTag");
+        Host.TapUI(Battle + "ToBattleButton");
+        Host.RunSeconds(0.5f);
+        Assert.Equal("WorldMap", TestGame.Scene);
+        Host.TapUI(Battle + "CloseButton");
+        Host.RunSeconds(1f);
+        Host.TapUI(EndlessButton);
+        Host.RunSeconds(1f);
+        StartEndless();
         TestGame.AssertCleanLog();
     }
 
