@@ -17,7 +17,7 @@ public class InLevelTests
         return level.Enemies[0];
     }
 
-    // J17: the equipped piercing shot (SkillA, slot 1): a tap on its button, then a touch that
+    // The equipped piercing shot (SkillA, slot 1): a tap on its button, then a touch that
     // moves onto an enemy (the arrow follows the finger's moves) and is released casts it; the hero's skill animation fires the shot, whose 1.5 × the hero's attack (30)
     // kills the 20-HP ghost; the slot cools down for the skill's 12 s, refusing a cast meanwhile.
     [Fact]
@@ -49,7 +49,7 @@ public class InLevelTests
         return TestGame.Saved("SaveData.xml").Element("Shop").Attribute(item).Value;
     }
 
-    // J17: the frost bottle (one in the save) freezes the ghost on the road for its 5 s; its use is
+    // The frost bottle (one in the save) freezes the ghost on the road for its 5 s; its use is
     // saved (none left) and the slot shows the pay prompt "+"; the next tap uses nothing but asks
     // the store for the item pack (the game pauses while it connects).
     [Fact]
@@ -75,7 +75,7 @@ public class InLevelTests
         TestGame.AssertCleanLog();
     }
 
-    // J16's other half: a ghost's blow (through the game's own Combat call) kills the hero; on a
+    // The hero's death: a ghost's blow (through the game's own Combat call) kills the hero; on a
     // first death Qian's dialogue tells that he comes back (the game waits for it), then Qian
     // appears and revives him at full health, in control again.
     [Fact]
@@ -102,7 +102,7 @@ public class InLevelTests
         TestGame.AssertCleanLog();
     }
 
-    // J18: the hero walks up to the chest behind the library's back doors; the interaction icon
+    // The hero walks up to the chest behind the library's back doors; the interaction icon
     // over it opens the doors and the chest, whose 300 gold are saved at once; the chest is the
     // level's mission 2 ("1 / 1").
     [Fact]
@@ -123,7 +123,7 @@ public class InLevelTests
         TestGame.AssertCleanLog();
     }
 
-    // J19: the mission tips show Level1's three missions unstarted; the hero's first kill reaches
+    // The mission tips show Level1's three missions unstarted; the hero's first kill reaches
     // the achievement "Enter the Hero": it is saved in MonitorData.xml at once and the tips window
     // slides in with its text.
     [Fact]
@@ -164,7 +164,7 @@ public class InLevelTests
         return int.Parse(TestGame.Saved("SaveData.xml").Element("HeroInfomation").Attribute("Gold").Value);
     }
 
-    // J27 in a level: the won level's gold (a cheat win: the level's 20 award gold) is doubled by
+    // The ad in a level: the won level's gold (a cheat win: the level's 20 award gold) is doubled by
     // the video button: the ad stand-in completes the ad, the gold is saved once more and the window
     // shows twice the amount; the button is gone.
     [Fact]
@@ -183,7 +183,7 @@ public class InLevelTests
         TestGame.AssertCleanLog();
     }
 
-    // J26 in a level, the gift pack: when its time has come (the promotion's flag) the victory
+    // Purchases in a level, the gift pack: when its time has come (the promotion's flag) the victory
     // window asks the store for the prices and shows the pack; buying goes to the store, which
     // answers unpaid: the failure shows, no gold or item is granted; cancel brings the window back.
     [Fact]
@@ -210,7 +210,7 @@ public class InLevelTests
         TestGame.AssertCleanLog();
     }
 
-    // J26 in a level: with no green bean left its slot opens the item pack's pay panel once the
+    // Purchases in a level: with no green bean left its slot opens the item pack's pay panel once the
     // store has told the price; paying goes to the store, which answers unpaid: the failure is
     // shown, no item is granted (slots and save stay empty), and the panel offers the pack again.
     [Fact]
@@ -275,7 +275,7 @@ public class InLevelTests
         TestGame.AssertCleanLog();
     }
 
-    // J18's found item: the green bean in the hall is picked up through its icon (one more bean,
+    // A found item: the green bean in the hall is picked up through its icon (one more bean,
     // saved, and the easter egg marked); on a later visit it is no longer there.
     [Fact]
     public void GreenBeanFoundOnceThenGone()
@@ -296,7 +296,7 @@ public class InLevelTests
         Assert.Equal("1", GameObject.Find(HUD + "ShopItemParent/GreenBean/Count").GetComponent<Text>().text);
     }
 
-    // J16's later deaths: with the first-death dialogue seen, a death shows none and doesn't stop
+    // The hero's later deaths: with the first-death dialogue seen, a death shows none and doesn't stop
     // the game; Qian revives the hero after the resurgence wait, which grows by 2 s each time.
     [Fact]
     public void LaterDeathRevivesAfterTheWaitWithoutDialogue()
@@ -317,7 +317,7 @@ public class InLevelTests
         TestGame.AssertCleanLog();
     }
 
-    // The other skills' set-up and cast (J17): each active skill in slot 1 casts (a tap, or a
+    // The other skills' set-up and cast: each active skill in slot 1 casts (a tap, or a
     // tap then a touch moved onto the ghost) and its slot cools down; a passive skill in slot 2
     // shows its glow and takes no cast, an active one is made ready to aim.
     [Theory]

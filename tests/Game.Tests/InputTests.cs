@@ -33,7 +33,7 @@ public class InputTests
         Assert.Equal(800f, GameObject.Find("Enemy").GetComponent<Combat>().Health);
     }
 
-    // J5: a tap on a stage node of the map reaches its collider on layer Area (WorldMap's raycast);
+    // A tap on a stage node of the map reaches its collider on layer Area (WorldMap's raycast);
     // for a new player stage 2 is locked until stage 1 is cleared, so ClickStage shows that tip.
     // The title runs first, as in the program, for the SDK object it keeps across scenes.
     [Fact]

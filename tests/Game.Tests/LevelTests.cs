@@ -26,7 +26,7 @@ public class LevelTests
         Assert.True(Host.RunUntil(() => !LevelManager.instance.IsGuidance, 2f));
     }
 
-    // J14: a tower icon, then a free base: built after the build time, its cost paid; a tap on the
+    // Building: a tower icon, then a free base: built after the build time, its cost paid; a tap on the
     // built base opens TowerSeletion, its upgrade cost and sell value in its texts: upgrade (the
     // level-2 cost, after 3 s), then sell (the level-2 refund). Round 1's first enemy comes after this.
     [Fact]
@@ -55,7 +55,7 @@ public class LevelTests
         TestGame.AssertCleanLog();
     }
 
-    // J14's rule: a build or an upgrade is refused while the energy is short of its cost: the icon
+    // The energy rule: a build or an upgrade is refused while the energy is short of its cost: the icon
     // gives no ghost to place, the upgrade button takes no tap.
     [Fact]
     public void BuildAndUpgradeRefusedWhenEnergyShort()
@@ -75,7 +75,7 @@ public class LevelTests
         TestGame.AssertCleanLog();
     }
 
-    // J15: round 1 spawns its enemies at the path's start; the first walks the path to its end and
+    // Round 1 spawns its enemies at the path's start; the first walks the path to its end and
     // takes one of the level's health; a tower built then kills the second: its energy and EXP.
     [Fact]
     public void WaveEnemiesEscapeOrDieToTowers()
@@ -101,7 +101,7 @@ public class LevelTests
         TestGame.AssertCleanLog();
     }
 
-    // J16: a tap on the ground sends the hero there (NavMeshAgent) and it stops on arrival; a tap on
+    // A tap on the ground sends the hero there (NavMeshAgent) and it stops on arrival; a tap on
     // an enemy sends it into attack range, where it shoots the enemy dead (its attack animation's
     // events fire the shots).
     [Fact]
@@ -129,7 +129,7 @@ public class LevelTests
         TestGame.AssertCleanLog();
     }
 
-    // J20: the title bar's speed button doubles the game's speed; pause opens the setting panel and
+    // The title bar's speed button doubles the game's speed; pause opens the setting panel and
     // stops time (a sound toggle there is saved), close goes on at the chosen speed; the mission
     // button shows the tips again; ten taps on the panel's cheat button win the level.
     [Fact]
@@ -177,7 +177,7 @@ public class LevelTests
         Host.RunSeconds(1f);
     }
 
-    // J22: with no tower the enemies walk through until the level's health is 0: the summary is a
+    // Defeat: with no tower the enemies walk through until the level's health is 0: the summary is a
     // loss (Defeat, no grade or clear saved); continue goes back to the map.
     [Fact]
     public void LostLevelShowsDefeat()
@@ -198,7 +198,7 @@ public class LevelTests
         TestGame.AssertCleanLog();
     }
 
-    // J22: a tower kills five enemies and is sold; the other five walk through, the last enemy of
+    // Defeat: a tower kills five enemies and is sold; the other five walk through, the last enemy of
     // the last round taking the level's last health: a loss though no enemy is left, saving only
     // the kills' gold (halved on easy), not the level's award gold.
     [Fact]
@@ -221,7 +221,7 @@ public class LevelTests
         TestGame.AssertCleanLog();
     }
 
-    // J21: two towers kill every enemy of the three rounds: a first clear on easy. Victory shows
+    // Victory: two towers kill every enemy of the three rounds: a first clear on easy. Victory shows
     // the level's award (AlphaLaserGun) on a card tapped away; continue leads to the map. Saved:
     // grade 1 (easy), stage 1 cleared so that stage 2 is the map's open target, the award
     // unlocked, gold (the kills', halved on easy, plus the level's award gold), EXP and hero level.

@@ -56,7 +56,7 @@ public class Levels2To7Tests
         TestGame.AssertCleanLog();
     }
 
-    // J23 fight mode (Level2): the round's time limit runs on the title's timer; when it is out with
+    // Fight mode (Level2): the round's time limit runs on the title's timer; when it is out with
     // an enemy left, the hero loses a quarter of his health a second and the level is lost.
     [Fact]
     public void FightLevelLostWhenTimeRunsOut()
@@ -80,7 +80,7 @@ public class Levels2To7Tests
         TestGame.AssertCleanLog();
     }
 
-    // J23 escort (Level7): Qian walks each round's road to her work and operates there; the enemies
+    // Escort (Level7): Qian walks each round's road to her work and operates there; the enemies
     // go for her, not for the hero; left alone in round 2 (the hero walks off), she falls, and the
     // level is lost though the hero stands.
     [Fact]

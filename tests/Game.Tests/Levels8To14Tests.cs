@@ -37,7 +37,7 @@ public class Levels8To14Tests
         return level.Enemies.Find(e => e != null && e.name == name);
     }
 
-    // J15 through stages 8-14: each level starts from its map and plays its first wave: its
+    // Stages 8-14: each level starts from its map and plays its first wave: its
     // enemies come out one by one at the path's start, each recorded as met (the encyclopedia) and
     // shown in a first-sighting tip, and run their own behaviour (boss talks, summons, skills)
     // with nothing logged amiss.
@@ -98,7 +98,7 @@ public class Levels8To14Tests
         TestGame.AssertCleanLog();
     }
 
-    // J23, the king level (MonitorData.KingLevel, stage 11): the hero fights the King of Ghosts
+    // The king level (MonitorData.KingLevel, stage 11): the hero fights the King of Ghosts
     // down; his death wins the level at once (BossBeKill), his death scene plays its dialogue,
     // and on this first clear the Victory's continue leads to the closing comic, not the map.
     [Fact]
@@ -148,7 +148,7 @@ public class Levels8To14Tests
         TestGame.AssertCleanLog();
     }
 
-    // J23, the moving map: stage 13's data sets MoveMapMode, so the level begins through
+    // The moving map: stage 13's data sets MoveMapMode, so the level begins through
     // MoveMapGameBegin, whose round manager brings each round once the last is over and, after
     // the last, sums the level up: won with health left.
     [Fact]

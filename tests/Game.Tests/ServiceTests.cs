@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// The map's services (J11-J13, J26-J30): each opened from its button, through SDKInterface and the
+// The map's services: each opened from its button, through SDKInterface and the
 // Android bridge stand-in, with what the game grants or saves read back from the save files.
 public class ServiceTests
 {
@@ -40,7 +40,7 @@ public class ServiceTests
         return int.Parse(TestGame.Saved("SaveData.xml").Element("HeroInfomation").Attribute("Gold").Value);
     }
 
-    // J11: on the first day its award (500 gold) is granted and saved; a second claim that day
+    // The sign-in award: on the first day its award (500 gold) is granted and saved; a second claim that day
     // grants nothing; on the next day the next award (2 green beans) is granted.
     [Fact]
     public void SignInGrantsEachDaysAwardOnce()
@@ -66,8 +66,8 @@ public class ServiceTests
         TestGame.AssertCleanLog();
     }
 
-    // J27: half an hour after the last video (here the first run) the ad is there; it completes,
-    // gives 300 gold and is counted (J29), and the button hides for 30 minutes, also on the next run.
+    // The ad for a reward: half an hour after the last video (here the first run) the ad is there; it completes,
+    // gives 300 gold and is counted, and the button hides for 30 minutes, also on the next run.
     [Fact]
     public void VideoGivesGoldThenCoolsDown()
     {
@@ -88,7 +88,7 @@ public class ServiceTests
         TestGame.AssertCleanLog();
     }
 
-    // J28: following opens the page and gives 500 gold once; the flag is saved and the offer is
+    // The follow offer: following opens the page and gives 500 gold once; the flag is saved and the offer is
     // gone on the next run.
     [Fact]
     public void FollowGivesGoldOnce()
@@ -108,9 +108,9 @@ public class ServiceTests
         TestGame.AssertCleanLog();
     }
 
-    // J26: the store lists its prices; coins, all levels and restore each reach the store, which
+    // The store lists its prices; coins, all levels and restore each reach the store, which
     // answers unpaid: nothing is granted, a failure tip shows. A purchase the test approves gives
-    // the coin pack's 2000 gold, saved and shown on the map, and reports its price (J29).
+    // the coin pack's 2000 gold, saved and shown on the map, and reports its price.
     [Fact]
     public void StorePurchasesGrantOnlyWhenPaid()
     {
@@ -151,7 +151,7 @@ public class ServiceTests
         TestGame.AssertCleanLog();
     }
 
-    // J12: sound and control type are saved to SettingData.xml; the cloud button opens nothing on
+    // Settings: sound and control type are saved to SettingData.xml; the cloud button opens nothing on
     // Android; a mail reaches the SDK with its text; a new language is saved and the map comes back
     // in it.
     [Fact]
@@ -201,7 +201,7 @@ public class ServiceTests
         }
     }
 
-    // J13: on the first return after clearing stage 3 the map asks for the rating switch
+    // Rating: on the first return after clearing stage 3 the map asks for the rating switch
     // ("pinglun") and the enemy health tuning ("health_config"); with no online parameters no
     // rating panel opens and the health factors keep their default. With "pinglun" at "1" the same
     // return opens the panel, which sends 1-3 stars as a mail and saves that the player has rated.
@@ -233,7 +233,7 @@ public class ServiceTests
         TestGame.AssertCleanLog();
     }
 
-    // J13, the enemy health tuning: with "health_config" at "1.5|2|3" (easy|normal|challenge) a
+    // The enemy health tuning: with "health_config" at "1.5|2|3" (easy|normal|challenge) a
     // level's enemies on Normal have twice the health they have with nothing set.
     [Fact]
     public void HealthConfigScalesEnemiesOnNormal()
@@ -249,7 +249,7 @@ public class ServiceTests
         TestGame.AssertCleanLog();
     }
 
-    // J13 on a device whose region writes decimals with a comma (German): the tuning's "1.5" is
+    // The enemy health tuning on a device whose region writes decimals with a comma (German): the tuning's "1.5" is
     // still one and a half.
     [Fact]
     public void HealthConfigReadsAlikeInEveryRegion()
@@ -275,7 +275,7 @@ public class ServiceTests
         TestGame.AssertCleanLog();
     }
 
-    // J30: the title's test button turns test mode on (its button shows, the two shop intervals
+    // The title's test button turns test mode on (its button shows, the two shop intervals
     // become 2 s); on a later visit of the title, whose new button it finds, it turns it off (the
     // data file's 30 s again).
     [Fact]
@@ -297,7 +297,7 @@ public class ServiceTests
         TestGame.AssertCleanLog();
     }
 
-    // J29: the title reports a first start, and a start on a later day (retention day 1); the map
+    // Analytics: the title reports a first start, and a start on a later day (retention day 1); the map
     // reports the first clear of stage 1. Each reaches the analytics SDK as its event token.
     [Fact]
     public void TitleAndMapEventsReachAnalytics()

@@ -44,7 +44,7 @@ public class SidePanelTests
         return GameObject.Find(path).GetComponent<Text>().text;
     }
 
-    // J6: a locked tower shows the stage that unlocks it; an open one shows its level info (the chosen
+    // The lab: a locked tower shows the stage that unlocks it; an open one shows its level info (the chosen
     // level's cost and description, its row marked); two are equipped, the first removed (the second
     // moves up a slot), and the lab saves that on back.
     [Fact]
@@ -85,7 +85,7 @@ public class SidePanelTests
         TestGame.AssertCleanLog();
     }
 
-    // J7: a locked skill only tells its unlock level; two open skills fill the two slots, the
+    // The hero panel: a locked skill only tells its unlock level; two open skills fill the two slots, the
     // first slot's skill is removed from its slot, and the hero saves the slots on back.
     [Fact]
     public void HeroEquipsSkillsAndSavesOnBack()
@@ -125,7 +125,7 @@ public class SidePanelTests
         return int.Parse(JsonOperation.ReadShopItemJson()[item][ShopItemDataType.Cost]);
     }
 
-    // J8: a green bean is bought with gold; the hero offer (Pnvu) takes the hero to the top level
+    // The shop: a green bean is bought with gold; the hero offer (Pnvu) takes the hero to the top level
     // with every skill for its gold and shows its panel until tapped away; then the gold left is
     // short of the frost's cost, which is refused. All of it is in the save.
     [Fact]
@@ -158,7 +158,7 @@ public class SidePanelTests
         TestGame.AssertCleanLog();
     }
 
-    // J9: the reached achievement (Ted) is listed first and its claim pays its award and marks it
+    // Achievements: the reached achievement (Ted) is listed first and its claim pays its award and marks it
     // claimed; the unreached one after it (stage 1 not cleared) pays nothing.
     [Fact]
     public void AchievementClaimPaysOnlyAReachedOne()
@@ -184,7 +184,7 @@ public class SidePanelTests
         TestGame.AssertCleanLog();
     }
 
-    // J10 for a player who has met no enemy: nothing is shown, and the skill arrows (no skills to
+    // The enemy book for a player who has met no enemy: nothing is shown, and the skill arrows (no skills to
     // page through) do nothing.
     [Fact]
     public void EncyclopediaWithNoEnemyMetIgnoresSkillArrows()
@@ -199,7 +199,7 @@ public class SidePanelTests
         TestGame.AssertCleanLog();
     }
 
-    // J10: of the enemies met (Nurse, Doctor) the first in the book's order is shown with its
+    // The enemy book: of the enemies met (Nurse, Doctor) the first in the book's order is shown with its
     // data; an unmet one is dark and does nothing; a met one is selected; the up and down buttons
     // scroll the pages into view.
     [Fact]

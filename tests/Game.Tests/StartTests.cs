@@ -16,7 +16,7 @@ public class StartTests
         Assert.True(Host.RunUntil(() => GameObject.Find(StartButton) != null, 10f), "no start button");
     }
 
-    // J1 for a new player, then J3: the licence check refuses (the quit is recorded), the save files
+    // The start for a new player, then the opening comic: the licence check refuses (the quit is recorded), the save files
     // are copied and the login, sign-in and unlocks saved; Escape asks the SDK to exit; the start
     // button leads to the opening comic, whose pages tap through to the loading screen for Level0.
     [Fact]
@@ -55,7 +55,7 @@ public class StartTests
         TestGame.AssertCleanLog();
     }
 
-    // J1 for a returning player, then J2: a second start finds the saved files (a copy would make a
+    // The start for a returning player, then the loading screen: a second start finds the saved files (a copy would make a
     // new player again) and leads through the loading screen, whose tips go on by a tap, to the map.
     [Fact]
     public void ReturningPlayerStartsThroughLoadingToWorldMap()
@@ -80,7 +80,7 @@ public class StartTests
         TestGame.AssertCleanLog();
     }
 
-    // J1 after the device's region changed: dates the save holds as another region wrote them
+    // The start after the device's region changed: dates the save holds as another region wrote them
     // (German, day first) still let the save data load and the title come up.
     [Fact]
     public void ReturningPlayerStartsAfterTheRegionChanged()
@@ -99,7 +99,7 @@ public class StartTests
         TestGame.AssertCleanLog();
     }
 
-    // J3, the closing comic: its pages tap through to the loading screen for the world map.
+    // The closing comic: its pages tap through to the loading screen for the world map.
     [Fact]
     public void ClosingComicTapsThroughToWorldMap()
     {

@@ -62,7 +62,7 @@ public class TowerTests
         return enemy;
     }
 
-    // J14/J15 for every tower of the lab: each, built on a base by the level's HUD, hits the
+    // Every tower of the lab: each, built on a base by the level's HUD, hits the
     // passing enemy through its own control script (bullets, beams, chains, shells, novas; the
     // Highshot's shell bursts into a blast that deals its damage).
     [Theory]
@@ -80,7 +80,7 @@ public class TowerTests
         TestGame.AssertCleanLog();
     }
 
-    // J14/J15 for every trap of the lab: built on the road ahead of the enemy, each sets on it as
+    // Every trap of the lab: built on the road ahead of the enemy, each sets on it as
     // its control script does: caltrops, the corpse flower's bite, the teddy's blast and the fire
     // hurt it, the perfume dazes it, the jack scares it back, the portal sends it to the path's
     // start, and it stops to beat the scarecrow.

@@ -43,7 +43,7 @@ public class TutorialEndlessTests
 
     static void TapWorldObject(string name) { Host.TapWorld(GameObject.Find(name).transform.position); }
 
-    // J25: a new player's start leads to Level0, where the hero walks in and the guide's steps go
+    // The tutorial: a new player's start leads to Level0, where the hero walks in and the guide's steps go
     // by taps on what it points at: dialogues, the laser turret's icon, then its base (built, paid);
     // when its kills have charged the scarecrow, the scarecrow's icon and a spot on the road (the
     // ghosts stop to beat it); at half its health the skill's icon and the aim (the hero casts it);
@@ -149,7 +149,7 @@ public class TutorialEndlessTests
 
     const string Skip = "GuideCanvas/NewGuideSkipPanel/Window/";
 
-    // J25's skip: the guide's skip button stops it and slides in the skip panel, which then stops
+    // The tutorial's skip: the guide's skip button stops it and slides in the skip panel, which then stops
     // time; "continue" gives time back and the guide goes on; skip leaves through the loading
     // screen for the map, nothing of the tutorial saved.
     [Fact]
@@ -180,7 +180,7 @@ public class TutorialEndlessTests
         TestGame.AssertCleanLog();
     }
 
-    // J25's skip panel tapped while it still slides in: "continue" leaves time running, and skip
+    // The tutorial's skip panel tapped while it still slides in: "continue" leaves time running, and skip
     // leaves through the loading screen for the map with time running there.
     [Fact]
     public void TutorialSkipPanelGivesTimeBack()
@@ -251,7 +251,7 @@ public class TutorialEndlessTests
 
     const string Victory = "Canvas/ChildTransform/EndlessVictory(Clone)/";
 
-    // J24: the map's endless button opens the Battle window's endless panel (the best wave so far),
+    // Endless mode: the map's endless button opens the Battle window's endless panel (the best wave so far),
     // whose start leads to Level99. A tower clears wave 1 (its kills and the wave's score); wave 2,
     // stronger, gets through and ends the run: EndlessVictory shows the wave held, continue leads
     // to the map. Saved: MaxWave 2 (each wave begun), MaxScore (kills and finished waves, the best
@@ -289,7 +289,7 @@ public class TutorialEndlessTests
         TestGame.AssertCleanLog();
     }
 
-    // J24 beside J5's ban: after the endless window was open once, a challenge refused for the
+    // Endless mode beside a stage's tower ban: after the endless window was open once, a challenge refused for the
     // equipped tower leaves the endless window's start working.
     [Fact]
     public void EndlessStartsAfterRefusedChallenge()
@@ -313,7 +313,7 @@ public class TutorialEndlessTests
         TestGame.AssertCleanLog();
     }
 
-    // J24's lock: before the King level is cleared the endless button is hidden and a tap on it
+    // Endless mode's lock: before the King level is cleared the endless button is hidden and a tap on it
     // opens nothing.
     [Fact]
     public void EndlessLockedBeforeKingLevel()
@@ -330,7 +330,7 @@ public class TutorialEndlessTests
     const string Upgrade = "Canvas/ChildTransform/UpgradeSelection(Clone)/";
     const string Locker = "Canvas/ChildTransform/LockerSelection(Clone)/";
 
-    // J24, EndlessManager: a tap on the hero opens the upgrade popup (level, cost); its upgrade
+    // Endless mode, EndlessManager: a tap on the hero opens the upgrade popup (level, cost); its upgrade
     // button sends the hero to work and, when done, his attack rises by the level's value and the
     // cost is paid in energy.
     [Fact]

@@ -36,7 +36,7 @@ public class WorldMapTests
 
     static bool Shown(string path, string child) { return GameObject.Find(path).transform.Find(child).gameObject.activeSelf; }
 
-    // J4: the map shows what the save files hold: total stars, gold, hero level and EXP bar, each
+    // The map shows what the save files hold: total stars, gold, hero level and EXP bar, each
     // cleared stage's stars (and the badge of a three-star clear), the lab button's red tip.
     [Fact]
     public void MapShowsSavedProgress()
@@ -63,7 +63,7 @@ public class WorldMapTests
         TestGame.AssertCleanLog();
     }
 
-    // J4, the story: the first return after a first clear of stage 4 plays its plot lines in the
+    // The story: the first return after a first clear of stage 4 plays its plot lines in the
     // talk window (each speaker's name and portrait) with the map's buttons hidden; taps finish a
     // line, then go on; after the last the buttons are back and the clear is marked as seen.
     [Fact]
@@ -93,7 +93,7 @@ public class WorldMapTests
         TestGame.AssertCleanLog();
     }
 
-    // J4, the links between the maps: with map 1 cleared, a tap on its link to map 2 goes through
+    // The links between the maps: with map 1 cleared, a tap on its link to map 2 goes through
     // the loading screen to WorldMap2 (stages 12-22, the gate showing map 1's stars), whose link
     // back leads to WorldMap again.
     [Fact]
@@ -114,7 +114,7 @@ public class WorldMapTests
         TestGame.AssertCleanLog();
     }
 
-    // J4, back to the title: the map's back button, and Escape on a map with no panel open.
+    // Back to the title: the map's back button, and Escape on a map with no panel open.
     [Fact]
     public void BackButtonAndEscapeLeadToTitle()
     {
@@ -136,7 +136,7 @@ public class WorldMapTests
         Host.TapWorld(GameObject.Find(Map + "Level" + stage + "/Area").transform.position);
     }
 
-    // J5: the first tap on the next stage plays its unlock, then the Battle window opens for it (the
+    // The first tap on the next stage plays its unlock, then the Battle window opens for it (the
     // map's buttons hidden); a difficulty tag is chosen, and the start button leads through the
     // loading screen to that stage's level with that difficulty.
     [Fact]
@@ -159,7 +159,7 @@ public class WorldMapTests
         TestGame.AssertCleanLog();
     }
 
-    // J5, the map under a finger: with map 1 cleared the map opens at its end, stage 10 left of the
+    // The map under a finger: with map 1 cleared the map opens at its end, stage 10 left of the
     // screen, where a tap reaches nothing; a drag to the right brings it on, and a tap on it opens
     // its Battle window.
     [Fact]
@@ -180,7 +180,7 @@ public class WorldMapTests
         TestGame.AssertCleanLog();
     }
 
-    // J5, the challenge: its tag shows the stage's rules; with a tower equipped on a stage that bans
+    // The challenge: its tag shows the stage's rules; with a tower equipped on a stage that bans
     // towers the start is refused with the ban's tip, and the window's shortcut to the lab opens it
     // over the map (the Battle window to be shown again on return).
     [Fact]
@@ -207,7 +207,7 @@ public class WorldMapTests
         Assert.NotNull(GameObject.Find("Canvas/ChangeEffect"));
     }
 
-    // J5, each stage's challenge: the rule's prefab (SceneDataHolder.ChallengeTypeToName) and its
+    // Each stage's challenge: the rule's prefab (SceneDataHolder.ChallengeTypeToName) and its
     // text with the stage's value, for the rule types the level data uses (each stage the next to play).
     [Fact]
     public void ChallengeTagShowsEachStagesRule()
@@ -233,7 +233,7 @@ public class WorldMapTests
         }
     }
 
-    // J5, the window's views filled from the save: the stage's grade stars, the chosen difficulty's
+    // The Battle window's views filled from the save: the stage's grade stars, the chosen difficulty's
     // missions and tag colours, the stage's mode, the equipped towers and skill.
     [Fact]
     public void BattleWindowShowsGradeMissionsAndLoadout()
@@ -263,7 +263,7 @@ public class WorldMapTests
         TestGame.AssertCleanLog();
     }
 
-    // J5, not enough stars: the pay-star panel shows the stars missing and asks 1000 gold a missing
+    // Not enough stars: the pay-star panel shows the stars missing and asks 1000 gold a missing
     // star; with too little gold the unlock is refused (the coins window opens, nothing is spent);
     // with enough, the gold is spent, the stage saved as paid, and its Battle window opens.
     [Fact]
@@ -295,7 +295,7 @@ public class WorldMapTests
         TestGame.AssertCleanLog();
     }
 
-    // J5, the gates' order: on map 2 a stage past the last open one says "to be continued" before
+    // The gates' order: on map 2 a stage past the last open one says "to be continued" before
     // its lock is checked (a new player has not unlocked it either).
     [Fact]
     public void ComingSoonGateComesBeforeLock()
