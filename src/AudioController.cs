@@ -211,7 +211,7 @@ public class AudioController : MonoBehaviour
         {
             return;
         }
-        ClipSoureDict.Add(audioname, obj as AudioClip);
+        ClipSoureDict.Add(audioname, obj);
     }
 
  #region SoundControl

@@ -429,7 +429,7 @@ public class DraculaControl : EnemyControl, IMsgReceiver
 
         if (angle2 <= WaveSkillAngle)
         {
-            FightTargetCombat.TakeDamage(gameObject, (int)(WaveSkillDamage), true);
+            FightTargetCombat.TakeDamage(gameObject, WaveSkillDamage, true);
             AudioController.Instance.SoundPlay(AudioName.Enemy_Dracula_Wave_Hit, FightTarget.transform);
         }
 

@@ -2187,7 +2187,7 @@ public class LevelManager : MonoBehaviour, IMsgReceiver, IMsgSender {
     {
         int cost = (int)paramList[0];
         // The full cost is refunded when a building is dismantled.
-        int returnEnergy = (int)(cost);
+        int returnEnergy = cost;
         EnergyValue += returnEnergy;
         GameUITitle.instance.SetEnergyValue(EnergyValue);
         SamScr.DisplayEnergy(returnEnergy);

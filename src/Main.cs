@@ -274,7 +274,7 @@ public class Main : MonoBehaviour, IMsgSender, IMsgReceiver
     void CheckAllSkill()
     {
         List<SkillDescrConfig> listSkillInfomation = JsonOperation.ReadSkillDescr();
-        int heroLvl = (int)XmlOperation.LoadHeroInfoData()[HeroInfomationType.Level];
+        int heroLvl = XmlOperation.LoadHeroInfoData()[HeroInfomationType.Level];
         Dictionary<ItemName, int> heroskillinfo = XmlOperation.LoadLabInfo()[LabType.RoleSkill];
         List<ItemName> skillUnlock = new List<ItemName>();
 

@@ -144,7 +144,7 @@ public class Mission : MonoBehaviour
         if (mis2Value > 0)
 		{
             curr2Value = value;
-            GameUITitle.instance.Mis2Update((int)value, null);
+            GameUITitle.instance.Mis2Update(value, null);
 		}
 	}
     /// <summary>

@@ -25,8 +25,8 @@ public class SkillH : SkillInstance
         base.Init(data, sam, samOriDamage, moudle, UIIndex);
         layer = LayerMask.GetMask("Enemy");
 
-        hitEffect = (GameObject)transform.Find("effect_sam_skill_description8_2").gameObject;
-        bombEffect = (GameObject)transform.Find("effect_sam_skill_description8_1").gameObject;
+        hitEffect = transform.Find("effect_sam_skill_description8_2").gameObject;
+        bombEffect = transform.Find("effect_sam_skill_description8_1").gameObject;
 
         // Launch height comes from the right hand bone and is fixed at 0.5 in Cast.
         rightHand = sam.transform.Find("Bip001/Bip001 Pelvis/Bip001 Spine/Bip001 Neck/Bip001 R Clavicle/Bip001 R UpperArm/Bip001 R Forearm/Bip001 R Hand");

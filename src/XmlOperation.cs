@@ -2512,7 +2512,7 @@ public static class XmlOperation
         XmlElement xmlEle = (XmlElement)noteList[eleIndex];
 
         XmlElement newEle = xml.CreateElement(nodeName);
-        XmlNode newNode = (XmlNode)newEle;
+        XmlNode newNode = newEle;
         xmlEle.AppendChild(newNode);
         newNode.InnerText = content; //添加节点内容
         
