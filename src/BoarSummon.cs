@@ -157,7 +157,7 @@ public class BoarSummon : MonoBehaviour
     private Transform GetWaveSlowlyEffect(Transform target)
     {
         GameObject effect = LevelManager.instance.GetPrefabInDict("Effects/Common/effect_xixuegui_jiansu");
-        GameObject ef = (GameObject)Instantiate(effect, target, false);
+        GameObject ef = Instantiate(effect, target, false);
         ef.name = "BoarSummonSlowly";
         return ef.transform;
     }

@@ -440,7 +440,7 @@ public class BuildManager : MonoBehaviour, IMsgSender, IMsgReceiver
     //Cursor move tower
     public void SetBuildGo()
     {
-        GameObject go = Instantiate(levelManager.GetPrefabInDict(CurrBuildName)) as GameObject;
+        GameObject go = Instantiate(levelManager.GetPrefabInDict(CurrBuildName));
         go.transform.position = Vector3.one * 20;
         go.transform.localRotation = Quaternion.identity;
         go.transform.localScale = Vector3.one;

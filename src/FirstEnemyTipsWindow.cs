@@ -112,7 +112,7 @@ public class FirstEnemyTipsWindow : MonoBehaviour, IMsgReceiver
 
     void GetOneMore()
     {
-        GameObject item = Instantiate(prefab, transform) as GameObject;
+        GameObject item = Instantiate(prefab, transform);
         item.transform.localScale = Vector3.one * 0.8f;
         item.transform.SetAsFirstSibling();
         item.GetComponent<Button>().onClick.AddListener(OnSpClick);

@@ -31,9 +31,9 @@ public class FreezeLaserControl : TowerControl {
         this.bulletCon = base.gameObject.AddComponent<BulletControl>();
         // Unlike AlphaLaserGun, this tower passes scene instances rather than prefabs, so
         // OnDestroy has to destroy them.
-        this.bulletEffect = (GameObject) GameObject.Instantiate(levelManager.GetPrefabInDict("Effects/Common/ta/effect_FrozenLaserGun_attack01"));
-        this.hitEffect = (GameObject) GameObject.Instantiate(levelManager.GetPrefabInDict("Effects/Common/ta/effect_FrozenLaserGun_hit"));
-        this.muzzleEffect = (GameObject) GameObject.Instantiate(levelManager.GetPrefabInDict("Effects/Common/ta/effect_FrozenLaserGun_Muzzle"));
+        this.bulletEffect = GameObject.Instantiate(levelManager.GetPrefabInDict("Effects/Common/ta/effect_FrozenLaserGun_attack01"));
+        this.hitEffect = GameObject.Instantiate(levelManager.GetPrefabInDict("Effects/Common/ta/effect_FrozenLaserGun_hit"));
+        this.muzzleEffect = GameObject.Instantiate(levelManager.GetPrefabInDict("Effects/Common/ta/effect_FrozenLaserGun_Muzzle"));
         this.bulletCon.Init(this.bulletEffect, this.hitEffect, base.transform, this.firePosition, this.bulletFlySpeed, this.muzzleEffect, 0f, true);
     }
 
@@ -159,7 +159,7 @@ public class FreezeLaserControl : TowerControl {
 
     private GameObject GetEffect(Transform target) {
         GameObject prefab = levelManager.GetPrefabInDict("Effects/Common/effect_hanshuang_buff");
-        GameObject effect = (GameObject) GameObject.Instantiate(prefab, target, false);
+        GameObject effect = GameObject.Instantiate(prefab, target, false);
         effect.name = "Slowly";
         return effect;
     }

@@ -120,7 +120,7 @@ public class FrostCreaterControl : TowerControl {
     }
     private GameObject GetEffect(Transform target) {
         GameObject prefab = levelManager.GetPrefabInDict("Effects/Common/effect_hanshuang_buff");
-        GameObject effect = (GameObject) GameObject.Instantiate(prefab, target, false);
+        GameObject effect = GameObject.Instantiate(prefab, target, false);
         effect.name = "Slowly";
         return effect;
     }

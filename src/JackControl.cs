@@ -21,7 +21,7 @@ public class JackControl : TrapControl
     public override void Start()
     {
         base.Start();
-        DeadEffect = (GameObject)Instantiate(levelManager.GetPrefabInDict("Effects/Common/ta/effect_jack_die"));
+        DeadEffect = Instantiate(levelManager.GetPrefabInDict("Effects/Common/ta/effect_jack_die"));
         ScriptHelper.LocalReset(DeadEffect.transform, transform);
         DeadEffect.SetActive(false);
     }

@@ -44,14 +44,14 @@ public class MultipleBulletControl : MonoBehaviour, IMsgReceiver, IMsgSender {
         }
         this.bulletEffectList = new List<GameObject>();
         for (int i = 0; i < this.bulletCount; i++) {
-            GameObject effect = (GameObject) GameObject.Instantiate(this.bulletPrefab, this.transform.parent, false);
+            GameObject effect = GameObject.Instantiate(this.bulletPrefab, this.transform.parent, false);
             effect.transform.position = firePosition.position;
             effect.gameObject.SetActive(false);
             this.bulletEffectList.Add(effect);
         }
         this.hitEffectList = new List<GameObject>();
         for (int j = 0; j < this.bulletCount; j++) {
-            GameObject effectHit = (GameObject) GameObject.Instantiate(this.hitEffectPrefab, this.transform.parent, false);
+            GameObject effectHit = GameObject.Instantiate(this.hitEffectPrefab, this.transform.parent, false);
             effectHit.AddComponent<ParticleAutoDestruction>();
             if (resetHitEffect) {
                 // When resetHitEffect is false the hit effects start hidden at the world origin
@@ -68,7 +68,7 @@ public class MultipleBulletControl : MonoBehaviour, IMsgReceiver, IMsgSender {
         if (muzzleEffect != null) {
             // The spawned copy is stored in the muzzleEffect field; that field is what
             // SetTargetYiled activates and ClearEffect destroys.
-            GameObject obj = (GameObject) GameObject.Instantiate(muzzleEffect);
+            GameObject obj = GameObject.Instantiate(muzzleEffect);
             obj.AddComponent<ParticleAutoDestruction>();
             ScriptHelper.LocalReset(obj.transform, parent, false);
             this.muzzleEffect = obj;
@@ -210,7 +210,7 @@ public class MultipleBulletControl : MonoBehaviour, IMsgReceiver, IMsgSender {
         this.bulletEffectList.RemoveAll(p => p == null);
         GameObject go = this.bulletEffectList.Find(p => !p.activeInHierarchy);
         if (go == null) {
-            go = (GameObject) GameObject.Instantiate(this.bulletPrefab, this.transform.parent, false);
+            go = GameObject.Instantiate(this.bulletPrefab, this.transform.parent, false);
             go.transform.position = this.firePosition.position;
             go.gameObject.SetActive(true);
             this.bulletEffectList.Add(go);
@@ -225,7 +225,7 @@ public class MultipleBulletControl : MonoBehaviour, IMsgReceiver, IMsgSender {
         this.hitEffectList.RemoveAll(p => p == null);
         GameObject go = this.hitEffectList.Find(p => !p.activeInHierarchy);
         if (go == null) {
-            go = (GameObject) GameObject.Instantiate(this.hitEffectPrefab, this.transform.parent, false);
+            go = GameObject.Instantiate(this.hitEffectPrefab, this.transform.parent, false);
             go.transform.position = this.firePosition.position;
             go.gameObject.SetActive(true);
             go.AddComponent<ParticleAutoDestruction>();

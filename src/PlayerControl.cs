@@ -785,7 +785,7 @@ public class PlayerControl : MonoBehaviour ,IMsgReceiver,IMsgSender
 	protected void SetSamBlood(GameObject sender, GameObject attacker, float damage)
 	{
 		Transform buildBooldParent = GameObject.Find ("Canvas/ChildTransform/BuildBooldParent").transform;
-		GameObject obj = (GameObject)Instantiate (levelManager.GetPrefabInDict("Prefabs/UI/Other/SamBlood"), buildBooldParent);
+		GameObject obj = Instantiate (levelManager.GetPrefabInDict("Prefabs/UI/Other/SamBlood"), buildBooldParent);
 		obj.transform.localScale = Vector3.one;
 		UIInfoPanel info = obj.GetComponent<UIInfoPanel> ();
 		info.SetTarget (transform,false);

@@ -82,7 +82,7 @@ public class ShooterRPG : MonoBehaviour
         Transform effect = target.Find("RPGHit");
         if (effect == null)
         {
-            GameObject hitEffect = (GameObject)GameObject.Instantiate(hitEffectPrefab, target, false);
+            GameObject hitEffect = GameObject.Instantiate(hitEffectPrefab, target, false);
             effect = hitEffect.transform;
             effect.gameObject.name = "RPGHit";
         }
@@ -97,7 +97,7 @@ public class ShooterRPG : MonoBehaviour
         theCollider.enabled = false;
         bulletEffect.SetActive(false);
         // Parented to the rocket, so it is removed along with the rocket once deadTime has passed.
-        GameObject fire = (GameObject)GameObject.Instantiate(bombEffectPrefab, transform, false);
+        GameObject fire = GameObject.Instantiate(bombEffectPrefab, transform, false);
         ScriptHelper.LocalReset(fire.transform);
     }
 

@@ -146,7 +146,7 @@ public class ViolentTotem : InteractionObj
     GameObject GetEffect(Transform target)
     {
         // Parents the effect to the tower and names it "Violent" so later runs find it with Find.
-        GameObject go = GameObject.Instantiate(towerEffestPrefab, target, false) as GameObject;
+        GameObject go = GameObject.Instantiate(towerEffestPrefab, target, false);
         ScriptHelper.LocalReset(go.transform, null, true);
         go.name = "Violent";
         return go;

@@ -131,7 +131,7 @@ public class WerewolfControl : EnemyControl, IMsgSender
         Vector3 intervalMove = new Vector3(transform.position.x, transform.position.y, transform.position.z) + transform.forward * 2;
         #region 一号狗狗
         {
-            GameObject dog4 = Instantiate(DoggyPrefab, intervalMove, transform.rotation) as GameObject;
+            GameObject dog4 = Instantiate(DoggyPrefab, intervalMove, transform.rotation);
             dog4.name = dog4.name.Replace("(Clone)", string.Empty);
             levelManager.newEnemy(dog4, childPath, 0);
             dog4.GetComponent<DoggyControl>().isCall = true;
@@ -140,7 +140,7 @@ public class WerewolfControl : EnemyControl, IMsgSender
         #endregion
         #region 二号狗狗
         {
-            GameObject dog0 = Instantiate(DoggyPrefab, intervalMove + Vector3.left, transform.rotation) as GameObject;
+            GameObject dog0 = Instantiate(DoggyPrefab, intervalMove + Vector3.left, transform.rotation);
             dog0.name = dog0.name.Replace("(Clone)", string.Empty);
             levelManager.newEnemy(dog0, childPath, 0);
             dog0.GetComponent<DoggyControl>().isCall = true;
@@ -149,7 +149,7 @@ public class WerewolfControl : EnemyControl, IMsgSender
         #endregion
         #region 三号狗狗
         {
-            GameObject dog1 = Instantiate(DoggyPrefab, intervalMove + Vector3.right, transform.rotation) as GameObject;
+            GameObject dog1 = Instantiate(DoggyPrefab, intervalMove + Vector3.right, transform.rotation);
             dog1.name = dog1.name.Replace("(Clone)", string.Empty);
             levelManager.newEnemy(dog1, childPath, 0);
             dog1.GetComponent<DoggyControl>().isCall = true;
@@ -158,7 +158,7 @@ public class WerewolfControl : EnemyControl, IMsgSender
         #endregion
         #region 四号狗狗
         {
-            GameObject dog2 = Instantiate(DoggyPrefab, intervalMove, transform.rotation) as GameObject;
+            GameObject dog2 = Instantiate(DoggyPrefab, intervalMove, transform.rotation);
             dog2.name = dog2.name.Replace("(Clone)", string.Empty);
             levelManager.newEnemy(dog2, childPath, 0);
             dog2.GetComponent<DoggyControl>().isCall = true;
@@ -167,7 +167,7 @@ public class WerewolfControl : EnemyControl, IMsgSender
         #endregion
         #region 五号狗狗
         {
-            GameObject dog3 = Instantiate(DoggyPrefab, intervalMove + -transform.forward, transform.rotation) as GameObject;
+            GameObject dog3 = Instantiate(DoggyPrefab, intervalMove + -transform.forward, transform.rotation);
             dog3.name = dog3.name.Replace("(Clone)", string.Empty);
             levelManager.newEnemy(dog3, childPath, 0);
             dog3.GetComponent<DoggyControl>().isCall = true;
