@@ -133,8 +133,8 @@ public class Achievement : MonoBehaviour
 				// The listener is added only here, so only rows whose progress has reached the
 				// target can be claimed.
 				awardButton.onClick.AddListener(GetAwardButtonClick);
-				GameObject 	ting 			=	Instantiate(activeEffectPrefab,awardButton.transform,false);
-				SetActiveEffectScale(ting.transform);
+				GameObject 	activeEffect 			=	Instantiate(activeEffectPrefab,awardButton.transform,false);
+				SetActiveEffectScale(activeEffect.transform);
 				canGetList.Add(child);
 			}
 			else

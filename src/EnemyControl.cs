@@ -1040,8 +1040,8 @@ public class EnemyControl : MonoBehaviour,IMsgSender,IMsgReceiver
         }
         BloodObj.transform.localScale = Vector3.one;
         UIInfoPanel bloodnew = BloodObj.GetComponent<UIInfoPanel>();
-        Transform boo =this.transform.Find("HpBarPosition");
-        bloodnew.SetTarget(boo.transform,false);
+        Transform hpBarPosition =this.transform.Find("HpBarPosition");
+        bloodnew.SetTarget(hpBarPosition.transform,false);
         blood = bloodnew;
         SetHealthBlood(sender, attacker, damage);
         // The order matters here. blood is assigned and filled before the handlers are swapped, so

@@ -51,9 +51,9 @@ public class Megalith : InteractionObj
     IEnumerator Damage(CRAnimation anim)
     {
         LayerMask layer = LayerMask.GetMask("Enemy");
-        float jji = 0;
+        float elapsed = 0;
         // With DamageDuration 1 and DamageInvalter 0.5, enemies are hit twice, at 0 s and 0.5 s.
-        while (jji < DamageDuration)
+        while (elapsed < DamageDuration)
         {
             // The sphere cast begins at the boulder's pivot, so enemies already within range of it
             // are hit even though it points upward.
@@ -69,7 +69,7 @@ public class Megalith : InteractionObj
                 }
                 AudioController.Instance.SoundPlay(AudioName.Level8_Megalith_Hit, this.transform);
             }
-            jji += DamageInvalter;
+            elapsed += DamageInvalter;
             yield return Yielders.GetWaitForSeconds(DamageInvalter);
         }
         //ENDPOINT_2生成陷阱

@@ -1588,8 +1588,8 @@ public class ShowMode : MonoBehaviour, IMsgReceiver, IMsgSender
         bool haveTreasureBox = XmlOperation.LoadEasterEggData()[EasterEggName.SomeBodyA] > 0;
         if (haveTreasureBox)
         {
-            GameObject SBoddi = GameObject.Find("SceneObj/SomeBodyA");
-            SBoddi.SetActive(false);
+            GameObject someBody = GameObject.Find("SceneObj/SomeBodyA");
+            someBody.SetActive(false);
         }
         bool isOpen = XmlOperation.LoadEasterEggData(EasterEggName.Fire) == 0;
         SetFire(isOpen);

@@ -26,8 +26,8 @@ public class Tree : InteractionObj {
                 AnimatorClipInfo[] clips = anim.GetCurrentAnimatorClipInfo(0);
                 if (clips == null || clips.Length == 0)
                 {
-                    string lala = autoAction[0];
-                    anim.SetTrigger(lala);
+                    string trigger = autoAction[0];
+                    anim.SetTrigger(trigger);
                     AudioController.Instance.SoundPlay(AudioName.Level3_TreeShake1, transform);
 
                 }
@@ -39,8 +39,8 @@ public class Tree : InteractionObj {
 
                     if (clipName == "Idle")
                     {
-                        string lala = autoAction[0];
-                        anim.SetTrigger(lala);
+                        string trigger = autoAction[0];
+                        anim.SetTrigger(trigger);
                         AudioController.Instance.SoundPlay(AudioName.Level3_TreeShake1, transform);
                     }
                 }
