@@ -872,12 +872,12 @@ public class Combat : MonoBehaviour
                     // 0.4 and -0.5 give 1.1.
                     temp = Mathf.Clamp(temp - raisetemp - minustemp, 0.3f, 3f);
                 }
-                float neentemp = (temp) * moveSpeed;
+                float newSpeed = (temp) * moveSpeed;
                 // Sends a new speed only when it differs from the agent's current speed, so it is
                 // not sent every frame.
-                if (currspeed != neentemp)
+                if (currspeed != newSpeed)
                 {
-                    SendMessage("SetMoveSpeed", neentemp);
+                    SendMessage("SetMoveSpeed", newSpeed);
                 }
             }
         }

@@ -1010,8 +1010,8 @@ public class EnemyControl : MonoBehaviour,IMsgSender,IMsgReceiver
             GetComponent<Collider>().enabled = false;
             // The corpse sinks deadTime × downSpeed units over deadTime seconds. With the defaults
             // 1 and 2, it drops 2 units in 1 second.
-            float Tarmeasure = transform.position.y - deadTime * downSpeed;
-            transform.DOMoveY(Tarmeasure, deadTime).SetEase(deadCurve);
+            float targetY = transform.position.y - deadTime * downSpeed;
+            transform.DOMoveY(targetY, deadTime).SetEase(deadCurve);
             yield return Yielders.GetWaitForSeconds(deadTime);
         }
         Destroy(gameObject);

@@ -770,10 +770,10 @@ public class PlayerControl : MonoBehaviour ,IMsgReceiver,IMsgSender
     }
     protected void OnExitInteractionObj(params object[] paramList)
     {
-        InteractionObj grounder = (InteractionObj)paramList[1];
+        InteractionObj itObj = (InteractionObj)paramList[1];
         // Closes the tips only if they belong to the object being left, or to nothing. Leaving one
         // object therefore does not close the tips of another.
-        if (missTips.currTarget == null || missTips.currTarget.GetInstanceID() == grounder.GetInstanceID())
+        if (missTips.currTarget == null || missTips.currTarget.GetInstanceID() == itObj.GetInstanceID())
         {
             missTips.Close(0);
         }

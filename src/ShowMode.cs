@@ -4106,8 +4106,8 @@ public class ShowMode : MonoBehaviour, IMsgReceiver, IMsgSender
         // Enum.Parse throws if no such ChestStage member exists, so only pass levels that have a
         // chest entry.
         string key = "ChestStage" + (level + 1);
-        AchievementName strukey = (AchievementName)Enum.Parse(typeof(AchievementName), key);
-        XmlOperation.SaveAchievementDataXML(strukey, 1);
+        AchievementName achiName = (AchievementName)Enum.Parse(typeof(AchievementName), key);
+        XmlOperation.SaveAchievementDataXML(achiName, 1);
         #endregion
         Collider col = box.GetComponent<Collider>();
         Destroy(col);
