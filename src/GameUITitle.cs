@@ -782,8 +782,7 @@ public class GameUITitle : MonoBehaviour, IMsgSender, IMsgReceiver
         // 10" when that value is 10.
         string maxV = max == null ? stageHolder.MissionValue2.ToString() : max;
         string curValue = string.Format("{0} / {1}", value, maxV);
-        string content = curValue;
-        LTLocalization.SetText(MissionTipsValueText2, content);
+        LTLocalization.SetText(MissionTipsValueText2, curValue);
     }
     /// <summary>
     /// 第三个任务的数值修改
@@ -815,8 +814,7 @@ public class GameUITitle : MonoBehaviour, IMsgSender, IMsgReceiver
     {
         string maxV = max == null ? stageHolder.MissionValue3.ToString() : max;
         string curValue = string.Format("{0} / {1}", value, maxV);
-        string content = curValue;
-        LTLocalization.SetText(MissionTipsValueText3, content);
+        LTLocalization.SetText(MissionTipsValueText3, curValue);
     }
 
     private void CheckResolution()

@@ -152,7 +152,6 @@ public class ShowMode : MonoBehaviour, IMsgReceiver, IMsgSender
     public void Init(GameObject playerGo, PlayerControl playC, Camera mainCam, GameObject can, Combat cb, Animator am, LevelTipsPanel levelTipsPanel,Action callBack)
     {
         cam = mainCam.gameObject;
-        var am_t = am;
         canera = mainCam;
         Sam = playerGo;
         samCon = playC;
@@ -166,7 +165,7 @@ public class ShowMode : MonoBehaviour, IMsgReceiver, IMsgSender
             qianRenderer = Qian.GetComponentInChildren<Renderer>();
         }
         itObjActionValueDict = new Dictionary<string, float>();
-        animator = am_t;
+        animator = am;
         agent = Sam.GetComponent<NavMeshAgent>();
         cameraMove = mainCam.GetComponent<CameraDeltaMove>();
         camOriRotation = cam.transform.localRotation.eulerAngles;
