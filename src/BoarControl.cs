@@ -621,12 +621,12 @@ public class BoarControl : EnemyControl
             MonitorData.Instance.MonitorAction(MonitorDataEventType.KillBoss, name);
             DeadState();
             StopAllCoroutines();
+            int energy;
             int gold;
-            int posX;
-            int posY;
-            int magicScore;
-            int contest;
-            GetAward(out gold, out posX, out posY, out magicScore, out contest);
+            int exp;
+            int score;
+            int charge;
+            GetAward(out energy, out gold, out exp, out score, out charge);
             if (blood != null)
             {
                 blood.DestoryBoold(deadTime);
@@ -634,7 +634,7 @@ public class BoarControl : EnemyControl
             PlayDeadSound();
             StartCoroutine(DeleteSelf());
             QMsgDispatcher.SendGlobalMsg(this, MsgName.BossBeKill, gameObject);
-            QMsgDispatcher.SendGlobalMsg(this, MsgName.EnemyDead, gameObject, gold, posX, posY, magicScore, contest);
+            QMsgDispatcher.SendGlobalMsg(this, MsgName.EnemyDead, gameObject, energy, gold, exp, score, charge);
             UnReceiveMsg();
             return;
         }

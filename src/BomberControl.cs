@@ -63,12 +63,12 @@ public class BomberControl : ThiefControl
 
     protected override void DeadCb(GameObject sender, GameObject attacker)
     {
+        int energy;
         int gold;
-        int posX;
-        int posY;
-        int magicScore;
-        int contest;
-        GetAward(out gold, out posX, out posY, out magicScore, out contest);
+        int exp;
+        int score;
+        int charge;
+        GetAward(out energy, out gold, out exp, out score, out charge);
         if (blood != null)
         {
             blood.DestoryBoold(deadTime);
@@ -76,7 +76,7 @@ public class BomberControl : ThiefControl
         DeadState();
         StartCoroutine(DeleteSelf());
         PlayDeadSound();
-        QMsgDispatcher.SendGlobalMsg(this, MsgName.EnemyDead, gameObject, gold, posX, posY, magicScore, contest);
+        QMsgDispatcher.SendGlobalMsg(this, MsgName.EnemyDead, gameObject, energy, gold, exp, score, charge);
     }
 
     protected override void DeadState()

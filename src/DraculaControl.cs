@@ -595,15 +595,15 @@ public class DraculaControl : EnemyControl, IMsgReceiver
             MonitorData.Instance.MonitorAction(MonitorDataEventType.KillBoss, name);
             DeadState();
             this.StopAllCoroutines();
-            int laba, qiu, boss, shouwei, coin;
-            GetAward(out laba, out qiu, out boss, out shouwei, out coin);
+            int energy, gold, exp, score, charge;
+            GetAward(out energy, out gold, out exp, out score, out charge);
             if (blood != null)
                 blood.DestoryBoold(deadTime);
 
             PlayDeadSound();
             StartCoroutine(DeleteSelf());
             QMsgDispatcher.SendGlobalMsg(this, MsgName.BossBeKill, gameObject);
-            QMsgDispatcher.SendGlobalMsg(this, MsgName.EnemyDead, gameObject, laba, qiu, boss, shouwei, coin);
+            QMsgDispatcher.SendGlobalMsg(this, MsgName.EnemyDead, gameObject, energy, gold, exp, score, charge);
             UnReceiveMsg();
         }
         else

@@ -492,12 +492,12 @@ public class KingControl : EnemyControl, IMsgReceiver, IMsgSender
             // Stops skill and cooldown coroutines so a running skill cannot move or resume the
             // dead boss.
             StopAllCoroutines();
+            int energy;
             int gold;
-            int user_expr;
-            int expr;
-            int monster_expr;
-            int gem;
-            GetAward(out gold, out user_expr, out expr, out monster_expr, out gem);
+            int exp;
+            int score;
+            int charge;
+            GetAward(out energy, out gold, out exp, out score, out charge);
             if (blood != null)
             {
                 blood.DestoryBoold(deadTime);
@@ -505,7 +505,7 @@ public class KingControl : EnemyControl, IMsgReceiver, IMsgSender
             PlayDeadSound();
             StartCoroutine(KingDeleteSelf());
             QMsgDispatcher.SendGlobalMsg(this, MsgName.BossBeKill, new object[] { gameObject });
-            QMsgDispatcher.SendGlobalMsg(this, MsgName.EnemyDead, new object[] { gameObject, gold, user_expr, expr, monster_expr, gem});
+            QMsgDispatcher.SendGlobalMsg(this, MsgName.EnemyDead, new object[] { gameObject, energy, gold, exp, score, charge});
             // Stops listening to messages so the dead boss handles none of them.
             UnReceiveMsg();
         }

@@ -129,7 +129,7 @@ public class ThiefControl : EnemyControl
     protected override void DeadCb(GameObject sender, GameObject attacker)
     {
         MonitorData.Instance.MonitorAction(MonitorDataEventType.DefeatThief);
-        GetAward(out int goldAward, out int expAward, out int boldAward, out int allAward, out int lightningAward);
+        GetAward(out int energy, out int gold, out int exp, out int score, out int charge);
         if (blood != null)
         {
             blood.DestoryBoold(deadTime);
@@ -137,6 +137,6 @@ public class ThiefControl : EnemyControl
         DeadState();
         StartCoroutine(DeleteSelf());
         PlayDeadSound();
-        QMsgDispatcher.SendGlobalMsg(this, MsgName.EnemyDead, gameObject, goldAward, expAward, boldAward, allAward,lightningAward);
+        QMsgDispatcher.SendGlobalMsg(this, MsgName.EnemyDead, gameObject, energy, gold, exp, score,charge);
     }
 }

@@ -293,7 +293,7 @@ public class WerewolfControl : EnemyControl, IMsgSender
             MonitorData.Instance.MonitorAction(MonitorDataEventType.KillBoss, name);
             DeadState();
             StopAllCoroutines();
-            GetAward(out int goldAward, out int expAward, out int boldAward, out int allAward, out int lightningAward);
+            GetAward(out int energy, out int gold, out int exp, out int score, out int charge);
 
             if (blood != null)
             {
@@ -302,7 +302,7 @@ public class WerewolfControl : EnemyControl, IMsgSender
             PlayDeadSound();
             StartCoroutine(DeleteSelf());
             QMsgDispatcher.SendGlobalMsg(this, MsgName.BossBeKill, gameObject);
-            QMsgDispatcher.SendGlobalMsg(this, MsgName.EnemyDead, gameObject, goldAward, expAward, boldAward, allAward, lightningAward);
+            QMsgDispatcher.SendGlobalMsg(this, MsgName.EnemyDead, gameObject, energy, gold, exp, score, charge);
             UnReceiveMsg();
         }
         else
