@@ -480,7 +480,7 @@ public class CoinsWindow : MonoBehaviour, IPointerDownHandler, IPointerUpHandler
             return;
         }
         IAPPrice = (Dictionary<PurchaseType, string>)paramList[0];
-        string priceString = (string)paramList[1];
+        string currencyCode = (string)paramList[1];
         P = (string)paramList[2];
         // Throws KeyNotFoundException if the price map is missing any of the four product keys.
         LTLocalization.SetText(Price0, P + " " + IAPPrice[PurchaseType.coin99]);

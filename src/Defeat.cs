@@ -459,7 +459,7 @@ public class Defeat : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, IMs
             return;
         }
         data = (Dictionary<PurchaseType, string>)paramList[0];
-        string AllProductPrices = (string)paramList[1];
+        string currencyCode = (string)paramList[1];
         P = (string)paramList[2];
         if (lvUpEffect != null)
         {

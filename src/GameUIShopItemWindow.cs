@@ -256,11 +256,11 @@ public class GameUIShopItemWindow : MonoBehaviour, IMsgSender, IMsgReceiver
             return;
         }
         var priceDic = (Dictionary<PurchaseType, string>)paramList[0];
-        var currency = (string)paramList[1];
-        string amount = (string)paramList[2];
-        // Stores the amount, a space, then the price entry for ReinforceShopItem; this string is
+        var currencyCode = (string)paramList[1];
+        string currencySign = (string)paramList[2];
+        // Stores the currency sign, a space, then the price entry for ReinforceShopItem; this string is
         // what the pay window shows.
-        price = amount + " " + priceDic[PurchaseType.ReinforceShopItem];
+        price = currencySign + " " + priceDic[PurchaseType.ReinforceShopItem];
         string tips = LTLocalization.GetText("Shop_PurchaseSucceed");
         DisplayConnectTips(true);
         StartCoroutine(GetYieldTimeWithoutTimeScale(true, 1));

@@ -187,7 +187,7 @@ public class PurchaseResugrencePanel : MonoBehaviour, IMsgReceiver
 
         IAPPrice = (Dictionary<PurchaseType, string>)paramList[0];
 
-        string groupId = (string)paramList[1];
+        string currencyCode = (string)paramList[1];
         string currencySign = (string)paramList[2];
         loading.gameObject.SetActive(false);
         greenBtn.gameObject.SetActive(true);

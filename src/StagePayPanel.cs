@@ -301,7 +301,7 @@ public class StagePayPanel : MonoBehaviour,IPointerDownHandler, IPointerUpHandle
 		loadingImage.transform.localRotation = Quaternion.identity;
 		dict = (Dictionary<PurchaseType, string>)(paramList [0]);
 		
-		string json = (string)(paramList [1]);
+		string currencyCode = (string)(paramList [1]);
 		
 		P = (string)(paramList [2]);
 

@@ -517,7 +517,7 @@ public class Victory : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, IM
         }
 
         data = (Dictionary<PurchaseType, string>)paramList[0];
-        var isPremiumPack = (string)paramList[1];
+        var currencyCode = (string)paramList[1];
         P = (string)paramList[2];
 
         // The level-up particles are hidden so they do not draw over the purchase panel.
