@@ -825,20 +825,20 @@ public class GameUITitle : MonoBehaviour, IMsgSender, IMsgReceiver
         // The HUD is scaled down on narrower screens. Up to 1.4 (4:3 is 1.33) it uses 0.62. Up to
         // 1.78 (16:9) it uses 0.82. Up to 2 it uses 0.93. Wider screens keep the scale set in the
         // scene.
-        float isI = width / height;
-        if (isI <= 1.4f)
+        float ratio = width / height;
+        if (ratio <= 1.4f)
         {
             Vector3 v = new Vector3(0.62f, 0.62f, 1f);
             this.LeftTop.localScale = v;
             this.RightTop.localScale = v;
         }
-        else if (isI <= 1.78f)
+        else if (ratio <= 1.78f)
         {
             Vector3 v = new Vector3(0.82f, 0.82f, 1f);
             this.LeftTop.localScale = v;
             this.RightTop.localScale = v;
         }
-        else if (isI <= 2f)
+        else if (ratio <= 2f)
         {
             Vector3 v = new Vector3(0.93f, 0.93f, 1f);
             this.LeftTop.localScale = v;

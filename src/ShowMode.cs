@@ -1992,10 +1992,10 @@ public class ShowMode : MonoBehaviour, IMsgReceiver, IMsgSender
         // NavMesh area masks hold one bit per area index, so the bit is 2^index. For example, area
         // index 3 gives mask 8. The three bits are OR-ed so the spawned enemy can walk the player,
         // enemy and enemy-only areas.
-        int isPlayer = (int)Math.Pow(2, NavMesh.GetAreaFromName("Player"));
-        int isEnemy = (int)Math.Pow(2, NavMesh.GetAreaFromName("Enemy"));
-        int isEnemyOnly = (int)Math.Pow(2, NavMesh.GetAreaFromName("EnemyOnly"));
-        int enemyAreaInFightMode = isPlayer | isEnemy | isEnemyOnly;
+        int playerArea = (int)Math.Pow(2, NavMesh.GetAreaFromName("Player"));
+        int enemyArea = (int)Math.Pow(2, NavMesh.GetAreaFromName("Enemy"));
+        int enemyOnlyArea = (int)Math.Pow(2, NavMesh.GetAreaFromName("EnemyOnly"));
+        int enemyAreaInFightMode = playerArea | enemyArea | enemyOnlyArea;
         int instanId = 0;
         switch (name)
         {
@@ -2298,7 +2298,7 @@ public class ShowMode : MonoBehaviour, IMsgReceiver, IMsgSender
     }
     void OnTriggerRune(object[] paramList)
     {
-        string go = (string)paramList[0];
+        string runeName = (string)paramList[0];
         RuneEffect rune = (RuneEffect)paramList[1];
         if (RuneNameList == null)
         {
@@ -2306,7 +2306,7 @@ public class ShowMode : MonoBehaviour, IMsgReceiver, IMsgSender
         }
         rune.EnableState();
         rune.SetCollider(false);
-        RuneNameList.Add(go);
+        RuneNameList.Add(runeName);
         // The check runs after exactly four runes have been triggered. A rune cannot be counted
         // twice because its collider is switched off when it is triggered.
         if (RuneNameList.Count == 4)
