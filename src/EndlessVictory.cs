@@ -141,8 +141,8 @@ public class EndlessVictory : MonoBehaviour, IPointerDownHandler,IPointerUpHandl
         LTLocalization.GetText(ContinueText,"Common_Continue");
         // The level-up animation runs only if experience moves the bar. Otherwise the purchase
         // offer is fetched at once, because ShowAllUnlock, which would fetch it, never runs.
-        bool bo = CalculateTargetExpAndLevel();
-        if (bo)
+        bool hasAddition = CalculateTargetExpAndLevel();
+        if (hasAddition)
         {
             MaskButton.gameObject.SetActive(true);
             MaskButton.onClick.AddListener(OnStopEvent);
@@ -390,8 +390,8 @@ public class EndlessVictory : MonoBehaviour, IPointerDownHandler,IPointerUpHandl
     /// <summary>等级文字及特效</summary>
     private void SetLevelTextAndEffect(int levelValue, bool UpdateEffest)
     {
-        string a = levelValue.ToString();
-        LTLocalization.SetText(LevelText, a);
+        string levelText = levelValue.ToString();
+        LTLocalization.SetText(LevelText, levelText);
         if (UpdateEffest)
         {
             Debug.Log("更新等级特效");

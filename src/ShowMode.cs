@@ -1584,8 +1584,8 @@ public class ShowMode : MonoBehaviour, IMsgReceiver, IMsgSender
             Destroy(Statue2.GetComponent<InteractionObj>());
             Destroy(Statue3.GetComponent<InteractionObj>());
         }
-        bool haveTreasureBox = XmlOperation.LoadEasterEggData()[EasterEggName.SomeBodyA] > 0;
-        if (haveTreasureBox)
+        bool isSomeBodyA = XmlOperation.LoadEasterEggData()[EasterEggName.SomeBodyA] > 0;
+        if (isSomeBodyA)
         {
             GameObject someBody = GameObject.Find("SceneObj/SomeBodyA");
             someBody.SetActive(false);

@@ -92,8 +92,8 @@ public class TowerControl : MonoBehaviour, IMsgReceiver
         currLvConfig = JsonOperation.ReadBuildLvData(this.gameObject.name);
         combat.AddDeadCallBack(DeadCb);
 
-        GameObject a = GameObject.FindWithTag("LevelManager");
-        levelManager = a.GetComponent<LevelManager>();
+        GameObject levelManagerGo = GameObject.FindWithTag("LevelManager");
+        levelManager = levelManagerGo.GetComponent<LevelManager>();
         sphereCollider = GetComponent<SphereCollider>();
         canvas = GameObject.Find("Canvas/ChildTransform").transform;
         enemys = new List<GameObject>();

@@ -552,9 +552,9 @@ public class Victory : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, IM
 
     private void SetLevelTextAndEffect(int levelValue, bool UpdateEffest)
     {
-        var guanguan = levelValue.ToString();
+        var levelText = levelValue.ToString();
 
-        LTLocalization.SetText(LevelText, guanguan);
+        LTLocalization.SetText(LevelText, levelText);
 
         if (UpdateEffest)
         {
