@@ -782,8 +782,7 @@ public class GameUITitle : MonoBehaviour, IMsgSender, IMsgReceiver
         // 10" when that value is 10.
         string maxV = max == null ? stageHolder.MissionValue2.ToString() : max;
         string curValue = string.Format("{0} / {1}", value, maxV);
-        string content = curValue;
-        LTLocalization.SetText(MissionTipsValueText2, content);
+        LTLocalization.SetText(MissionTipsValueText2, curValue);
     }
     /// <summary>
     /// 第三个任务的数值修改
@@ -815,8 +814,7 @@ public class GameUITitle : MonoBehaviour, IMsgSender, IMsgReceiver
     {
         string maxV = max == null ? stageHolder.MissionValue3.ToString() : max;
         string curValue = string.Format("{0} / {1}", value, maxV);
-        string content = curValue;
-        LTLocalization.SetText(MissionTipsValueText3, content);
+        LTLocalization.SetText(MissionTipsValueText3, curValue);
     }
 
     private void CheckResolution()
@@ -827,20 +825,20 @@ public class GameUITitle : MonoBehaviour, IMsgSender, IMsgReceiver
         // The HUD is scaled down on narrower screens. Up to 1.4 (4:3 is 1.33) it uses 0.62. Up to
         // 1.78 (16:9) it uses 0.82. Up to 2 it uses 0.93. Wider screens keep the scale set in the
         // scene.
-        float isI = width / height;
-        if (isI <= 1.4f)
+        float ratio = width / height;
+        if (ratio <= 1.4f)
         {
             Vector3 v = new Vector3(0.62f, 0.62f, 1f);
             this.LeftTop.localScale = v;
             this.RightTop.localScale = v;
         }
-        else if (isI <= 1.78f)
+        else if (ratio <= 1.78f)
         {
             Vector3 v = new Vector3(0.82f, 0.82f, 1f);
             this.LeftTop.localScale = v;
             this.RightTop.localScale = v;
         }
-        else if (isI <= 2f)
+        else if (ratio <= 2f)
         {
             Vector3 v = new Vector3(0.93f, 0.93f, 1f);
             this.LeftTop.localScale = v;

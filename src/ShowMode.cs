@@ -152,7 +152,6 @@ public class ShowMode : MonoBehaviour, IMsgReceiver, IMsgSender
     public void Init(GameObject playerGo, PlayerControl playC, Camera mainCam, GameObject can, Combat cb, Animator am, LevelTipsPanel levelTipsPanel,Action callBack)
     {
         cam = mainCam.gameObject;
-        var am_t = am;
         canera = mainCam;
         Sam = playerGo;
         samCon = playC;
@@ -166,7 +165,7 @@ public class ShowMode : MonoBehaviour, IMsgReceiver, IMsgSender
             qianRenderer = Qian.GetComponentInChildren<Renderer>();
         }
         itObjActionValueDict = new Dictionary<string, float>();
-        animator = am_t;
+        animator = am;
         agent = Sam.GetComponent<NavMeshAgent>();
         cameraMove = mainCam.GetComponent<CameraDeltaMove>();
         camOriRotation = cam.transform.localRotation.eulerAngles;
@@ -1585,11 +1584,11 @@ public class ShowMode : MonoBehaviour, IMsgReceiver, IMsgSender
             Destroy(Statue2.GetComponent<InteractionObj>());
             Destroy(Statue3.GetComponent<InteractionObj>());
         }
-        bool haveTreasureBox = XmlOperation.LoadEasterEggData()[EasterEggName.SomeBodyA] > 0;
-        if (haveTreasureBox)
+        bool isSomeBodyA = XmlOperation.LoadEasterEggData()[EasterEggName.SomeBodyA] > 0;
+        if (isSomeBodyA)
         {
-            GameObject SBoddi = GameObject.Find("SceneObj/SomeBodyA");
-            SBoddi.SetActive(false);
+            GameObject someBody = GameObject.Find("SceneObj/SomeBodyA");
+            someBody.SetActive(false);
         }
         bool isOpen = XmlOperation.LoadEasterEggData(EasterEggName.Fire) == 0;
         SetFire(isOpen);
@@ -1993,10 +1992,10 @@ public class ShowMode : MonoBehaviour, IMsgReceiver, IMsgSender
         // NavMesh area masks hold one bit per area index, so the bit is 2^index. For example, area
         // index 3 gives mask 8. The three bits are OR-ed so the spawned enemy can walk the player,
         // enemy and enemy-only areas.
-        int isPlayer = (int)Math.Pow(2, NavMesh.GetAreaFromName("Player"));
-        int isEnemy = (int)Math.Pow(2, NavMesh.GetAreaFromName("Enemy"));
-        int isEnemyOnly = (int)Math.Pow(2, NavMesh.GetAreaFromName("EnemyOnly"));
-        int enemyAreaInFightMode = isPlayer | isEnemy | isEnemyOnly;
+        int playerArea = (int)Math.Pow(2, NavMesh.GetAreaFromName("Player"));
+        int enemyArea = (int)Math.Pow(2, NavMesh.GetAreaFromName("Enemy"));
+        int enemyOnlyArea = (int)Math.Pow(2, NavMesh.GetAreaFromName("EnemyOnly"));
+        int enemyAreaInFightMode = playerArea | enemyArea | enemyOnlyArea;
         int instanId = 0;
         switch (name)
         {
@@ -2299,7 +2298,7 @@ public class ShowMode : MonoBehaviour, IMsgReceiver, IMsgSender
     }
     void OnTriggerRune(object[] paramList)
     {
-        string go = (string)paramList[0];
+        string runeName = (string)paramList[0];
         RuneEffect rune = (RuneEffect)paramList[1];
         if (RuneNameList == null)
         {
@@ -2307,7 +2306,7 @@ public class ShowMode : MonoBehaviour, IMsgReceiver, IMsgSender
         }
         rune.EnableState();
         rune.SetCollider(false);
-        RuneNameList.Add(go);
+        RuneNameList.Add(runeName);
         // The check runs after exactly four runes have been triggered. A rune cannot be counted
         // twice because its collider is switched off when it is triggered.
         if (RuneNameList.Count == 4)
@@ -4106,8 +4105,8 @@ public class ShowMode : MonoBehaviour, IMsgReceiver, IMsgSender
         // Enum.Parse throws if no such ChestStage member exists, so only pass levels that have a
         // chest entry.
         string key = "ChestStage" + (level + 1);
-        AchievementName strukey = (AchievementName)Enum.Parse(typeof(AchievementName), key);
-        XmlOperation.SaveAchievementDataXML(strukey, 1);
+        AchievementName achiName = (AchievementName)Enum.Parse(typeof(AchievementName), key);
+        XmlOperation.SaveAchievementDataXML(achiName, 1);
         #endregion
         Collider col = box.GetComponent<Collider>();
         Destroy(col);
