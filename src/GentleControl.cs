@@ -36,9 +36,8 @@ public class GentleControl : EnemyControl
     public override void OnHealthChange()
     {
         base.OnHealthChange();
-        // The threshold follows every health change, so it is always 40% of the current value
-        // rather than of the starting value.
-        healthLimit = combat.Health * 0.4f;
+        // The threshold follows a raised maximum, so it stays 40% of the maximum health.
+        healthLimit = combat.OrigiHealth * 0.4f;
     }
 
     void RageState()

@@ -1635,8 +1635,8 @@ public class PlayerControl : MonoBehaviour ,IMsgReceiver,IMsgSender
 		GameObject king = (GameObject)paramList [0];
 		string name = king.name;
 		if (name == "King") {
-			combat.TargetObject = king;
 			IdleState ();			
+			combat.TargetObject = king;
 		}
 	}
 	protected void OnGameFailed(params object[] paramList)

@@ -287,6 +287,24 @@ public class Levels2To7Tests
         TestGame.AssertCleanLog();
     }
 
+    // The Gentle's rage mark is 40 % of its maximum, also once a Nurse has raised it: hurt to half,
+    // healed by 50 (maximum too), it rages when its health falls to 35 % of the new maximum.
+    [Fact]
+    public void GentleRagesAtItsShareOfARaisedMaximum()
+    {
+        RulesLevel();
+        Combat gentle = CombatOf(Spawn("Gentle", -12.5f, -13));
+        Spawn("Nurse", -12, -13);
+        Host.RunFrames(2);
+        float max = gentle.OrigiHealth;
+        gentle.TakeDamage(null, max / 2);
+        Assert.True(Host.RunUntil(() => gentle.OrigiHealth > max, 8f));
+        gentle.TakeDamage(null, gentle.Health - 0.35f * gentle.OrigiHealth);
+        Host.RunFrames(2);
+        Assert.Equal(2f, gentle.moveSpeed);
+        TestGame.AssertCleanLog();
+    }
+
     // The Thief runs past the hero without fighting (the hero shoots at it, it never strikes
     // back); its defeat meets Level4's thief goal (mission 2, "1 / 1") and its achievement.
     [Fact]

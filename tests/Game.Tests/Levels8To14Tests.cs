@@ -112,6 +112,7 @@ public class Levels8To14Tests
         const string victory = "Canvas/ChildTransform/Victory(Clone)/";
         Play(() => GameObject.Find(victory) != null, 120f);
         Assert.True(king.GetComponent<Combat>().IsDead());
+        Assert.Equal(king, GameObject.Find("SAM").GetComponent<Combat>().TargetObject);
         Assert.Equal(1, XmlOperation.LoadUnlockLevelValue(10));
         Assert.False(GameObject.Find(victory + "Window/RestartButton").GetComponent<UnityEngine.UI.Button>().interactable);
         Host.RunSeconds(1f);
